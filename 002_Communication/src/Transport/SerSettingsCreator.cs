@@ -1,0 +1,25 @@
+namespace Communication.Transport
+{
+    using System;
+    using System.Collections.Generic;
+    using Utilities;
+
+    public class SerSettingsCreator : ChannelSettingsFactory
+    {
+        /// <summary>
+        /// Missing or unparsable serial keys are logged and yield null, never an exception.
+        /// </summary>
+        public override IChannelInfo FactoryMethod(Dictionary<string, string> properties)
+        {
+            try
+            {
+                return SerialProperties.ParseProperty(properties);
+            }
+            catch (Exception ex)
+            {
+                Logger.TraceError(ex);
+                return null;
+            }
+        }
+    }
+}

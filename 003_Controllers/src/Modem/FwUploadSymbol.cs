@@ -1,0 +1,11 @@
+namespace Controllers.Modem
+{
+    /// <summary>
+    /// Result of one firmware upload step.
+    /// </summary>
+    public enum FwUploadSymbol
+    {
+        Ok,
+        Error
+    }
+}

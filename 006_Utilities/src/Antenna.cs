@@ -1,0 +1,29 @@
+using Utilities.Db;
+
+namespace Utilities
+{
+    public class Antenna
+    {
+        public Antenna()
+        {
+        }
+
+        /// <summary>
+        /// Marked for database mapping; Id also serves as the display text through ToString.
+        /// </summary>
+        [Utilities.Db.Db]
+        public string Id { get; set; }
+
+        [Utilities.Db.Db]
+        public double Radius { get; set; }
+
+        [Utilities.Db.Db]
+        public double MeasurePointHeight { get; set; }
+
+
+        public override string ToString()
+        {
+            return Id;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.Linq;
+using Gnss.Greis;
+using Gnss.Utils;
+using NetInterfaces;
+
+
+namespace Gnss.RcModels
+{
+    internal class Triumph1MGnssReceiver : Triumph1GnssReceiver
+    {
+
+        public Triumph1MGnssReceiver(RcModelProperties properties) : base(properties)
+        {
+            // Adds CurmemParam to the static ParamInfoElements, which every model reading that
+            // collection sees, and does so on each construction.
+            GreisParamUtilities.ParamInfoElements.Add(GreisParamUtilities.CurmemParam);
+        }
+        #region Properties
+
+
+        protected override RcModel RcModel
+        {
+            get { return RcModel.Tr1M; }
+        }
+
+
+        public override GreisCommand[] StaticInfoPacket
+        {
+            // ToArray gives each caller its own array, but the command objects in it are shared.
+            get { return GreisParamUtilities.ExtStaticInfoPacket.ToArray(); }
+        }
+
+        public override bool HasCompass
+        {
+            get { return true; }
+        }
+
+        public override bool HasLevels
+        {
+            get { return true; }
+        }
+
+        public override string PartNumber => "01-570101-XX";
+        #endregion
+    }
+}

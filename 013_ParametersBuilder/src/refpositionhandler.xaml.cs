@@ -1,0 +1,5 @@
+using Utilities;
+
+namespace ParametersBuilder
+{
+}
