@@ -1,5 +1,3 @@
-using Utilities.Db;
-
 namespace Utilities
 {
     public class Antenna
@@ -11,13 +9,13 @@ namespace Utilities
         /// <summary>
         /// Marked for database mapping; Id also serves as the display text through ToString.
         /// </summary>
-        [Utilities.Db.Db]
+        [Db]
         public string Id { get; set; }
 
-        [Utilities.Db.Db]
+        [Db]
         public double Radius { get; set; }
 
-        [Utilities.Db.Db]
+        [Db]
         public double MeasurePointHeight { get; set; }
 
 

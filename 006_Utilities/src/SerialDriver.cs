@@ -25,6 +25,13 @@ namespace Utilities
 
         [LocalizedEnum("FTDI-Serial")]
         FtdiSerial = 5,
-        Usb
+        Usb,
+        NetDriver,
+        BuiltInUsb,
+        CP210xBLT,
+        FtdiSer2k,
+        FtdiSer2kCdc,
+        UsbGps,
+        UsbSerial
     }
 }

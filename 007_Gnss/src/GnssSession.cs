@@ -82,12 +82,12 @@ namespace Gnss
             _rawLinker = protocol.LinkConsumer(_rawGnss as ITargetBlock<IChunk<RawGnss>>);
             // Only string-type items become line replies. Binary items go down the wrapped-message
             // link. Items matching neither link are offered to neither target.
-            _replyLinker = _rawGnss.LinkTo(lineTransformer, linkOptions, x => x.Type == RawGnssType.String);
+            _replyLinker = _rawGnss.LinkTo(lineTransformer, linkOptions, x => x.Type == RawGnssType.ReEr);
 
             _messTransformer = new TransformBlock<RawGnss, WrapGnssMessage>(x => new WrapGnssMessage(x.Header, x.Body.ToArray()));
             _messLinker = _rawGnss.LinkTo(_messTransformer,
                 new DataflowLinkOptions {PropagateCompletion = true},
-                x => x.Type == RawGnssType.TelnerenWrapped);
+                x => x.Type == RawGnssType.WrapMes);
             _messTransformBlock = new TransformBlock<IGnssMessage, IGnssMessage>(x => x.GetWrappedMessage());
             // Id 100 is kept out of the decoder path. ContentStreamer takes that id directly from
             // TelnerenRawSource.

@@ -154,6 +154,7 @@ namespace DorvoTor
         JpMess = 5,
         MfMess = 6,
         NonStdMess = 7,
+        Unknown = 8,
     }
 
     /// <summary>

@@ -38,7 +38,15 @@ namespace NetInterfaces
 		/// <summary>
 		/// Точка исключена из расчета.
 		/// </summary>
-		Excluded
+		Excluded,
+		/// <summary>
+		/// Задание ждет очереди.
+		/// </summary>
+		Queued,
+		/// <summary>
+		/// Файл задан, расчет можно начать.
+		/// </summary>
+		Ready
 	}
 	#endregion
 }

@@ -1,0 +1,120 @@
+namespace NetInterfaces
+{
+	/// <summary>
+	/// Итог операции. The parts name the same outcome in several ways; the names of one outcome
+	/// share its value, so a result set under one name is met under the others.
+	/// </summary>
+	public enum OperationResult
+	{
+		None,
+		Success,
+		Successful = Success,
+		Sucsess = Success,
+		Fail,
+		Failed = Fail,
+		Failure = Fail,
+		Error,
+		Cancel,
+		Canceled = Cancel,
+		UserCancel = Cancel,
+		InProgress,
+		Wait = InProgress,
+		WaitToReconnect,
+		WaitingReconnect = WaitToReconnect,
+		ConnectionError,
+		UnknownError
+	}
+
+	/// <summary>
+	/// Длительные действия с приемником.
+	/// </summary>
+	public enum ReceiverAction
+	{
+		None,
+		WaitingForReceiver,
+		Reconnecting,
+		FwDownloading,
+		PostProcessing
+	}
+
+	/// <summary>
+	/// Действия с параметрами приемника.
+	/// </summary>
+	public enum RcParameterAction
+	{
+		None,
+		Reading,
+		Writing
+	}
+
+	public enum ReceiverState
+	{
+		Disconnected,
+		Connected
+	}
+
+	/// <summary>
+	/// Names equal the Format values of Options.xml.
+	/// </summary>
+	public enum OptionFormat
+	{
+		AsIs,
+		YesNo,
+		Dist,
+		Lat,
+		Mask,
+		Mem,
+		NoZero,
+		Octo
+	}
+
+	public enum CommunInerfaceType
+	{
+		Tcp,
+		Tty,
+		Uart,
+		Um_980,
+		Udp,
+		Bluetooth,
+		WiFi,
+		WiFiClient
+	}
+
+	public enum ComInterfaceState
+	{
+		unavailable,
+		on,
+		Disconnected,
+		Dropped,
+		Error,
+		Error_InvalidChannel,
+		Unsupported,
+		Up,
+		Valid
+	}
+
+	public enum Vendor
+	{
+		Unknown,
+		Dravirix
+	}
+
+	public enum RcResourcePriority
+	{
+		Low,
+		Normal,
+		High
+	}
+
+	/// <summary>
+	/// Тип решения, as the receiver's solution byte gives it.
+	/// </summary>
+	public enum SolutionType
+	{
+		None,
+		Standalone,
+		Differential,
+		Float,
+		Fixed
+	}
+}
