@@ -168,6 +168,8 @@ namespace Communication
 
         public const ushort FileShareWrite = 0x00000002;
 
+        public const ushort FileShareNone = 0x00000000;
+
         public const uint GenericRead = 0x80000000;
 
         public const uint GenericWrite = 0x40000000;
@@ -189,6 +191,11 @@ namespace Communication
 
         #region USBIO Constants
         public static int BufferSize = 4096;
+        /// <summary>
+        /// Endpoint descriptor fields (USB specification): transfer type in bmAttributes bits 0-1,
+        /// direction in bEndpointAddress bit 7.
+        /// </summary>
+        public const int UsbioEndpointTypeMask = 0x03, UsbioEndpointTypeBulk = 0x02, UsbioEndpointDirectionMask = 0x80;
         /// <summary>
         /// This is the 32-bit code 0xE0001008 sign-extended to 64 bits, so a comparison only
         /// matches a value widened the same way.

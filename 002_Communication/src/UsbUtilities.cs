@@ -170,7 +170,7 @@ namespace Communication
             return GetDeviceInstanceId(newDevInfoSet, mDevinfoData);
         }
 
-        public static IEnumerable<string> GetAvailableDravirixOrTopconUsbReceivers()
+        public static IEnumerable<string> GetAvailableDravirixOrSelvatroUsbReceivers()
         {
             var usbInterfces = new[] { new Guid("{02CCFB30-C8A5-4C7A-9B8F-5ACCA02DF64D}"), 
                                        new Guid("{36FC9E60-C465-11CF-8056-444553540000}")};

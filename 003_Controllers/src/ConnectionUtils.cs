@@ -70,7 +70,7 @@ namespace Controllers
             {
                 // Errors are logged. The array holds whatever was added before the failure,
                 // possibly nothing.
-                var deviceNames = UsbUtilities.GetAvailableDravirixOrTopconUsbReceivers();
+                var deviceNames = UsbUtilities.GetAvailableDravirixOrSelvatroUsbReceivers();
                 portList.AddRange(deviceNames.Select(p => new UsbPort(p)));
             }
             catch (Exception ex)

@@ -17,6 +17,11 @@ namespace Utilities
 
         public LocalizedEnumAttribute(string displayNameKey) :base(displayNameKey){ }
 
+        /// <summary>
+        /// No key: an attribute cannot learn its member's name, so Description stays empty.
+        /// </summary>
+        public LocalizedEnumAttribute() : this(string.Empty) { }
+
         public Type NameResourceType
         {
             get { return _resourceType; }

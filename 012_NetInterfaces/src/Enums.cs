@@ -99,6 +99,30 @@ namespace NetInterfaces
 		Dravirix
 	}
 
+	/// <summary>
+	/// The port a radio modem routes its data to.
+	/// </summary>
+	public enum DataInterface
+	{
+		None,
+		Serial,
+		Usb,
+		Wireless
+	}
+
+	/// <summary>
+	/// State of a connection channel (Communication.PortState).
+	/// </summary>
+	public enum ConnectionState
+	{
+		Unknown,
+		Connecting,
+		Detecting,
+		Connected,
+		Disconnected,
+		ERROR
+	}
+
 	public enum RcResourcePriority
 	{
 		Low,

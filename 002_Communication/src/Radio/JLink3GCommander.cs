@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
-using Joins.Properties;
 
 namespace Communication.Radio
 {

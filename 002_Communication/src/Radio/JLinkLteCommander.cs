@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using Joins.Properties;
 namespace Communication.Radio
 {
     /// <summary>

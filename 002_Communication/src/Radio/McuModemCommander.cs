@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Joins.Properties;
 
 namespace Communication.Radio
 {

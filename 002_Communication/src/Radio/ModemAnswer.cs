@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using Joins.Properties;
 
 namespace Communication.Radio
 {

@@ -66,7 +66,7 @@ namespace Communication.Radio
 		{
 			foreach (ModemCommands command in Enum.GetValues(typeof(ModemCommands)))
 			{
-				Commands.Add(command, null);
+				Commands[command] = null;
 			}
 		}
 

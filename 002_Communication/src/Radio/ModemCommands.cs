@@ -122,6 +122,19 @@ namespace Communication.Radio
         [LocalizedEnum("UHF On")]
         JLinkLteBtRouteOn,
         [LocalizedEnum("JLinkResetString", NameResourceType = typeof(Resources))]
-        JLinkResetToDefault
+        JLinkResetToDefault,
+        /// <summary>
+        /// Names used by the controllers: aliases of the commands above, and the pairing steps
+        /// OkCmd and ClearTerminal that no commander here returns.
+        /// </summary>
+        [LocalizedEnum("DataModeString", NameResourceType = typeof(Resources))]
+        CmdModeOff = CmdOff,
+        BltDevModemTypeSet = JlDevModemTypeSetBlt,
+        [LocalizedEnum(NameResourceType = typeof(Resources))]
+        AerialList = Dstaddr,
+        [LocalizedEnum("PairingProcessString", NameResourceType = typeof(Resources))]
+        PairLbtPairCmd = JLinkPairing,
+        OkCmd = JLinkResetToDefault + 1,
+        ClearTerminal
     }
 }

@@ -76,7 +76,7 @@ namespace Communication.Radio
 				var appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				if (appPath != null)
 				{
-					_modems = GetModemsFromJson(Path.Combine(appPath, "Resources\\modems.json"));
+					_modems = GetModemsFromJson(Path.Combine(appPath, "Resources", "modems.json"));
 				}
 				return _modems;
 			}

@@ -13,6 +13,18 @@ namespace Communication.Radio
         /// <summary>
         /// JLinkLte follows None, so its implicit value is 4; moving None would renumber it.
         /// </summary>
-        JLinkLte
+        JLinkLte,
+        /// <summary>
+        /// Names the controllers use: AW and Unknown are Aw and None, Mcu is the MCU unit
+        /// (McuModemCommander reports JLink), JRADIO2/JRADIO5 are the JLink 3G/LTE shells whose
+        /// Dstaddr takes pin and address.
+        /// </summary>
+        AW = Aw,
+        Unknown = None,
+        Mcu = JLink,
+        JRADIO2 = JLink3G,
+        JRADIO5 = JLinkLte,
+        BltPort,
+        PCL200
     };
 }

@@ -6,6 +6,7 @@ namespace Communication.Transport
     using System.IO.Ports;
     using LocalResources.Properties;
     using Utilities;
+    using Constants = Communication.Constants;
 
     /// <summary>
     /// Defaults are 8 data bits, no parity, one stop bit, 115200 baud and NetDriver; ParseProperty

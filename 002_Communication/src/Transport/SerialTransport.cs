@@ -451,7 +451,7 @@ namespace Communication.Transport
         /// <summary>
         /// Перестраивает или нет драйвер для работы
         /// </summary>
-        public override bool IsBaudRateChangable { get { return _driver == SerialDriver.FTDI || _driver == SerialDriver.Serial; } }
+        public override bool IsBaudRateChangable { get { return _driver == SerialDriver.Ftdi || _driver == SerialDriver.Serial; } }
 
         /// <summary>
         /// Обычный
@@ -461,9 +461,9 @@ namespace Communication.Transport
         /// <summary>
         /// С изменяемой скоростью
         /// </summary>
-        public override bool IsFtdi { get { return _driver == SerialDriver.FTDI; } }
+        public override bool IsFtdi { get { return _driver == SerialDriver.Ftdi; } }
 
-        public override bool IsFtdiSerial { get { return _driver == SerialDriver.FTDISerial; } }
+        public override bool IsFtdiSerial { get { return _driver == SerialDriver.FtdiSerial; } }
 
         /// <summary>
         /// Блютус

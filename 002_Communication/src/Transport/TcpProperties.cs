@@ -7,6 +7,7 @@ namespace Communication.Transport
     using System.Net.Sockets;
     using LocalResources.Properties;
     using Utilities;
+    using Constants = Communication.Constants;
 
     /// <summary>Настройки канала passive</summary>
     public class TcpProperties : IChannelInfo

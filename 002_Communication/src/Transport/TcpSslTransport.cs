@@ -6,6 +6,7 @@ namespace Communication.Transport
     using System.Security.Authentication;
     using System.Security.Cryptography.X509Certificates;
     using Utilities;
+    using Constants = Communication.Constants;
 
     /// <summary>The tcp ssl transport.</summary>
     public class TcpSslTransport : TcpTransport

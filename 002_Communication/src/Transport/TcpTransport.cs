@@ -246,6 +246,7 @@ namespace Communication.Transport
                     // Each chunk is copied because _buffer is reused by the next read.
                     var data = new byte[bytesRead];
                     Buffer.BlockCopy(_buffer, 0, data, 0, bytesRead);
+                    LastDataTod = DateTime.UtcNow.TimeOfDay.TotalMilliseconds;
                     await ProduceAsync(data);
                 }
                 Target.Complete();

@@ -239,7 +239,7 @@ namespace Communication.Transport
                 var error = string.Format(Resources.UsbConnectionError, _id);
 
                 // A receiver already bound elsewhere gets the more specific port-busy message.
-                if (result == UsbNativeConstants.UsbioErrAlreadyBound)
+                if ((ulong)result == UsbNativeConstants.UsbioErrAlreadyBound)
                 {
                     error = Resources.PortBusyString;
                 }
@@ -274,7 +274,7 @@ namespace Communication.Transport
                 var requestDescriptor = new UsbNativeStructures.USBIO_DESCRIPTOR_REQUEST
                 {
                     Recipient = UsbNativeConstants.UsbioRequestRecipient.RecipientDevice,
-                    DescriptorType = UsbNativeConstants.UsbConfigurationDescriptorType
+                    DescriptorType = (char)UsbNativeConstants.UsbConfigurationDescriptorType
                 };
 
                 var configurationDescriptor = new UsbNativeStructures.USB_CONFIGURATION_DESCRIPTOR();

@@ -1,0 +1,430 @@
+// Stand-in for a GNSS receiver: a device that can't be had here.
+// Its state (parameters, files, satellites, position, spectra) and the binary message output.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Utilities;
+
+namespace GnssStandIn
+{
+    /// <summary>One ordered message: period in ms; Wrap is N-1 for "{period,,-N}" (">>" frame id), -1 for a plain message.</summary>
+    public class Sub
+    {
+        public string Id;
+        public long PeriodMs;
+        public int Wrap = -1;
+        public long Next;
+    }
+
+    /// <summary>Where ordered messages go: a client's terminal or a log file (/cur/file/x).</summary>
+    public class Output
+    {
+        public string Name;
+        public Action<byte[]> Write;
+        public List<Sub> Subs = new List<Sub>();
+    }
+
+    public class Epoch
+    {
+        public DateTime Time;
+        public long Index;
+        public double Lat, Lon, Alt, X, Y, Z;
+        public List<double[]> Sats = new List<double[]>(); // usi, elevation, azimuth, cnr, doppler
+        public uint Tod => (uint)Time.TimeOfDay.TotalMilliseconds;
+    }
+
+    public class Receiver
+    {
+        public readonly object Sync = new object();
+        public readonly ParamTree Params = new ParamTree();
+        public readonly Dictionary<string, List<byte>> Files = new Dictionary<string, List<byte>>();
+        public readonly List<Output> Outputs = new List<Output>();
+        public readonly List<Connection> Clients = new List<Connection>();
+        public readonly HashSet<int> SpecBands = new HashSet<int>();
+        private readonly string _dataFile;
+        private readonly Stopwatch _clock = Stopwatch.StartNew();
+        private DateTime _started = DateTime.UtcNow;
+        private double _lat, _lon, _alt;
+        private const double BandWidth = 20.0; // MHz shown around each spectrum band
+
+        // Epoch order: RT ("~~") first, ET ("::") last; the spectra are no part of an epoch and follow it.
+        // "def" is the set a log file records.
+        private static readonly string[] Order =
+            { "~~", "RD", "SX", "SI", "NN", "EL", "AZ", "EC", "E1", "E2", "E3", "E5", "El", "DC", "TC", "SS",
+              "PO", "PG", "VG", "SG", "DP", "TO", "DO", "::", "Sp", "ms" };
+        private static readonly string[] DefSet = { "~~", "RD", "SI", "EL", "AZ", "EC", "SS", "PO", "PG", "SG", "DP", "::" };
+
+        // Satellites: unique satellite index (SI) and orbit period in s (GPS, GLONASS, Galileo, BeiDou).
+        private static readonly List<double[]> Candidates =
+            Enumerable.Range(1, 32).Select(i => new double[] { i, 43082 })
+            .Concat(Enumerable.Range(38, 14).Select(i => new double[] { i, 40544 }))
+            .Concat(Enumerable.Range(71, 26).Select(i => new double[] { i, 50680 }))
+            .Concat(Enumerable.Range(211, 16).Select(i => new double[] { i, 46404 })).ToList();
+
+        public Receiver(string dataFile)
+        {
+            _dataFile = dataFile;
+            Load(true);
+            new Thread(Loop) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Reads the data file: "path=value" parameters; "@pos=lat,lon,alt"; "@file=name,epochs" (a log file recorded before start).</summary>
+        public void Load(bool withFiles)
+        {
+            Params.Clear();
+            SpecBands.Clear();
+            Outputs.RemoveAll(o => o.Name.StartsWith("/cur/file/"));
+            foreach (var raw in File.ReadAllLines(_dataFile))
+            {
+                var line = raw.Trim();
+                var eq = line.IndexOf('=');
+                if (line.Length == 0 || line[0] == '#' || eq < 0) continue;
+                var key = line.Substring(0, eq);
+                var val = line.Substring(eq + 1);
+                var v = val.Split(',');
+                if (key == "@pos")
+                {
+                    _lat = D(v[0]); _lon = D(v[1]); _alt = D(v[2]);
+                }
+                else if (key == "@file")
+                {
+                    if (!withFiles) continue;
+                    AddFile(v[0]);
+                    var n = int.Parse(v[1]);
+                    for (var i = 0; i < n; i++)
+                    {
+                        var ep = MakeEpoch(DateTime.UtcNow.AddSeconds(i - n));
+                        foreach (var id in DefSet) foreach (var m in Build(id, ep)) Append(v[0], m);
+                    }
+                }
+                else Params.Set(ParamTree.Norm(key), val);
+            }
+            foreach (var f in Files.Keys) SetFileAttrs(f);
+        }
+
+        private static double D(string s) => double.Parse(s.Trim(), CultureInfo.InvariantCulture);
+
+        public int Int(string p, int def) => int.TryParse(Params.Get(p), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : def;
+
+        public double[] Doubles(string p) => List(p).Select(D).ToArray();
+
+        public string[] List(string p) => (Params.Get(p) ?? "").Trim('{', '}').Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+        #region files
+
+        public void AddFile(string name)
+        {
+            Files[name] = new List<byte>();
+            SetFileAttrs(name);
+        }
+
+        public void Append(string name, byte[] data)
+        {
+            Files[name].AddRange(data);
+            SetFileAttrs(name);
+        }
+
+        private void SetFileAttrs(string name)
+        {
+            Params.Set("/log/" + name + "/size", Files[name].Count.ToString(CultureInfo.InvariantCulture));
+            Params.Set("/log/" + name + "/time", "\"" + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "\"");
+        }
+
+        public void RemoveFile(string name)
+        {
+            Files.Remove(name);
+            Params.Remove("/log/" + name);
+            foreach (var letter in Params.Children("/cur/file").Where(l => Params.Get("/cur/file/" + l) == name))
+                CloseFile(letter);
+        }
+
+        public void CloseFile(string letter)
+        {
+            Outputs.RemoveAll(o => o.Name == "/cur/file/" + letter);
+            Params.Set("/cur/file/" + letter, "");
+        }
+
+        #endregion
+
+        /// <summary>Values that follow from the receiver's state, refreshed before each print.</summary>
+        public void Refresh()
+        {
+            Params.Set("/par/rcv/uptime", ((int)(DateTime.UtcNow - _started).TotalSeconds).ToString(CultureInfo.InvariantCulture));
+            Params.Set("/par/dev/blk/a/files", Files.Count.ToString(CultureInfo.InvariantCulture));
+            Params.Set("/par/dev/blk/a/free", (Int("/par/dev/blk/a/size", 0) - Files.Values.Sum(f => f.Count)).ToString(CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>Side effects of set. Returns false for a path that takes no value.</summary>
+        public bool Set(string p, string v)
+        {
+            var on = v == "y" || v == "yes" || v == "on" || v == "1";
+            if (p == "/par/spectr/out" || p.StartsWith("/par/spectr/out/"))
+            {
+                // /par/spectr/out,y sweeps every band; /par/spectr/out/N,y sweeps band N alone.
+                SpecBands.Clear();
+                if (on && p.Length > "/par/spectr/out/".Length && int.TryParse(p.Substring(16), out var band)) SpecBands.Add(band);
+                else if (on) for (var i = 0; i < List("/par/spectr/name").Length; i++) SpecBands.Add(i);
+                Params.Set("/par/spectr/out", on ? "on" : "off");
+                Params.Set("/par/spectr/state", on ? "on" : "off");
+                return true;
+            }
+            if (!Params.IsLeaf(p)) return false;
+            Params.Set(p, v);
+            if (p.StartsWith("/par/modem/") && p.EndsWith("/mode"))
+                Params.Set(p.Substring(0, p.Length - 4) + "state", v == "scan" ? "scanning" : v);
+            if (p.StartsWith("/cur/file/") && v.Length > 0 && !Files.ContainsKey(v)) AddFile(v);
+            if (p == "/par/reset" && on) ResetLater();
+            return true;
+        }
+
+        /// <summary>A reset reboots the receiver: outputs stop, clients are dropped, uptime restarts.</summary>
+        private void ResetLater()
+        {
+            Task.Delay(300).ContinueWith(_ =>
+            {
+                lock (Sync)
+                {
+                    Outputs.Clear();
+                    SpecBands.Clear();
+                    Params.Set("/par/reset", "n");
+                    _started = DateTime.UtcNow;
+                    foreach (var c in Clients.ToList()) c.Close();
+                }
+            });
+        }
+
+        #region output
+
+        /// <summary>
+        /// Parses an em/dm message list such as "telneren/{RD,SI:{1,,-2}}:{,,-1}", "telneren/RT:{0.1,,-1}" or "def:1":
+        /// options {period,phase,-N} apply to the item they follow and to everything inside it.
+        /// </summary>
+        public List<Sub> ParseMsgs(string spec, double period = 0, int wrap = -1)
+        {
+            var res = new List<Sub>();
+            if (period <= 0) period = Int("/par/raw/msint", 1000) / 1000.0;
+            foreach (var part in SplitTop(spec, ','))
+            {
+                var item = part.Trim();
+                double p = period;
+                int w = wrap;
+                var colon = IndexTop(item, ':');
+                if (colon >= 0)
+                {
+                    var f = item.Substring(colon + 1).Trim('{', '}').Split(',');
+                    if (f[0].Trim().Length > 0) p = D(f[0]);
+                    if (f.Length > 2 && int.TryParse(f[2], out var n) && n < 0) w = -n - 1;
+                    item = item.Substring(0, colon);
+                }
+                var slash = IndexTop(item, '/');
+                if (slash >= 0 && (item.StartsWith("telneren/") || item.StartsWith("jps/"))) item = item.Substring(slash + 1);
+                if (item.StartsWith("{")) res.AddRange(ParseMsgs(item.Substring(1, item.Length - 2), p, w));
+                else if (item == "def") res.AddRange(DefSet.Select(id => new Sub { Id = id, PeriodMs = Math.Max(10, (long)(p * 1000)), Wrap = w }));
+                else if (item.Length > 0)
+                    res.Add(new Sub { Id = item == "RT" ? "~~" : item == "ET" ? "::" : item, PeriodMs = Math.Max(10, (long)(p * 1000)), Wrap = w });
+            }
+            return res;
+        }
+
+        private static int IndexTop(string s, char c)
+        {
+            var depth = 0;
+            for (var i = 0; i < s.Length; i++)
+            {
+                if (s[i] == '{') depth++;
+                else if (s[i] == '}') depth--;
+                else if (s[i] == c && depth == 0) return i;
+            }
+            return -1;
+        }
+
+        private static IEnumerable<string> SplitTop(string s, char c)
+        {
+            int i;
+            while ((i = IndexTop(s, c)) >= 0)
+            {
+                yield return s.Substring(0, i);
+                s = s.Substring(i + 1);
+            }
+            yield return s;
+        }
+
+        public void Subscribe(Output o, List<Sub> subs)
+        {
+            var now = _clock.ElapsedMilliseconds;
+            foreach (var s in subs)
+            {
+                o.Subs.RemoveAll(x => x.Id == s.Id);
+                s.Next = (now / s.PeriodMs + 1) * s.PeriodMs;
+                o.Subs.Add(s);
+            }
+            if (!Outputs.Contains(o)) Outputs.Add(o);
+        }
+
+        /// <summary>Writes the given messages of one epoch to an output, in epoch order.</summary>
+        public void Emit(Output o, IEnumerable<Sub> subs)
+        {
+            var ep = MakeEpoch(DateTime.UtcNow);
+            foreach (var s in subs.OrderBy(s => Array.IndexOf(Order, s.Id) < 0 ? Array.IndexOf(Order, "::") - 1 : Array.IndexOf(Order, s.Id)))
+                foreach (var m in Build(s.Id, ep))
+                    o.Write(s.Wrap >= 0 ? Frame(s.Wrap, m) : m);
+        }
+
+        private void Loop()
+        {
+            while (true)
+            {
+                Thread.Sleep(10);
+                lock (Sync)
+                {
+                    var now = _clock.ElapsedMilliseconds;
+                    foreach (var o in Outputs.ToList())
+                    {
+                        var due = o.Subs.Where(s => s.Next <= now).ToList();
+                        foreach (var s in due) s.Next = (now / s.PeriodMs + 1) * s.PeriodMs;
+                        if (due.Count > 0) Emit(o, due);
+                    }
+                }
+            }
+        }
+
+        /// <summary>A message: two-character id, 3 hex digits of length, body, checksum byte over all before it.</summary>
+        public static byte[] Msg(string id, Action<BinaryWriter> body)
+        {
+            var ms = new MemoryStream();
+            body(new BinaryWriter(ms));
+            var b = ms.ToArray();
+            var all = Encoding.ASCII.GetBytes(id + (b.Length + 1).ToString("X3")).Concat(b).ToArray();
+            return all.Concat(new[] { (byte)CRC8_SHA1.ComputeChecksum(all, all.Length) }).ToArray();
+        }
+
+        /// <summary>A wrapped frame: ">>", 3 hex digits of length, id byte, payload, checksum as 2 hex digits over all before it.</summary>
+        public static byte[] Frame(int id, byte[] payload)
+        {
+            var all = Encoding.ASCII.GetBytes(">>" + (payload.Length + 3).ToString("X3")).Concat(new[] { (byte)id }).Concat(payload).ToArray();
+            return all.Concat(Encoding.ASCII.GetBytes(CRC8_SHA1.ComputeChecksum(all, all.Length).ToString("X2"))).ToArray();
+        }
+
+        /// <summary>Deterministic noise in [-1, 1].</summary>
+        private static double Noise(long k)
+        {
+            var x = (ulong)k * 6364136223846793005UL + 1442695040888963407UL;
+            x ^= x >> 29;
+            x *= 0xBF58476D1CE4E5B9UL;
+            x ^= x >> 32;
+            return (x % 2001) / 1000.0 - 1.0;
+        }
+
+        /// <summary>The epoch at a time: position from the data file with centimetre noise, satellites on circular orbits.</summary>
+        public Epoch MakeEpoch(DateTime time)
+        {
+            var e = new Epoch { Time = time, Index = time.Ticks / TimeSpan.TicksPerSecond * 10 + time.Millisecond / 100 };
+            e.Lat = _lat * Math.PI / 180 + 0.01 * Noise(e.Index * 3) / 6378137;
+            e.Lon = _lon * Math.PI / 180 + 0.01 * Noise(e.Index * 3 + 1) / 6378137;
+            e.Alt = _alt + 0.015 * Noise(e.Index * 3 + 2);
+            const double a = 6378137, f = 1 / 298.257223563, e2 = f * (2 - f);
+            var n = a / Math.Sqrt(1 - e2 * Math.Pow(Math.Sin(e.Lat), 2));
+            e.X = (n + e.Alt) * Math.Cos(e.Lat) * Math.Cos(e.Lon);
+            e.Y = (n + e.Alt) * Math.Cos(e.Lat) * Math.Sin(e.Lon);
+            e.Z = (n * (1 - e2) + e.Alt) * Math.Sin(e.Lat);
+            var t = (time - new DateTime(2000, 1, 1)).TotalSeconds;
+            var elm = Int("/par/lock/elm", 5);
+            for (var k = 0; k < Candidates.Count; k++)
+            {
+                var ph = 2 * Math.PI * t / Candidates[k][1] + k * 2.39996;
+                var el = 85 * Math.Sin(ph) - 15;
+                if (el <= elm) continue;
+                var az = (k * 97 + 360 * t / Candidates[k][1]) % 360;
+                e.Sats.Add(new[] { Candidates[k][0], el, az, 30 + el * 0.25 + 1.5 * Noise(e.Index + k), -4000 * Math.Cos(ph) });
+            }
+            return e;
+        }
+
+        /// <summary>The messages for one id in an epoch; ids the stand-in does not compute give none.</summary>
+        public IEnumerable<byte[]> Build(string id, Epoch e)
+        {
+            if (id == "Sp") return SpecMessages(e);
+            if (id == "ms") return RadioMessages(e);
+            float hdop = 0.6f + 6f / Math.Max(1, e.Sats.Count);
+            Action<BinaryWriter> body = null;
+            switch (id)
+            {
+                case "~~": case "::": body = w => w.Write(e.Tod); break;
+                case "RD": body = w => { w.Write((ushort)e.Time.Year); w.Write((byte)e.Time.Month); w.Write((byte)e.Time.Day); w.Write((byte)0); }; break;
+                case "SI": body = w => e.Sats.ForEach(s => w.Write((byte)s[0])); break;
+                case "EL": body = w => e.Sats.ForEach(s => w.Write((sbyte)Math.Round(s[1]))); break;
+                case "AZ": body = w => e.Sats.ForEach(s => w.Write((byte)(s[2] / 2))); break;
+                case "EC": body = w => e.Sats.ForEach(s => w.Write((byte)s[3])); break;
+                case "E1": body = w => e.Sats.ForEach(s => w.Write((byte)(s[3] - 2))); break;
+                case "E2": body = w => e.Sats.ForEach(s => w.Write((byte)(s[3] - 5))); break;
+                case "DC": body = w => e.Sats.ForEach(s => w.Write((int)s[4])); break;
+                case "TC": body = w => e.Sats.ForEach(s => w.Write((ushort)((s[1] + 15) * 20))); break;
+                case "SS": body = w => { e.Sats.ForEach(s => w.Write((byte)0)); w.Write((byte)1); }; break;
+                case "PO": body = w => { w.Write(e.X); w.Write(e.Y); w.Write(e.Z); w.Write(0.012f); w.Write((byte)1); }; break;
+                case "PG": body = w => { w.Write(e.Lat); w.Write(e.Lon); w.Write(e.Alt); w.Write(0.012f); w.Write((byte)1); }; break;
+                case "VG": body = w => { w.Write(0.002f * (float)Noise(e.Index)); w.Write(0.002f * (float)Noise(e.Index + 1)); w.Write(0.003f * (float)Noise(e.Index + 2)); w.Write(0.004f); w.Write((byte)1); }; break;
+                case "SG": body = w => { w.Write(0.008f); w.Write(0.012f); w.Write(0.003f); w.Write(0.005f); w.Write((byte)1); }; break;
+                case "DP": body = w => { w.Write(hdop); w.Write(hdop * 1.5f); w.Write(hdop * 0.8f); w.Write((byte)1); w.Write(hdop * 0.7f); }; break;
+                case "TO": body = w => { w.Write(1e-8 * Noise(e.Index)); w.Write(2e-9); }; break;
+                case "DO": body = w => { w.Write(1e-6f * (float)Noise(e.Index)); w.Write(2e-7f); }; break;
+            }
+            return body == null ? new byte[0][] : new[] { Msg(id, body) };
+        }
+
+        /// <summary>"Sp": each enabled band in chunks of /par/spectr/n_out points; the first chunk carries start, step, size and name.</summary>
+        private IEnumerable<byte[]> SpecMessages(Epoch e)
+        {
+            var names = List("/par/spectr/name");
+            var frq0 = Doubles("/par/spectr/frq0");
+            var steps = Doubles("/par/spectr/curstep");
+            var means = Doubles("/par/spectr/mean");
+            var nOut = Math.Max(1, Int("/par/spectr/n_out", 100));
+            var nAver = Int("/par/spectr/n_aver", 1);
+            foreach (var b in SpecBands.OrderBy(x => x).Where(x => x < names.Length && x < frq0.Length).ToList())
+            {
+                var step = b < steps.Length && steps[b] > 0 ? steps[b] : 0.1;
+                var size = (int)Math.Round(BandWidth / step);
+                var center = frq0[b] + BandWidth / 2;
+                var floor = (b < means.Length ? means[b] : 35) * 10;
+                for (var k0 = 0; k0 < size; k0 += nOut)
+                {
+                    var cnt = Math.Min(nOut, size - k0);
+                    yield return Msg("Sp", w =>
+                    {
+                        w.Write(k0); w.Write((byte)b); w.Write((byte)Math.Min(255, nAver)); w.Write((short)cnt);
+                        for (var k = k0; k < k0 + cnt; k++)
+                            w.Write((short)Math.Round(floor + 250 * Math.Exp(-Math.Pow((frq0[b] + k * step - center) / 1.5, 2))
+                                                      + 4 * Math.Sin(k * 0.7 + b) + 6 * Noise(e.Index * 7919 + b * 1000 + k)));
+                        if (k0 != 0) return;
+                        w.Write((float)frq0[b]); w.Write((float)step); w.Write(size); w.Write(Encoding.ASCII.GetBytes(names[b]));
+                    });
+                }
+            }
+        }
+
+        /// <summary>"ms": one message per frequency (kHz) of a modem in scan mode, power in dBm with two carriers.</summary>
+        private IEnumerable<byte[]> RadioMessages(Epoch e)
+        {
+            foreach (var d in Params.Children("/par/modem").Where(d => Params.Get("/par/modem/" + d + "/mode") == "scan").ToList())
+            {
+                var pre = "/par/modem/" + d + "/uhf/scan/freq/";
+                int start = Int(pre + "start", 0), stop = Int(pre + "stop", 0), step = Math.Max(1, Int(pre + "step", 25));
+                for (var f = start; f <= stop; f += step)
+                {
+                    var pwr = (int)Math.Round(-112 + 3 * Noise(e.Index * 31 + f)
+                                              + 50 * Math.Exp(-Math.Pow((f - start - (stop - start) * 0.3) / (2.0 * step), 2))
+                                              + 35 * Math.Exp(-Math.Pow((f - start - (stop - start) * 0.7) / (2.0 * step), 2)));
+                    yield return Msg("ms", w => { w.Write(f); w.Write(pwr); });
+                }
+            }
+        }
+
+        #endregion
+    }
+}
