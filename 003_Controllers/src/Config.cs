@@ -49,6 +49,9 @@ namespace Controllers
 
         private const string KeyFwUri = "FwUri";
         private readonly string DefaultFwUri = "http://dravirix.com/cgi-bin/jgnss/cgi";
+        // Options (OAF) web service; the default is the namespace its contract names.
+        private const string KeyOafUri = "OafUri";
+        private readonly string DefaultOafUri = "http://dravirix.com/services/OAFService";
         //window size
 
         private const string KeyWindowSizeInitialized = "WindowSizeInitialized";
@@ -236,6 +239,19 @@ namespace Controllers
                 return Configuration.GetString(KeyFwUri);
             }
             set { Configuration.Set(KeyFwUri, value); }
+        }
+
+        public string OafUri
+        {
+            get
+            {
+                if (!KeyExists(KeyOafUri))
+                {
+                    OafUri = DefaultOafUri;
+                }
+                return Configuration.GetString(KeyOafUri);
+            }
+            set { Configuration.Set(KeyOafUri, value); }
         }
 
         //window size

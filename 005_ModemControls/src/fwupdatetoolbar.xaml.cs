@@ -9,6 +9,7 @@ using Microsoft.Win32;
 using Controllers;
 using Controllers.Modem;
 using FwService;
+using Version = System.Version;
 using LocalResources.Properties;
 using NetInterfaces;
 using Utilities;
@@ -130,20 +131,20 @@ namespace ModemControls
                         if (modem.Session.IsBlt && !BltDisconnectConfirmation()) return;
                         _mcuUpdate = true;
                         _mcuAwUpdate = false;
-                        if (await LoadFwFromInternetMcu(modem, mode.DEV) && modem.Session.IsBlt)
+                        if (await LoadFwFromInternetMcu(modem, mode.development) && modem.Session.IsBlt)
                             BltDisconnect(null, null);
                         break;
                     case "cmdDevRadio":
                         _mcuUpdate = false;
                         _mcuAwUpdate = false;
-                        await LoadFwFromInternet(mode.DEV);
+                        await LoadFwFromInternet(mode.development);
                         break;
 
                     case "cmdDevRadioMcu":
                     {
                         _mcuUpdate = false;
                         _mcuAwUpdate = true;
-                        await LoadFwFromInternetMcuAw(mode.DEV);
+                        await LoadFwFromInternetMcuAw(mode.development);
 
                         break;
                     }
@@ -161,9 +162,9 @@ namespace ModemControls
         }
 
         /// <summary>
-        /// Release buttons use JLM1; the DEV buttons pass mode.DEV.
+        /// Release buttons use mode.release; the DEV buttons pass mode.development.
         /// </summary>
-        private async Task LoadFwFromInternet(mode mode = FwService.mode.JLM1)
+        private async Task LoadFwFromInternet(mode mode = FwService.mode.release)
         {
             var modem = DataContext as ModemViewModel;
             // Nothing happens without radio info.
@@ -175,7 +176,7 @@ namespace ModemControls
             await UpdateFromInternetAsync(modem, fwInfo);
         }
 
-        private async Task<bool> LoadFwFromInternetMcu(ModemViewModel modem, mode mode = FwService.mode.JLM1)
+        private async Task<bool> LoadFwFromInternetMcu(ModemViewModel modem, mode mode = FwService.mode.release)
         {
             var uuid = modem.Modem.McuInfo.Uuid;
             var curVersion = RadioFwVersion.ParseSoftVer(modem.Modem.McuInfo.SoftwareVer).Version;
@@ -183,7 +184,7 @@ namespace ModemControls
             if (!FwUpdateConfirm(uuid, curVersion, fwInfo.Version)) return false;
             return await UpdateFromInternetAsync(modem, fwInfo);
         }
-        private async Task LoadFwFromInternetMcuAw(mode mode = FwService.mode.JLM1)
+        private async Task LoadFwFromInternetMcuAw(mode mode = FwService.mode.release)
         {
             ModemViewModel modem = DataContext as ModemViewModel;
             if (modem == null) return;

@@ -454,7 +454,8 @@ namespace Controllers.Receiver
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
     public class OAFServiceInterfaceClient : System.ServiceModel.ClientBase<OAFServiceInterface>, OAFServiceInterface
     {
-        public OAFServiceInterfaceClient()
+        public OAFServiceInterfaceClient() :
+                base(new System.ServiceModel.BasicHttpBinding(), new System.ServiceModel.EndpointAddress(Config.Instance.OafUri))
         {
         }
         
