@@ -17,47 +17,47 @@ namespace Gnss
         /// </summary>
         public List<SatInfo> gps
         {
-            get { return GetSystem(Satellites, SatSystem.Gps); }
+            get { return GetSystem(Satellites, SatSystem.GPS); }
         }
 
         public List<SatInfo> glo
         {
-            get { return GetSystem(Satellites, SatSystem.Glonass); }
+            get { return GetSystem(Satellites, SatSystem.GLO); }
         }
 
         public List<SatInfo> gal
         {
-            get { return GetSystem(Satellites, SatSystem.Galileo); }
+            get { return GetSystem(Satellites, SatSystem.GAL); }
         }
 
         public List<SatInfo> sb
         {
-            get { return GetSystem(Satellites, SatSystem.Sb); }
+            get { return GetSystem(Satellites, SatSystem.SBAS); }
         }
 
         public List<SatInfo> qzss
         {
-            get { return GetSystem(Satellites, SatSystem.Qzss); }
+            get { return GetSystem(Satellites, SatSystem.QZSS); }
         }
 
         public List<SatInfo> compass
         {
-            get { return GetSystem(Satellites, SatSystem.Compass); }
+            get { return GetSystem(Satellites, SatSystem.BDS); }
         }
 
         public List<SatInfo> irnss
         {
-            get { return GetSystem(Satellites, SatSystem.Irnss); }
+            get { return GetSystem(Satellites, SatSystem.IRNSS); }
         }
 
         public List<SatInfo> lband
         {
-            get { return GetSystem(Satellites, SatSystem.LBand); }
+            get { return GetSystem(Satellites, SatSystem.LBAND); }
         }
 
         public List<SatInfo> unknown
         {
-            get { return GetSystem(Satellites, SatSystem.Unknown); }
+            get { return GetSystem(Satellites, SatSystem.UNKN); }
         }
 
         public int UsedInPos 
@@ -191,22 +191,22 @@ namespace Gnss
             switch (slot)
             {
                 case 0:
-                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn1 != TelnerenMessageBin.NoDataByteVal).Select(s => s.Sn1);
+                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn1 != TelnerenMessageBin.NoDataByteVal).Select(s => (int)s.Sn1);
                     break;
                 case 1:
-                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn2 != TelnerenMessageBin.NoDataByteVal).Select(s => s.Sn2);
+                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn2 != TelnerenMessageBin.NoDataByteVal).Select(s => (int)s.Sn2);
                     break;
                 case 2:
-                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn3 != TelnerenMessageBin.NoDataByteVal).Select(s => s.Sn3);
+                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn3 != TelnerenMessageBin.NoDataByteVal).Select(s => (int)s.Sn3);
                     break;
                 case 3:
-                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn4 != TelnerenMessageBin.NoDataByteVal).Select(s => s.Sn4);
+                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn4 != TelnerenMessageBin.NoDataByteVal).Select(s => (int)s.Sn4);
                     break;
                 case 4:
-                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn5 != TelnerenMessageBin.NoDataByteVal).Select(s => s.Sn5);
+                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn5 != TelnerenMessageBin.NoDataByteVal).Select(s => (int)s.Sn5);
                     break;
                 case 5:
-                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn6 != TelnerenMessageBin.NoDataByteVal).Select(s => s.Sn6);
+                    res = Satellites.Where(sat => sat.SatSys == system && sat.Sn6 != TelnerenMessageBin.NoDataByteVal).Select(s => (int)s.Sn6);
                     break;
             }
             return (res != null && res.Count() != 0) ? res.Average() : 0;
@@ -220,7 +220,7 @@ namespace Gnss
         {
             var res = Satellites.Where(sat =>
                                     sat.SatSys == system
-                                    && sat.Elev != TelnerenMessageBin.NoDataByteVal
+                                    && sat.Elev != TelnerenMessageBin.NoSByteDataVal
                                     && sat.Elev < el
                                     && sat.Status == status);
             return res != null? res.Count() : 0;

@@ -503,7 +503,7 @@ namespace Gnss
             get
             {
                 return PosVelRMsErrors == null ? 0 :
-                    Math.Sqrt(Math.Pow(PosVelRMsErrors.HVel, 2) + Math.Pow(PosVelRMsErrors.HVel, 2));
+                    Math.Sqrt(Math.Pow(PosVelRMsErrors.HVel, 2) + Math.Pow(PosVelRMsErrors.VVel, 2));
             }
         }
         public double HRms
@@ -771,7 +771,7 @@ namespace Gnss
                     };
                     // Only SBAS satellites are renumbered, and only when an NN message exists; all
                     // others keep the number from SX.
-                    if (satInfo.SatSys == SatSystem.Sbas && Nn != null)
+                    if (satInfo.SatSys == SatSystem.SBAS && Nn != null)
                     {
                         try
                         {
@@ -803,7 +803,7 @@ namespace Gnss
                         SatSys = SatIndMessage.MapIndToSys(Si.ValArray[i]),
                         Num = SatIndMessage.MapIndToPrn(Si.ValArray[i])
                     };
-                    if (satInfo.SatSys == SatSystem.Sbas && Nn != null)
+                    if (satInfo.SatSys == SatSystem.SBAS && Nn != null)
                     {
                         // An SI code of 70 advances the Nn cursor an extra step before the SBAS
                         // number is read, so that Nn entry is passed over. The loop stops once the

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Gnss.Calib;
 using Gnss.Greis;
+using Gnss.Utils;
 using Gnss.RcModels;
 using GnssSpectraData;
 using DorvoTor;
@@ -23,6 +24,31 @@ namespace Gnss
     IObservable<SessionInfo[]>, IDisposable
     {
         private readonly IGnssSessionManager _manager;
+
+        /// <summary>
+        /// The receiver found on a detected session (DetectDevice gives its Id and Model); further
+        /// sessions join through AddSession. The specific model follows the model name, and Uuid
+        /// follows the receiver id, so one receiver keeps it across connections.
+        /// </summary>
+        public GnssReceiver(IGnssSession session)
+        {
+            Id = session.Id;
+            Model = session.Model;
+            Uuid = new UUID(Utilities.Utils.MD5(System.Text.Encoding.UTF8.GetBytes(Id ?? string.Empty)), 0);
+            SpecificModel = SpecificModelCreator.Create(Model ?? string.Empty);
+            TelnerenFiles = new ObservableCollection<TelnerenFile>();
+            PositionStream = new PositionStreamer { Em = GreisParamUtilities.Position, Dm = GreisParamUtilities.PositionDm };
+            EpochStream = new EpochStreamer
+            {
+                Em = new[] { GreisParamUtilities.EpochStart }.Concat(SpecificModel.EpochMessages()).Concat(new[] { GreisParamUtilities.EpochEnd }).ToArray(),
+                Dm = SpecificModel.DmEpochMessages()
+            };
+            NonEpochStream = new NonEpochStreamer();
+            _manager = new GnssSessionManager();
+            // A new manager has no queued task: the session is pooled at once (after any waiting
+            // task of its own).
+            _ = _manager.AddSession(session);
+        }
     
         public string Id { get; private set; }
     

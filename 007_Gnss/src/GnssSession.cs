@@ -10,6 +10,7 @@ using Communication;
 using Communication.Gnss;
 using Communication.Transport;
 using Gnss.Greis;
+using Gnss.Utils;
 
 using DorvoTor;
 using Utilities;

@@ -11,6 +11,7 @@ using DorvoTor;
 using Gnss.Greis;
 using Gnss.Messages;
 using Gnss.Calib;
+using Gnss.Utils;
 
 using GnssSpectraData;
 using SpectraInterfaces;
@@ -1356,11 +1357,11 @@ namespace Gnss
           if (system.Groups.Count < 3) return null;
 
           var name = system.Groups[1].Value;
-          var sat = SatSystem.SsInvalid;
+          var sat = SatSystem.UNKN;
           switch (name)
           {
             case "comp":
-              sat = SatSystem.SsCompass;
+              sat = SatSystem.BDS;
               break;
             default:
               SatSystem tmp;

@@ -69,8 +69,8 @@ namespace Gnss
             Match match = Logged.Match(resp);
             if (match.Success && match.Groups.Count > 3)
             {
-              // The last space-separated word of the third group becomes the current terminal; an
-              // empty group yields an empty string.
+              // The last space-separated word of the third group becomes the current terminal; the
+              // bare "RE002%%" answer to the init's "%%" carries no text and is not a login.
               Session.CurTerm = match.Groups[3].Value.Split(' ').LastOrDefault();
               _taskCompletion.TrySetResult(true);
               Session.Send("#\ndm\n##OFF##\ndm\n%%\n");
@@ -155,7 +155,7 @@ namespace Gnss
 
     private static Regex Model = new Regex(@"(#)(.+)(receiver ready)");
     private static Regex Model1 = new Regex(@"(#)(.+)(receiver)");
-    private static Regex Id = new Regex(@"(#\s*)/par/rcv={id=(\S+)(,ver={main=""(.*)"",board=(\S+)}})*");
-    private static Regex Logged = new Regex(@"(RE)([0-9a-fA-F]{3})%(.*)%");
+    private static Regex Id = new Regex(@"(#\s*)/par/rcv={id=([^,\s]+)(?:,ver={main=""(.*)"",board=(\S+)}})*");
+    private static Regex Logged = new Regex(@"(RE)([0-9a-fA-F]{3})%(.+)%");
   }
 }

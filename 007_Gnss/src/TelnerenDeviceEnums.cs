@@ -7,7 +7,6 @@ using DorvoTor;
 using LocalResources.Properties;
 using NetInterfaces;
 using Utilities;
-using Utilities.Extensions;
 using SpectraInterfaces;
 using STimer = System.Timers.Timer;
 using ElapsedEventArgs = System.Timers.ElapsedEventArgs;

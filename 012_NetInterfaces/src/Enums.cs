@@ -141,4 +141,41 @@ namespace NetInterfaces
 		Float,
 		Fixed
 	}
+	/// <summary>
+	/// Correction message sets a base can output (OutMsgSet builds each), in the order of OutMsgSet.
+	/// </summary>
+	public enum SetType
+	{
+		None,
+		DgpsRtcm1311,
+		DgpsRtcm413,
+		DgpsRtcm9343,
+		RtkRtcm18193,
+		RtkRtcm20213,
+		RtkRtcm182324,
+		RtkRtcm202324,
+		RtkRtcm3GdMin,
+		RtkRtcm3GdFull,
+		RtkRtcm3GGdMin,
+		RtkRtcm3GGdFull,
+		RtkRtcm3GGdFullEph,
+		RtkRtcm3MsmFull,
+		RtkRtcm3MsmShort,
+		RtkRtcm3MsmGpsGlo,
+		RtkRtcm3MsmGpsGloGalBds,
+		RtkRtcm30,
+		RtkCmr1001,
+		RtkCmr1009,
+		RtkTelnerenMin,
+		RtkTelnerenMax,
+		NmeaGGA
+	}
+
+	/// <summary>
+	/// Antenna state kept with a site configuration; no part names a value yet.
+	/// </summary>
+	public enum RcAntennaStatus
+	{
+		Unknown
+	}
 }

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Utilities.Extensions;
 
 namespace Gnss.Greis
   {

@@ -39,7 +39,7 @@ namespace Gnss.Messages
         public static Lazy<Dictionary<MessageType, Dictionary<MessageGroup, Dictionary<string, string>>>> AllMessagesBuilder =
             new Lazy<Dictionary<MessageType, Dictionary<MessageGroup, Dictionary<string, string>>>>(() =>
             {
-                var messagesDictionary = ConvertUtils.JsonDeserializeFromFile(typeof(Dictionary<MessageType, Dictionary<MessageGroup, Dictionary<string, string>>>), @"Resources\msg_greis.json");
+                var messagesDictionary = ConvertUtils.JsonDeserializeFromFile(typeof(Dictionary<MessageType, Dictionary<MessageGroup, Dictionary<string, string>>>), System.IO.Path.Combine("Resources", "msg_greis.json"));
                 return messagesDictionary as Dictionary<MessageType, Dictionary<MessageGroup, Dictionary<string, string>>>;
             });
     }

@@ -3,6 +3,8 @@ using DorvoTor;
 
 namespace Gnss.Messages
 {
+    using Constants = DorvoTor.Constants;
+
     public class OutMsg
     {
 

@@ -1,4 +1,3 @@
-using NetInterfaces.GnssSettings;
 
 namespace Gnss.RcModels
   {
