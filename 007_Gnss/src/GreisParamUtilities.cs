@@ -1133,14 +1133,15 @@ namespace Gnss
 
     /// <summary>
     /// The current terminal is switched to echo mode and forwards to the port, which chains a
-    /// second device.
+    /// second device. The echo target is set first: once in echo mode the terminal takes no more
+    /// commands.
     /// </summary>
     public static GreisCommand[] GetDaisyChainPacket(string port, string term)
     {
       return new GreisCommand[]
         {
-          new GreisCommand(GreisCommandType.set, "cur_term_imode", term + "/imode", "echo", ""),
-          new GreisCommand(GreisCommandType.set, "cur_term_echo", term + "/echo", "/" + port, "")
+          new GreisCommand(GreisCommandType.set, "cur_term_echo", term + "/echo", "/" + port, ""),
+          new GreisCommand(GreisCommandType.set, "cur_term_imode", term + "/imode", "echo", "")
         };
     }
 

@@ -73,7 +73,6 @@ namespace Gnss
               // bare "RE002%%" answer to the init's "%%" carries no text and is not a login.
               Session.CurTerm = match.Groups[3].Value.Split(' ').LastOrDefault();
               _taskCompletion.TrySetResult(true);
-              Session.Send("#\ndm\n##OFF##\ndm\n%%\n");
 
               _resp.Clear();
               return;
@@ -124,8 +123,13 @@ namespace Gnss
         // below.
         using (new CancellationTokenSource(_timeout).Token.Register(() => _taskCompletion.TrySetCanceled()))
         {
-          return await _taskCompletion.Task;
+          if (!await _taskCompletion.Task) return false;
         }
+        // The init's "%%" is answered by a bare "RE002%%": awaited through the session, so it is
+        // not taken as the reply to the first request after detection.
+        _unsubscriber?.Dispose();
+        await Session.GetReplyAsync(Constants.InitCommand, string.Empty, 1000);
+        return true;
       }
       catch (TaskCanceledException ex)
       {

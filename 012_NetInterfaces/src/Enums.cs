@@ -34,7 +34,12 @@ namespace NetInterfaces
 		WaitingForReceiver,
 		Reconnecting,
 		FwDownloading,
-		PostProcessing
+		PostProcessing,
+		Reset,
+		ResetRtk,
+		InitParams,
+		ClearNvRam,
+		InitFs
 	}
 
 	/// <summary>

@@ -68,6 +68,11 @@ namespace GnssStandIn
         public string Named(string p) =>
             IsLeaf(p) ? _values[p] : "{" + string.Join(",", Children(p).Select(c => c + "=" + Named(Child(p, c)))) + "}";
 
+        /// <summary>print with ":on" of a message set (/msg/...): "path={", one "type/id={rate,phase,count,flags}" a line, "}".</summary>
+        public List<string> Flat(string p) =>
+            new[] { p + "={" }.Concat(_keys.Where(k => k.StartsWith(p + "/")).Select(k => k.Substring(p.Length + 1) + "=" + _values[k]))
+                .Concat(new[] { "}" }).ToList();
+
         /// <summary>print with ":on": "path=value", or for a node "path={" then one named child a line, then "}".</summary>
         public List<string> On(string p)
         {

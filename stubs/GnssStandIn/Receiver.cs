@@ -255,6 +255,16 @@ namespace GnssStandIn
             yield return s;
         }
 
+        /// <summary>print,/par/out:on: each port of a client or with output, "dev/tcp/a={telneren/PO={1.00,0.00,0,0x0},...}".</summary>
+        public List<string> OutLines()
+        {
+            var ports = Clients.Select(c => c.Term).Concat(Outputs.Select(o => o.Name)).Where(n => n.StartsWith("/dev/")).Distinct();
+            return new[] { "/par/out={" }.Concat(ports.Select(n => n.Substring(1) + "={" + string.Join(",", Outputs.Where(o => o.Name == n)
+                    .SelectMany(o => o.Subs).Select(x => "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id) + "={"
+                        + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}")) + "}"))
+                .Concat(new[] { "}" }).ToList();
+        }
+
         public void Subscribe(Output o, List<Sub> subs)
         {
             var now = _clock.ElapsedMilliseconds;

@@ -24,7 +24,7 @@ namespace Tests.Communication
 		/// <summary>
 		/// A TCP transport made from a connection set, as the program makes it, then opened.
 		/// </summary>
-		private static async Task<TransportBase> OpenTcp(int port)
+		internal static async Task<TransportBase> OpenTcp(int port)
 		{
 			var set = new TcpConnectionSet();
 			set.Properties[CommConstants.AddressProperty] = "127.0.0.1";

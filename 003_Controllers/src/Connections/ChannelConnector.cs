@@ -1,5 +1,4 @@
 using Communication.Transport;
-using Controllers.Connections.Strategies;
 using System.Threading.Tasks;
 
 namespace Controllers.Connections

@@ -125,9 +125,9 @@ namespace Controllers.Connections
             get
             {
                 if (Service.Contains("jgusbser"))
-                    return SerialDriver.JgusbserDriver;
+                    return SerialDriver.Jgusbser;
                 if (Service.Contains("usbser"))
-                    return SerialDriver.UsbserDriver;
+                    return SerialDriver.Usbser;
                 if (Service.Contains("BTH"))
                     return SerialDriver.Bluetooth;
                 if (Service == "FTSER2K")
@@ -147,7 +147,7 @@ namespace Controllers.Connections
             {
                 // For this driver the id is the last segment of DeviceID; the stored value is
                 // ignored. Setting it has no visible effect while the driver stays the same.
-                if (Driver == SerialDriver.JgusbserDriver)
+                if (Driver == SerialDriver.Jgusbser)
                     return DeviceID.ToString().Split('\\').LastOrDefault();
 
                 return _gnssId;
@@ -212,8 +212,8 @@ namespace Controllers.Connections
             get
             {
                 var compConnectionSet = new SerConnectionSet { SystemName = Name };
-                compConnectionSet.Properties[Constants.PortProperty] = Port;
-                compConnectionSet.Properties[Constants.DriverProperty] = Driver.ToString();
+                compConnectionSet.Properties[Communication.Constants.PortProperty] = Port;
+                compConnectionSet.Properties[Communication.Constants.DriverProperty] = Driver.ToString();
                 return compConnectionSet;
             }
         }

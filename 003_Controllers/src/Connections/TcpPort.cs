@@ -66,12 +66,12 @@ namespace Controllers.Connections
             get
             {
                 var set = new TcpConnectionSet();
-                set.Properties[Constants.AddressProperty] = Address;
-                set.Properties[Constants.PortProperty] = Port;
-                set.Properties[Constants.LogicalPortProperty] = LogicalPort;
-                set.Properties[Constants.PasswordProperty] = Password;
-                set.Properties[Constants.SslProperty] = Ssl.ToString();
-                set.Properties[Constants.RawProperty] = Raw.ToString();
+                set.Properties[Communication.Constants.AddressProperty] = Address;
+                set.Properties[Communication.Constants.PortProperty] = Port;
+                set.Properties[Communication.Constants.LogicalPortProperty] = LogicalPort;
+                set.Properties[Communication.Constants.PasswordProperty] = Password;
+                set.Properties[Communication.Constants.SslProperty] = Ssl.ToString();
+                set.Properties[Communication.Constants.RawProperty] = Raw.ToString();
                 return set;
             }
         }

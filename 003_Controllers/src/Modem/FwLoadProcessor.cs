@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Utilities;
-using Utilities.Processors;
 
 namespace Controllers.Modem
 {

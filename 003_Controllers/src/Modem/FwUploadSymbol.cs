@@ -6,6 +6,7 @@ namespace Controllers.Modem
     public enum FwUploadSymbol
     {
         Ok,
+        Next,
         Error
     }
 }

@@ -722,7 +722,7 @@ namespace Controllers.Modem
             // A missing file, or one that yields null, leaves CustomName unchanged.
             if (File.Exists(_devicePath))
             {
-                var d = _devicePath.GetStringByStringFromJson();
+                var d = ConvertUtils.GetStringByStringFromJson(_devicePath);
                 if (d == null) return;
 
                 if (d.ContainsKey(Id))
@@ -746,7 +746,7 @@ namespace Controllers.Modem
             };
             if (File.Exists(_devicePath))
             {
-                m = _devicePath.GetStringByStringFromJson();
+                m = ConvertUtils.GetStringByStringFromJson(_devicePath);
                 if (m.ContainsKey(Id))
                 {
                     m[Id] = CustomName;
@@ -756,7 +756,7 @@ namespace Controllers.Modem
                     m.Add(Id, modemViewModel.CustomName);
                 }
             }
-            m.JsonSerializeToFile(_devicePath);
+            ConvertUtils.JsonSerializeToFile(m, _devicePath);
         }
         #endregion
 

@@ -2,7 +2,6 @@ using Communication.Radio;
 using System;
 using System.Linq;
 using Utilities;
-using Utilities.Processors;
 using Controllers.Processors;
 using LocalResources;
 

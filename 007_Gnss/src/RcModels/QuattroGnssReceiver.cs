@@ -15,6 +15,8 @@ namespace Gnss.RcModels
             IsQuatro = true;
         }
 
+        protected override RcModel RcModel => RcModel.Quattro;
+
         /// <summary>
         /// Overrides Duo's explicit choice, which would otherwise return the Duo epoch.
         /// </summary>

@@ -31,6 +31,9 @@ namespace Gnss.RcModels
     TrLs4,
     DeltaS,
     Tr3S,
-    Tr2S
+    Tr2S,
+    Simple,
+    Quattro,
+    Twain
     }
   }

@@ -7,8 +7,9 @@ using Utilities;
 namespace Gnss.RcModels
 {
     /// <summary>
-    /// Default implementation for all models; every instance starts with the five interface types
-    /// in unknown state.
+    /// Default implementation for all models; every instance starts with the interface types in
+    /// unknown state, the radio ones (Bluetooth, WiFi, WiFiClient) included, as the parsers below
+    /// and DevicesSendPack name them.
     /// </summary>
     internal class SpecificModelBase : SpecificModel
     {
@@ -18,7 +19,10 @@ namespace Gnss.RcModels
                                         new RcCommunInerface { Symbol =CommunInerfaceType.Tty},
                                          new RcCommunInerface { Symbol = CommunInerfaceType.Uart},
                                           new RcCommunInerface { Symbol = CommunInerfaceType.Um_980},
-                                          new RcCommunInerface { Symbol = CommunInerfaceType.Udp }};
+                                          new RcCommunInerface { Symbol = CommunInerfaceType.Udp },
+                                          new RcCommunInerface { Symbol = CommunInerfaceType.Bluetooth },
+                                          new RcCommunInerface { Symbol = CommunInerfaceType.WiFi },
+                                          new RcCommunInerface { Symbol = CommunInerfaceType.WiFiClient }};
         private string _board = string.Empty;
         public SpecificModelBase(RcModelProperties properties)
         {

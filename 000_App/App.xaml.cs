@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace App
+{
+    public partial class ToolApp : Application
+    {
+    }
+}

@@ -1,0 +1,41 @@
+using System.Windows;
+using Controllers;
+
+namespace App
+{
+    /// <summary>
+    /// Lists the ports and recent TCP hosts, connects the chosen one as receiver, modem or
+    /// terminal, and lists the connected devices. Connecting runs on the UI thread, whose context
+    /// the connect strategies continue on.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        private readonly MainViewModel _model = new MainViewModel();
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            DataContext = _model;
+        }
+
+        private IPort SelectedPort()
+        {
+            if (SerialList.SelectedItem is IPort serial) return serial;
+            if (UsbList.SelectedItem is IPort usb) return usb;
+            if (TcpList.SelectedItem is IPort tcp) return tcp;
+            return _model.CommunicationViewModel.GetTcpPort(Address.Text, PortNumber.Text, null, Raw.IsChecked == true);
+        }
+
+        private async void ConnectReceiver(object sender, RoutedEventArgs e) => await _model.ConnectGnss(SelectedPort());
+
+        private async void ConnectModem(object sender, RoutedEventArgs e) => await _model.ConnectModem(SelectedPort());
+
+        private async void ConnectTerminal(object sender, RoutedEventArgs e) => await _model.ConnectTerminal(SelectedPort());
+
+        private void Refresh(object sender, RoutedEventArgs e) => _model.CommunicationViewModel.RefreshPorts();
+
+        private void Disconnect(object sender, RoutedEventArgs e) => _model.CurrentDevice?.Disconnect();
+
+        private async void DisconnectAll(object sender, RoutedEventArgs e) => await _model.DisconnectAll();
+    }
+}
