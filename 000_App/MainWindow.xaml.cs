@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System.Windows;
 using Controllers;
 
@@ -34,8 +35,18 @@ namespace App
 
         private void Refresh(object sender, RoutedEventArgs e) => _model.CommunicationViewModel.RefreshPorts();
 
-        private void Disconnect(object sender, RoutedEventArgs e) => _model.CurrentDevice?.Disconnect();
+        private async void Disconnect(object sender, RoutedEventArgs e) => await (_model.CurrentDevice?.DisconnectAsync() ?? Task.CompletedTask);
 
         private async void DisconnectAll(object sender, RoutedEventArgs e) => await _model.DisconnectAll();
+
+        /// <summary>
+        /// Sends the terminal's command line (Tag), with a line end when the terminal asks for one.
+        /// </summary>
+        private void SendTerminal(object sender, RoutedEventArgs e)
+        {
+            var button = (FrameworkElement)sender;
+            if (button.DataContext is Controllers.Terminal.TerminalViewModel terminal)
+                terminal.Send(terminal.IsEndline ? button.Tag + "\r\n" : (string)button.Tag);
+        }
     }
 }

@@ -736,10 +736,10 @@ namespace GnssSpectraControls
             Brush brush;
             switch (mode)
             {
-                case SpectraInterfaces.SpectrumMode.Spec5Normal:
+                case SpectraInterfaces.SpectrumMode.max:
                     brush = new SolidColorBrush(Colors.Firebrick);
                     break;
-                case SpectraInterfaces.SpectrumMode.Spec6Normal:
+                case SpectraInterfaces.SpectrumMode.min:
                     brush = new SolidColorBrush(Colors.DarkGreen);
                     break;
                 default:
@@ -795,11 +795,11 @@ namespace GnssSpectraControls
         {
             switch (mode)
             {
-                case SpectraInterfaces.SpectrumMode.Spec5Normal:
-                    // Spec5Normal takes the group maximum, Spec6Normal the minimum, and every
+                case SpectraInterfaces.SpectrumMode.max:
+                    // max takes the group maximum, min the minimum, and every
                     // other mode the average. This matches the AGC helpers below.
                     return buf.Select(s => s.Spec).Max();
-                case SpectraInterfaces.SpectrumMode.Spec6Normal:
+                case SpectraInterfaces.SpectrumMode.min:
                     return buf.Select(s => s.Spec).Min();
                 default:
                     return buf.Select(s => s.Spec).Average();
@@ -810,11 +810,11 @@ namespace GnssSpectraControls
         {
             switch (mode)
             {
-                case SpectraInterfaces.SpectrumMode.Spec5Normal:
+                case SpectraInterfaces.SpectrumMode.max:
                     // NaN readings are excluded. A group with no valid reading yields NaN instead
                     // of throwing on an empty sequence.
                     return buf.Select(s => s.AgcMax).Where(s => !double.IsNaN(s)).DefaultIfEmpty(double.NaN).Max();
-                case SpectraInterfaces.SpectrumMode.Spec6Normal:
+                case SpectraInterfaces.SpectrumMode.min:
                     return buf.Select(s => s.AgcMax).Where(s => !double.IsNaN(s)).DefaultIfEmpty(double.NaN).Min();
                 default:
                     return buf.Select(s => s.AgcMax).Where(s => !double.IsNaN(s)).DefaultIfEmpty(double.NaN).Average();
@@ -825,9 +825,9 @@ namespace GnssSpectraControls
         {
             switch (mode)
             {
-                case SpectraInterfaces.SpectrumMode.Spec5Normal:
+                case SpectraInterfaces.SpectrumMode.max:
                     return buf.Select(s => s.AgcMin).Where(s => !double.IsNaN(s)).DefaultIfEmpty(double.NaN).Max();
-                case SpectraInterfaces.SpectrumMode.Spec6Normal:
+                case SpectraInterfaces.SpectrumMode.min:
                     return buf.Select(s => s.AgcMin).Where(s => !double.IsNaN(s)).DefaultIfEmpty(double.NaN).Min();
                 default:
                     return buf.Select(s => s.AgcMin).Where(s => !double.IsNaN(s)).DefaultIfEmpty(double.NaN).Average();

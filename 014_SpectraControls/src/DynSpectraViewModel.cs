@@ -113,15 +113,15 @@ namespace SpectraControls
 		{
 			switch (sys)
 			{
-			case SatSystem.Gps:
+			case SatSystem.GPS:
 				return "gps";
-			case SatSystem.Glonass:
+			case SatSystem.GLO:
 				return "gl";
-			case SatSystem.Galileo:
+			case SatSystem.GAL:
 				return "gal";
-			case SatSystem.Compass:
+			case SatSystem.BDS:
 				return "bei";
-			case SatSystem.Lband:
+			case SatSystem.LBAND:
 				return "lband";
 			// An unknown system gives an empty prefix, and every band name starts with that, so
 			// all bands of the antenna would match.
@@ -148,25 +148,25 @@ namespace SpectraControls
 				{
 					if (current.Sn1 != TelnerenMessageBin.NoDataByteVal)
 					{
-						list.Add(new SignalInfo(current.Sn1, current.Elev, sys, SignalCode.Low));
+						list.Add(new SignalInfo(current.Sn1, current.Elev, sys, SignalCode.ca));
 					}
 					if (current.Sn2 != TelnerenMessageBin.NoDataByteVal)
 					{
-						list2.Add(new SignalInfo(current.Sn2, current.Elev, sys, SignalCode.High));
+						list2.Add(new SignalInfo(current.Sn2, current.Elev, sys, SignalCode.p));
 					}
 					// Sn3 goes to the slot 2 list and Sn4 to the slot 3 list, so list numbers do
 					// not follow the Sn numbers.
 					if (current.Sn3 != TelnerenMessageBin.NoDataByteVal)
 					{
-						list4.Add(new SignalInfo(current.Sn3, current.Elev, sys, SignalCode.High));
+						list4.Add(new SignalInfo(current.Sn3, current.Elev, sys, SignalCode.p));
 					}
 					if (current.Sn4 != TelnerenMessageBin.NoDataByteVal)
 					{
-						list3.Add(new SignalInfo(current.Sn4, current.Elev, sys, SignalCode.Low));
+						list3.Add(new SignalInfo(current.Sn4, current.Elev, sys, SignalCode.ca));
 					}
 					if (current.Sn5 != TelnerenMessageBin.NoDataByteVal)
 					{
-						list5.Add(new SignalInfo(current.Sn5, current.Elev, sys, SignalCode.Low));
+						list5.Add(new SignalInfo(current.Sn5, current.Elev, sys, SignalCode.ca));
 					}
 				}
 			}
@@ -245,10 +245,10 @@ namespace SpectraControls
 		/// </summary>
 		public void EpochUpdate(AntSatellites sat, int ant = 0)
 		{
-			this.GetSignalInfo(sat.gps, SatSystem.Gps, ant);
-			this.GetSignalInfo(sat.glo, SatSystem.Glonass, ant);
-			this.GetSignalInfo(sat.gal, SatSystem.Galileo, ant);
-			this.GetSignalInfo(sat.compass, SatSystem.Compass, ant);
+			this.GetSignalInfo(sat.gps, SatSystem.GPS, ant);
+			this.GetSignalInfo(sat.glo, SatSystem.GLO, ant);
+			this.GetSignalInfo(sat.gal, SatSystem.GAL, ant);
+			this.GetSignalInfo(sat.compass, SatSystem.BDS, ant);
 			// Must stay last: it reads the summaries written just above.
 			this.GetWideSignalInfo(ant);
 		}

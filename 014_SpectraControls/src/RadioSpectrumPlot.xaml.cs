@@ -345,6 +345,13 @@ namespace SpectraControls {
         }
 
         /// <summary>
+        /// SavePlots on the control's thread, so it may be awaited from any thread.
+        /// </summary>
+        public async System.Threading.Tasks.Task SavePlotsAsync(string path) {
+            await Dispatcher.InvokeAsync(() => SavePlots(path));
+        }
+
+        /// <summary>
         /// Markers and zoom buttons are hidden so they are not in the image, and are shown again
         /// even if saving fails. The bitmap is 20 px taller than the chart.
         /// </summary>

@@ -92,19 +92,19 @@ namespace SpectraControls
         {
             double snNorm = 0;
 
-            if (sys == SatSystem.Gps && code == SignalCode.Ca)
+            if (sys == SatSystem.GPS && code == SignalCode.ca)
             {
                 snNorm = GetSnNormValue(el, GpsCaSnElNorm);
             }
-            else if(sys == SatSystem.Gps && code == SignalCode.P)
+            else if(sys == SatSystem.GPS && code == SignalCode.p)
             {
                 snNorm = GetSnNormValue(el, GpsPSnElNorm);
             }
-            else if (sys == SatSystem.Glo && code == SignalCode.Ca)
+            else if (sys == SatSystem.GLO && code == SignalCode.ca)
             {
                 snNorm = GetSnNormValue(el, GloCaSnElNorm);
             }
-            else if (sys == SatSystem.Glo && code == SignalCode.P)
+            else if (sys == SatSystem.GLO && code == SignalCode.p)
             {
                 snNorm = GetSnNormValue(el, GloPSnElNorm);
             }

@@ -1,0 +1,102 @@
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using AuxControls;
+using Controllers.Receiver;
+using GnssSpectraControls;
+using SpectraControls;
+
+namespace App
+{
+    /// <summary>
+    /// The receiver's screen: its GNSS spectra (with harmonics) and radio spectrum, each view driven
+    /// by its spectra view model; a folder of saved spectra is stepped through, the shown plots are
+    /// saved as images, and a saved spectrum opens in a plots window.
+    /// </summary>
+    public partial class ReceiverView : UserControl
+    {
+        private readonly DynSpectraViewModel _gnss = new DynSpectraViewModel();
+        private readonly DynRadioSpectraViewModel _radio = new DynRadioSpectraViewModel();
+        // The view model whose folder the arrows step through.
+        private SpectraViewModel _current;
+
+        public ReceiverView()
+        {
+            InitializeComponent();
+            _gnss.SpecContol = gnssPlots;
+            _radio.SpecContol = radioPlot;
+            radioToolbar.DataContext = _radio;
+            // The arrows read the model's navigation when pressed: nothing to refresh after a delete.
+            radioToolbar.NavigateUpdate += (s, e) => { };
+            harmonicsHost.Content = new HarmonicsControl(_gnss, _gnss.Harmonics);
+        }
+
+        private IGnssViewModel Receiver => DataContext as IGnssViewModel;
+
+        private int AntCount => Receiver != null && Receiver.IsMultiAnt ? Receiver.AntCount : 1;
+
+        /// <summary>
+        /// The view may be handed another receiver: the spectra shown for the previous one go.
+        /// </summary>
+        private void ReceiverChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            _gnss.Status = null;
+            _gnss.ClearAll();
+            _radio.ClearAll();
+            _current = null;
+            parameters.Receiver = Receiver;
+            if (Receiver == null) return;
+            _gnss.Status = Receiver.ActivityStatus;
+            gnssPlots.InitAnts(AntCount, Receiver.HasAgc, Receiver.IsNewSpectrum);
+        }
+
+        private void Open(SpectraViewModel model)
+        {
+            var folder = UIUtilities.GetNewSaveFolderPath(SpectraViewModel.LastPathFolder);
+            if (string.IsNullOrEmpty(folder)) return;
+            model.SpectrumFolder = folder;
+            model.SetNewCashNavigation(folder, 0);
+            _current = model.Count() > 0 ? model : null;
+        }
+
+        private void OpenGnss(object sender, RoutedEventArgs e) => Open(_gnss);
+
+        private void OpenRadio(object sender, RoutedEventArgs e) => Open(_radio);
+
+        private void Previous(object sender, RoutedEventArgs e) => _current?.LoadPrevious();
+
+        private void Next(object sender, RoutedEventArgs e) => _current?.LoadNext();
+
+        private async void SaveImages(object sender, RoutedEventArgs e)
+        {
+            if (_current == null) return;
+            var path = SpectraViewModel.GetPath(_current.GetSaveToName());
+            if (!string.IsNullOrEmpty(path)) await _current.SavePlotsAsync(path);
+        }
+
+        /// <summary>
+        /// Shows a saved GNSS spectrum with the harmonics in a window of its own, then saves its
+        /// images into a folder the user picks (none when cancelled).
+        /// </summary>
+        private async void OpenPlotsWindow(object sender, RoutedEventArgs e)
+        {
+            var file = UIUtilities.OpenFile(SpectraViewModel.LastPathFolder, LocalResources.Properties.Resources.SpectrumsString);
+            if (string.IsNullOrEmpty(file)) return;
+            var window = new SpectrumPlotsWindow { Owner = Window.GetWindow(this) };
+            window.InitAnts(AntCount, Receiver?.HasAgc ?? true, Receiver?.IsNewSpectrum ?? false);
+            try
+            {
+                window.LoadSpectrum(file, _gnss.Harmonics);
+            }
+            catch (System.Exception ex)
+            {
+                UIUtilities.ShowErrorMessageBox(ex.Message);
+                window.Close();
+                return;
+            }
+            window.Show();
+            var path = SpectraViewModel.GetPath(Path.GetFileNameWithoutExtension(file));
+            if (!string.IsNullOrEmpty(path)) await window.SaveImagesAsync(path);
+        }
+    }
+}
