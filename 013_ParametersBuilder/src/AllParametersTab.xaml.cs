@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -10,6 +11,8 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Xml.Linq;
 using AuxControls;
+using Controllers.Receiver;
+using Gnss.Greis;
 using Gnss.RcModels;
 using NetInterfaces;
 using Utilities;
@@ -27,9 +30,10 @@ namespace ParametersBuilder
         public AllParametersTab()
         {
             InitializeComponent();
+            OnParamSetChangedEvent += async (s, e) => await ReadParams(e.ParamSet);
         }
 
-        public string Markup { get; set; } = "Resources\\ParamsMarkup.xml";
+        public string Markup { get; set; } = Path.Combine("Resources", "ParamsMarkup.xml");
         public string Model { get; set; } = "Unknown";
 
         public RcModelProperties ModelProps { get; set; }
@@ -38,6 +42,89 @@ namespace ParametersBuilder
         public IActivityState Status { get; set; } = new ActivityState();
 
         public event EventHandler<ParamSetChangedArgs> OnParamSetChangedEvent;
+
+        /// <summary>
+        /// The receiver whose parameters the tabs show: its model picks the markup variants, and each
+        /// tab selected is read from it. Another receiver gets its tabs built anew (now if shown,
+        /// else when next loaded).
+        /// </summary>
+        public IGnssViewModel Receiver
+        {
+            get => DataContext as IGnssViewModel;
+            set
+            {
+                DataContext = value;
+                if (value == null)
+                    return;
+                Model = value.Model ?? Model;
+                ModelProps = RcModelPropertiesCreator.Create(Model);
+                IsMultiAnt = value.IsMultiAnt;
+                _builder = null;
+                tabControl.DataContext = null;
+                LoadedHandler(this, null);
+            }
+        }
+
+        /// <summary>
+        /// Prints every parameter of the set; each reply is tagged with its control's name. Values
+        /// read are no edits, so the flags are cleared once all are set (dependents follow mains).
+        /// </summary>
+        public async Task ReadParams(IControlContainer set)
+        {
+            if (set == null || Receiver == null)
+                return;
+            var controls = set.GetControls().Values.Where(c => !c.IsStandAlone).ToList();
+            Receiver.StartAction(RcParameterAction.Reading);
+            IGreisReply[] replies;
+            try
+            {
+                replies = await Receiver.GetParams(controls.Select(c => c.GetPrintCommand()).ToArray());
+            }
+            catch (Exception ex)
+            {
+                // Called from selection events: a lost receiver is reported, not thrown.
+                Receiver.FinishError(ex.Message);
+                return;
+            }
+            foreach (var c in controls)
+            {
+                var reply = replies.FirstOrDefault(r => r.Comment == c.Name);
+                if (reply != null && reply.Ok)
+                    c.Value = reply.Reply?.Trim();
+                else if (reply != null)
+                    c.Error = reply.Raw?.Trim();
+            }
+            controls.ForEach(c => c.IsChanged = false);
+            Receiver.FinishAction(OperationResult.Success);
+        }
+
+        /// <summary>
+        /// Writes the edited parameters of the selected tab, shows the receiver's error if any, and
+        /// reads the tab back.
+        /// </summary>
+        public async Task ApplyParams()
+        {
+            var set = SelectedTabSet;
+            if (set == null || Receiver == null)
+                return;
+            var commands = set.GetEditedControls().Values.SelectMany(c => c.GetSaveCommand()).ToArray();
+            if (commands.Length == 0)
+                return;
+            Receiver.StartAction(RcParameterAction.Writing);
+            var error = await Receiver.SendCommands(commands);
+            if (string.IsNullOrEmpty(error))
+                Receiver.FinishAction(OperationResult.Success);
+            else
+            {
+                Receiver.FinishError(error);
+                UIUtilities.ShowErrorMessageBox(error);
+            }
+            await ReadParams(set);
+        }
+
+        private async void ReadClick(object sender, RoutedEventArgs e) => await ReadParams(SelectedTabSet);
+
+        private async void ApplyClick(object sender, RoutedEventArgs e) => await ApplyParams();
 
         public MarkupBuilder GetParamsBuilder(string basePath, string markupPath, ResourceDictionary resources, string model, List<string> bltPorts)
         {
@@ -55,7 +142,7 @@ namespace ParametersBuilder
             // XML without reading the files again.
             if (_builder == null)
                 _builder = new Lazy<MarkupBuilder>(() => 
-                    GetParamsBuilder("Resources\\FwBase.xml", Markup, Resources, Model, ModelProps.BltPorts));
+                    GetParamsBuilder(Path.Combine("Resources", "FwBase.xml"), Markup, Resources, Model, ModelProps.BltPorts));
 
             tabControl.DataContext = _builder.Value.BuildTab();
         }

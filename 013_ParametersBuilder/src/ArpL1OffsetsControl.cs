@@ -13,7 +13,7 @@ namespace ParametersBuilder
   /// <summary>
   /// Interaction logic for ArpL1OffsetsControl.xaml
   /// </summary>
-  public partial class ArpL1OffsetsControl : IControlContainer
+  public partial class ArpL1OffsetsControl : IControlContainer, INotifyPropertyChanged
   {
     public ArpL1OffsetsControl()
     {

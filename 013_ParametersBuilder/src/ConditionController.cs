@@ -32,7 +32,7 @@ namespace ParametersBuilder
                     conditionResult = conditionValue == mainValue;
                     operation = "=";
                     break;
-                case Condition.NonEqual:
+                case Condition.NotEqual:
                     operation = "ǂ";
                     conditionResult = conditionValue != mainValue;
                     break;
@@ -42,14 +42,14 @@ namespace ParametersBuilder
                 return true;
             }
             string message = string.Format(CultureInfo.CurrentUICulture, "Parameter {0} will not apply so {1}{2}{3}", title, _conditionControl.Label, operation, _conditionItem.MainValue);
-            // Severe always refuses, Warning applies only on Yes, and any other level applies
+            // Block always refuses, Confirmation applies only on Yes, and any other level applies
             // anyway.
             switch (_conditionItem.Level)
             {
-                case ConditionLevel.Severe:
+                case ConditionLevel.Block:
                     UIUtilities.ShowErrorMessageBox(message);
                     return false;
-                case ConditionLevel.Warning:
+                case ConditionLevel.Confirmation:
                     return UIUtilities.ShowConfirmationMessageBox(message) == System.Windows.MessageBoxResult.Yes;
               
                 default:

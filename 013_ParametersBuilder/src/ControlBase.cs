@@ -251,7 +251,7 @@ namespace ParametersBuilder
         /// </summary>
         public virtual IGreisCommand[] GetSaveCommand()
         {
-            var ret = new List<IGreisCommand> { new GreisCommand(GreisCommandType.Save, Name, Name, Value, string.Empty) };
+            var ret = new List<IGreisCommand> { new GreisCommand(GreisCommandType.set, Name, Name, Value, string.Empty) };
 
             return ret.ToArray();
             
@@ -259,7 +259,7 @@ namespace ParametersBuilder
 
         public virtual IGreisCommand GetPrintCommand()
         {
-            return new GreisCommand(GreisCommandType.Print, Name, Name, string.Empty, string.Empty)
+            return new GreisCommand(GreisCommandType.print, Name, Name, string.Empty, string.Empty)
                        {
                            IsList = IsList
                        };

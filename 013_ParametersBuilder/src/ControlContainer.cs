@@ -229,7 +229,7 @@ namespace ParametersBuilder
                 {
                     foreach (var controlBase in
                         controlContainer.GetReadOnlyControls()
-                            .Where(pair => !ret.ContainsKey(pair.Key) && pair.Value.Access == Access.Ro && pair.Value.IsVisible))
+                            .Where(pair => !ret.ContainsKey(pair.Key) && pair.Value.Access == Access.R && pair.Value.IsVisible))
                     {
                         ret.Add(controlBase.Key, controlBase.Value);
                     }

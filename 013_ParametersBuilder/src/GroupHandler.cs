@@ -385,7 +385,7 @@ namespace ParametersBuilder
           {
             // ToUpper makes the match case-insensitive only if the list holds upper-case names.
             var sModel = receiverModel.ToUpper();
-            if (Constants.ModemViaBluetooth.Contains(sModel))
+            if (Gnss.Constants.ModemViaBluetooth.Contains(sModel))
               ((ControlContainer)container).Style = (Style)Resources["ModemWithButton"];
           }
           catch (Exception e)
@@ -507,22 +507,22 @@ namespace ParametersBuilder
       switch (style)
       {
         case "DefaultComboBoxWithHelp":
-          if (conditionItem.Condition == NetFwBase.Condition.Eq)
+          if (conditionItem.Condition == NetFwBase.Condition.Equal)
             controlBases.Last().Style = (Style)Resources["ComboBoxWithHelpEq"];
-          else if (conditionItem.Condition == NetFwBase.Condition.NotEq)
+          else if (conditionItem.Condition == NetFwBase.Condition.NotEqual)
             controlBases.Last().Style = (Style)Resources["ComboBoxWithHelpNotEq"];
           break;
         case "DefaultTextBoxWithHelp":
-          if (conditionItem.Condition == NetFwBase.Condition.Eq)
+          if (conditionItem.Condition == NetFwBase.Condition.Equal)
             controlBases.Last().Style = (Style)Resources["TextBoxWithHelpEq"];
           break;
         // This label is matched only when Resource is "TextBoxWithHelpNotEq".
         case "TextBoxWithHelpNotEq":
-          if (conditionItem.Condition == NetFwBase.Condition.NotEq)
+          if (conditionItem.Condition == NetFwBase.Condition.NotEqual)
             controlBases.Last().Style = (Style)Resources["TextBoxWithHelpNotEq"];
           break;
         case "WifiAccessPointsComboBoxWithHelp":
-          if (conditionItem.Condition == NetFwBase.Condition.NotEq)
+          if (conditionItem.Condition == NetFwBase.Condition.NotEqual)
             controlBases.Last().Style = (Style)Resources["WifiAccessPointsComboBoxWithHelpNotEq"];
           break;
       }
@@ -662,7 +662,7 @@ namespace ParametersBuilder
                     {
                         control.Label = "Antenna type (for RTCM 2.x and 3.0)";
                         control.Style = (Style)Resources["DefaultComboBox"];
-                        const string path = @"Resources\antennas.db3";
+                        var path = Path.Combine("Resources", "antennas.db3");
                         try
                         {
                             // The antenna database is looked up next to the executing assembly

@@ -182,7 +182,7 @@ namespace ParametersBuilder
                 // other name is passed through unchanged.
                 string auxname = Name.Replace("ref/pos/gps/", "ref/pos//");
                 auxname = auxname.Replace("ref/arp/gps/", "ref/arp//");
-                return new Gnss.Greis.IGreisCommand[] { new Gnss.Greis.GreisCommand(Gnss.Greis.GreisCommandType.Set,
+                return new Gnss.Greis.IGreisCommand[] { new Gnss.Greis.GreisCommand(Gnss.Greis.GreisCommandType.set,
                         Name,auxname, Value, ""){IsList = IsList} };
             }
         }

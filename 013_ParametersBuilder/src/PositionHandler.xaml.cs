@@ -558,7 +558,7 @@ namespace ParametersBuilder
     {
         public override IGreisCommand GetPrintCommand()
         {
-            return new GreisCommand(GreisCommandType.List, Name, Name, "", "");
+            return new GreisCommand(GreisCommandType.list, Name, Name, "", "");
         }
     }
 }

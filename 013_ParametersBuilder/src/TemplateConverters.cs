@@ -88,7 +88,7 @@ namespace ParametersBuilder
 
         public override IGreisCommand GetPrintCommand()
         {
-            return new GreisCommand(GreisCommandType.Write, Name, Name + ":on", "", "") {IsList = true};
+            return new GreisCommand(GreisCommandType.print, Name, Name + ":on", "", "") {IsList = true};
         }
     }
 }

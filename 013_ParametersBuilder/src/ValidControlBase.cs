@@ -20,6 +20,15 @@ namespace ParametersBuilder
             set { if (_max == value) return; _max = value; RaisePropertyChanged(nameof(Max)); }
         }
 
+        /// <summary>
+        /// Value as a number for numeric editors; text that is not a number reads as 0.
+        /// </summary>
+        public int IntValue
+        {
+            get { int.TryParse(Value, out var v); return v; }
+            set { Value = value.ToString(); RaisePropertyChanged(nameof(IntValue)); }
+        }
+
         private IList<int> _divisors = new[] { 1 };
         public IList<int> Divisors
         {

@@ -330,7 +330,7 @@ namespace ParametersBuilder
                 foreach (var item in BoolValues.Where((v) => v.IsChanged))
                 {
                     var comm = Name + "/" + item.Number;
-                    commands.Add(new GreisCommand(GreisCommandType.Set, comm, comm, (item.Value ? "y" : "n"), string.Empty));
+                    commands.Add(new GreisCommand(GreisCommandType.set, comm, comm, (item.Value ? "y" : "n"), string.Empty));
 
                     item.IsChanged = false;
                     item.EditedFromCollection = false;
@@ -346,7 +346,7 @@ namespace ParametersBuilder
             // Until satellite numbers are known, a list request is sent to learn them.
             if (SatNumbers == null || SatNumbers.Length == 0)
             {
-                return new GreisCommand(GreisCommandType.List, Name, Name, string.Empty, string.Empty) { IsList = true };
+                return new GreisCommand(GreisCommandType.list, Name, Name, string.Empty, string.Empty) { IsList = true };
             }
 
             return base.GetPrintCommand();

@@ -335,7 +335,7 @@ namespace ParametersBuilder.SingleConrols
                 var list = GetSaveCommand().ToList();
                 if (Output.Value == Constants.UserDefined)
                 {
-                    list.Add(new GreisCommand(GreisCommandType.Get, "em ", "dev/" + _port, Value.Replace("=", ":"), string.Empty));
+                    list.Add(new GreisCommand(GreisCommandType.em, "em ", "dev/" + _port, Value.Replace("=", ":"), string.Empty));
                 }
 
                 //add comment
@@ -362,7 +362,7 @@ namespace ParametersBuilder.SingleConrols
                 // Always starts with the Out command for this port. A predefined set adds its em
                 // commands at rate "1". A base-correction set adds a request built from the
                 // current Period. None adds nothing more.
-                var retList = new List<IGreisCommand>() { new GreisCommand(GreisCommandType.Out, Name, string.Empty, "dev/" + _port, string.Empty) };
+                var retList = new List<IGreisCommand>() { new GreisCommand(GreisCommandType.dm_port, Name, string.Empty, "dev/" + _port, string.Empty) };
                 if (predefSet != null)
                 {
                     retList.AddRange(predefSet.BuildEm("dev/" + _port, "1"));
@@ -373,7 +373,7 @@ namespace ParametersBuilder.SingleConrols
                     {
                         if (set.Type != SetType.None)
                         {
-                            retList.Add(new GreisCommand(GreisCommandType.Get, Name, "dev/" + _port, set.BuildCustomRequest(Period.Value), string.Empty));
+                            retList.Add(new GreisCommand(GreisCommandType.em, Name, "dev/" + _port, set.BuildCustomRequest(Period.Value), string.Empty));
                         }
                     }
                 }
