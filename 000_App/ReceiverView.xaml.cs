@@ -50,6 +50,35 @@ namespace App
             gnssPlots.InitAnts(AntCount, Receiver.HasAgc, Receiver.IsNewSpectrum);
         }
 
+        /// <summary>
+        /// Collects the receiver's GNSS spectrum into the plots, then keeps it (JSON) in a folder the user picks.
+        /// </summary>
+        private async void CollectGnss(object sender, RoutedEventArgs e)
+        {
+            if (Receiver == null) return;
+            Receiver.CreateSpecProc();
+            if (!await Receiver.CollectSpectrum(Receiver.SpecCollector, _gnss)) return;
+            var path = SpectraViewModel.GetPath(Receiver.Id);
+            if (string.IsNullOrEmpty(path)) return;
+            _gnss.SpectrumFolder = path;
+            _gnss.CashToFile(System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".json", new ReceiverSpectrumInfo(Receiver.StaticInfo), System.DateTime.Now);
+        }
+
+        /// <summary>
+        /// Starts the radio scan through the receiver's modem; pressed while it runs, stops it.
+        /// </summary>
+        private async void RadioScan(object sender, RoutedEventArgs e)
+        {
+            if (Receiver == null) return;
+            if (Receiver.RadioSpecCollector?.IsCollecting == true)
+            {
+                Receiver.RadioSpecCollector.Cancel();
+                return;
+            }
+            Receiver.CreateRadioSpecProc();
+            await Receiver.CollectSpectrum(Receiver.RadioSpecCollector, _radio);
+        }
+
         private void Open(SpectraViewModel model)
         {
             var folder = UIUtilities.GetNewSaveFolderPath(SpectraViewModel.LastPathFolder);

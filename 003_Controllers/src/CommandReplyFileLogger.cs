@@ -18,9 +18,9 @@ namespace Controllers
             // Same folder as Constants.LogPath, under the user's application data.
             const string logPath = @"DRAVIRIX NET\Logs";
             var directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), logPath);
-            // The name is unique only to the second; File.CreateText truncates a file that already
-            // exists under that name.
-            var fileName = Assembly.GetEntryAssembly().GetName().Name + "_modem_" + DateTime.Now.ToString("yy_MM_dd__H_mm_ss") + ".log";
+            // The name is unique to the millisecond, so two modems connected in the same second do
+            // not open one file (the second open failed, and that connection with it).
+            var fileName = Assembly.GetEntryAssembly().GetName().Name + "_modem_" + DateTime.Now.ToString("yy_MM_dd__H_mm_ss_fff") + ".log";
             if (!Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);

@@ -73,6 +73,9 @@ namespace Controllers
         //Calibrations test
         private const string KeyCalibTestFolder = "CalibTestFolder";
 
+        // The real-time logging program; by default RealTimeLogger in ExecutableDirectoryName.
+        private const string KeyRealTimeLoggerPath = "RealTimeLoggerPath";
+
         //hidden "Development" functions
         private const string KeyDevelopment = "Development";
         private const bool DefaultDevelopment = false;
@@ -329,6 +332,19 @@ namespace Controllers
         {
             // Relative path "Resources\Exec"; it is not rooted at any folder.
             get { return Path.Combine("Resources", "Exec"); }
+        }
+
+        public string RealTimeLoggerPath
+        {
+            get
+            {
+                if (!KeyExists(KeyRealTimeLoggerPath))
+                {
+                    RealTimeLoggerPath = Path.Combine(ExecutableDirectoryName, Constants.RealTimeLogger);
+                }
+                return Configuration.GetString(KeyRealTimeLoggerPath);
+            }
+            set { Configuration.Set(KeyRealTimeLoggerPath, value); }
         }
 
         public string CalibTestFolder

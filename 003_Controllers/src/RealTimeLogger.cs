@@ -55,7 +55,7 @@ namespace Controllers
         /// <summary>
         /// The executable path
         /// </summary>
-        private readonly string _exePath = Path.Combine(Config.ExecutableDirectoryName, Constants.RealTimeLogger);
+        private readonly string _exePath = Config.Instance.RealTimeLoggerPath;
 
         /// <summary>
         /// The rinex convert queue
@@ -493,8 +493,9 @@ namespace Controllers
             }
             try
             {
-                // Hides the tool's main window again on every output line.
-                ShowWindow(_realTimeLoggingProcess.MainWindowHandle, SwHide);
+                // Hides the tool's main window again on every output line (a tool with no window has none to hide).
+                if (_realTimeLoggingProcess.MainWindowHandle != IntPtr.Zero)
+                    ShowWindow(_realTimeLoggingProcess.MainWindowHandle, SwHide);
                 var str = e.Data;
                 // Lines accumulate in _statistics until a marker line below pushes them out.
                 _statistics += Encoding.UTF8.GetString(Encoding.Default.GetBytes(str)).TrimEnd();

@@ -48,6 +48,8 @@ namespace GnssSpectraControls
             _spectrumParams = spectrumParams;
             _conditions._n_aver = nAver;
             _maxSet = false;
+            // A new block takes this spectrum's points (SpecAction).
+            InitTargetBlock();
             var ls = new List<AntSpectra>();
             // The cast yields null for any ISpectrumParams that is not a SpectrumParams, and the
             // loop then throws. One AntSpectra is built per BandsFreqs entry, so AntCount equals

@@ -52,12 +52,16 @@ namespace GnssStandIn
         private DateTime _started = DateTime.UtcNow;
         private double _lat, _lon, _alt;
         private const double BandWidth = 20.0; // MHz shown around each spectrum band
+        private readonly Dictionary<string, DateTime> _calib = new Dictionary<string, DateTime>(); // sensor calibrations running
+        // What a calibration finds for this unit's sensors: matrix, offsets (and the accelerometer's magnitude, temperature).
+        private const string CompassPrm = "{1.021,0.013,-0.008,0.012,0.987,0.004,-0.009,0.005,1.004,12.6,-4.3,7.9}";
+        private const string AccelPrm = "{1.0021,0,0,0.9987,0,1.0043,2.1,-1.4,3.3,998.6,31.5}";
 
         // Epoch order: RT ("~~") first, ET ("::") last; the spectra are no part of an epoch and follow it.
         // "def" is the set a log file records.
         private static readonly string[] Order =
             { "~~", "RD", "SX", "SI", "NN", "EL", "AZ", "EC", "E1", "E2", "E3", "E5", "El", "DC", "TC", "SS",
-              "PO", "PG", "VG", "SG", "DP", "TO", "DO", "::", "Sp", "ms" };
+              "PO", "PG", "VG", "SG", "DP", "TO", "DO", "::", "Sp", "sP", "ms", "sj" };
         private static readonly string[] DefSet = { "~~", "RD", "SI", "EL", "AZ", "EC", "SS", "PO", "PG", "SG", "DP", "::" };
 
         // Satellites: unique satellite index (SI) and orbit period in s (GPS, GLONASS, Galileo, BeiDou).
@@ -158,6 +162,29 @@ namespace GnssStandIn
             Params.Set("/par/rcv/uptime", ((int)(DateTime.UtcNow - _started).TotalSeconds).ToString(CultureInfo.InvariantCulture));
             Params.Set("/par/dev/blk/a/files", Files.Count.ToString(CultureInfo.InvariantCulture));
             Params.Set("/par/dev/blk/a/free", (Int("/par/dev/blk/a/size", 0) - Files.Values.Sum(f => f.Count)).ToString(CultureInfo.InvariantCulture));
+            // A calibration step takes 1 s: the compass collects its data by 40 % and checks it at 100 %; the accelerometer
+            // calibrates the edge it is held on (the one asked for), and is done when all six are.
+            int Progress(string dev) => _calib.TryGetValue(dev, out var t) ? Math.Min(100, (int)((DateTime.UtcNow - t).TotalMilliseconds / 10)) : 0;
+            const string c = "/par/dev/compass/calibr", a = "/par/dev/accel/calibr";
+            if (_calib.ContainsKey(c))
+            {
+                var pr = Progress(c);
+                Params.Set(c + "/progr", pr.ToString(CultureInfo.InvariantCulture));
+                Params.Set(c + "/iscollected", pr >= 40 ? "y" : "n");
+                Params.Set(c + "/ischecked", pr == 100 ? "y" : "n");
+                Params.Set(c + "/result", pr == 100 ? "y" : "n");
+                if (pr == 100) Params.Set("/par/dev/compass/calib/prm", CompassPrm);
+            }
+            if (_calib.ContainsKey(a))
+            {
+                var edge = int.Parse(Params.Get(a).Split(',')[0], CultureInfo.InvariantCulture);
+                var pr = List(a + "/progr").Select(int.Parse).ToArray();
+                pr[edge] = Math.Max(pr[edge], Progress(a));
+                Params.Set(a + "/progr", "{" + string.Join(",", pr) + "}");
+                Params.Set(a + "/orient", edge.ToString(CultureInfo.InvariantCulture));
+                Params.Set("/par/dev/accel/calib/result", pr.All(x => x == 100) ? "y" : "n");
+                if (pr.All(x => x == 100)) Params.Set("/par/dev/accel/calib/prm", AccelPrm);
+            }
         }
 
         /// <summary>Side effects of set. Returns false for a path that takes no value.</summary>
@@ -178,9 +205,75 @@ namespace GnssStandIn
             Params.Set(p, v);
             if (p.StartsWith("/par/modem/") && p.EndsWith("/mode"))
                 Params.Set(p.Substring(0, p.Length - 4) + "state", v == "scan" ? "scanning" : v);
+            // A Bluetooth port given its peer's address connects to it at once: no radio here.
+            if (p.StartsWith("/par/dev/blt/") && p.EndsWith("/chan/addr")) Params.Set(p.Replace("/addr", "/curaddr"), v);
             if (p.StartsWith("/cur/file/") && v.Length > 0 && !Files.ContainsKey(v)) AddFile(v);
+            // A sensor calibration starts with calibr (the accelerometer's with "edge,y"); init drops it and its progress.
+            if (p == "/par/dev/compass/calibr" && on || p == "/par/dev/accel/calibr") _calib[p] = DateTime.UtcNow;
+            if (p == "/par/dev/compass/init" || p == "/par/dev/accel/init")
+            {
+                _calib.Remove(p.Replace("/init", "/calibr"));
+                Params.Set(p.Replace("/init", "/calibr/progr"), p.Contains("accel") ? "{0,0,0,0,0,0}" : "0");
+            }
+            if (p.StartsWith("/cur/file/")) Params.Set("/par/out/epochs" + p, "0");
+            // An option is on when purchased, or leased until its date (ddmmyy).
+            if (p.StartsWith("/par/opts/") && !p.EndsWith("/cur"))
+            {
+                var o = p.Substring(0, p.LastIndexOf('/'));
+                var leased = DateTime.TryParseExact(Params.Get(o + "/date"), "ddMMyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
+                             && d >= DateTime.Today ? Int(o + "/leased", 0) : 0;
+                Params.Set(o + "/cur", Math.Max(Int(o + "/purchased", 0), leased).ToString(CultureInfo.InvariantCulture));
+            }
+            // RTPK: an existing input file makes it ready; setting the job runs it on that file.
+            if (p == "/par/rtpk/file") Params.Set("/par/rtpk/state", Files.ContainsKey(v.Trim('"')) ? "ready" : "idle");
+            if (p == "/par/rtpk/job" && Params.Get("/par/rtpk/state") == "ready") RunRtpk();
             if (p == "/par/reset" && on) ResetLater();
             return true;
+        }
+
+        /// <summary>
+        /// An RTPK job: queued, processing, then a JSON report file beside the input with the epochs that have a
+        /// position (NumFixed) and their latitude, longitude, height as base64 arrays of doubles; the job number
+        /// goes up by one and the state is ready again.
+        /// </summary>
+        private void RunRtpk()
+        {
+            var file = Params.Get("/par/rtpk/file").Trim('"');
+            Params.Set("/par/rtpk/state", "queued");
+            Task.Run(async () =>
+            {
+                await Task.Delay(300);
+                lock (Sync) Params.Set("/par/rtpk/state", "processing");
+                await Task.Delay(1500);
+                lock (Sync)
+                {
+                    var pg = Files.ContainsKey(file) ? Messages(Files[file]).Where(m => m.Id == "PG").Select(m => m.Body).ToList() : null;
+                    if (pg != null)
+                    {
+                        string B64(int at, double k) => "\"" + Convert.ToBase64String(pg.SelectMany(b => BitConverter.GetBytes(BitConverter.ToDouble(b, at) * k)).ToArray()) + "\"";
+                        var report = Path.ChangeExtension(file, ".json");
+                        AddFile(report);
+                        Append(report, Encoding.UTF8.GetBytes("{\"Solution\":{\"NumFixed\":" + pg.Count + ",\"CoordinatesARP\":{\"Source\":{\"BLH\":["
+                            + B64(0, 180 / Math.PI) + "," + B64(8, 180 / Math.PI) + "," + B64(16, 1) + "]}}}}"));
+                        Params.Set("/par/rtpk/last/report", "\"" + report + "\"");
+                    }
+                    Params.Set("/par/rtpk/last/error", pg == null ? "32" : "0"); // 32: no input file
+                    Params.Set("/par/rtpk/job", (Int("/par/rtpk/job", 0) + 1).ToString(CultureInfo.InvariantCulture));
+                    Params.Set("/par/rtpk/state", pg == null ? "error" : "ready");
+                }
+            });
+        }
+
+        /// <summary>The messages of a log file: id and body without its checksum; stops at bytes that are no message.</summary>
+        public static IEnumerable<(string Id, byte[] Body)> Messages(List<byte> f)
+        {
+            for (var i = 0; i + 5 <= f.Count;)
+            {
+                if (!int.TryParse(Encoding.ASCII.GetString(f.GetRange(i + 2, 3).ToArray()), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var n)
+                    || n < 1 || i + 5 + n > f.Count) yield break;
+                yield return (Encoding.ASCII.GetString(f.GetRange(i, 2).ToArray()), f.GetRange(i + 5, n - 1).ToArray());
+                i += 5 + n;
+            }
         }
 
         /// <summary>A reset reboots the receiver: outputs stop, clients are dropped, uptime restarts.</summary>
@@ -281,6 +374,8 @@ namespace GnssStandIn
         public void Emit(Output o, IEnumerable<Sub> subs)
         {
             var ep = MakeEpoch(DateTime.UtcNow);
+            if (o.Name.StartsWith("/cur/file/") && subs.Any(s => s.Id == "~~"))
+                Params.Set("/par/out/epochs" + o.Name, (Int("/par/out/epochs" + o.Name, 0) + 1).ToString(CultureInfo.InvariantCulture));
             foreach (var s in subs.OrderBy(s => Array.IndexOf(Order, s.Id) < 0 ? Array.IndexOf(Order, "::") - 1 : Array.IndexOf(Order, s.Id)))
                 foreach (var m in Build(s.Id, ep))
                     o.Write(s.Wrap >= 0 ? Frame(s.Wrap, m) : m);
@@ -361,6 +456,8 @@ namespace GnssStandIn
         {
             if (id == "Sp") return SpecMessages(e);
             if (id == "ms") return RadioMessages(e);
+            if (id == "sP") return FullSpecMessages(e);
+            if (id == "sj") return SpoofMessages(e);
             float hdop = 0.6f + 6f / Math.Max(1, e.Sats.Count);
             Action<BinaryWriter> body = null;
             switch (id)
@@ -400,7 +497,6 @@ namespace GnssStandIn
             {
                 var step = b < steps.Length && steps[b] > 0 ? steps[b] : 0.1;
                 var size = (int)Math.Round(BandWidth / step);
-                var center = frq0[b] + BandWidth / 2;
                 var floor = (b < means.Length ? means[b] : 35) * 10;
                 for (var k0 = 0; k0 < size; k0 += nOut)
                 {
@@ -408,13 +504,64 @@ namespace GnssStandIn
                     yield return Msg("Sp", w =>
                     {
                         w.Write(k0); w.Write((byte)b); w.Write((byte)Math.Min(255, nAver)); w.Write((short)cnt);
-                        for (var k = k0; k < k0 + cnt; k++)
-                            w.Write((short)Math.Round(floor + 250 * Math.Exp(-Math.Pow((frq0[b] + k * step - center) / 1.5, 2))
-                                                      + 4 * Math.Sin(k * 0.7 + b) + 6 * Noise(e.Index * 7919 + b * 1000 + k)));
+                        for (var k = k0; k < k0 + cnt; k++) w.Write(SpecValue(e.Index, b, k, floor, step));
                         if (k0 != 0) return;
                         w.Write((float)frq0[b]); w.Write((float)step); w.Write(size); w.Write(Encoding.ASCII.GetBytes(names[b]));
                     });
                 }
+            }
+        }
+
+        /// <summary>A spectrum point (0.1 dB) of a band: a carrier in mid-band over the noise floor.</summary>
+        private static short SpecValue(long index, int b, int k, double floor, double step) =>
+            (short)Math.Round(floor + 250 * Math.Exp(-Math.Pow((k * step - BandWidth / 2) / 1.5, 2)) + 4 * Math.Sin(k * 0.7 + b) + 6 * Noise(index * 7919 + b * 1000 + k));
+
+        /// <summary>
+        /// "sP": the whole spectrum (all bands, when /par/spectr/out is on) in messages of /par/spectr/n_out points:
+        /// first and last point number, points and bands, then each band's values with its AGC range.
+        /// </summary>
+        private IEnumerable<byte[]> FullSpecMessages(Epoch e)
+        {
+            var bands = SpecBands.OrderBy(x => x).ToList();
+            var steps = Doubles("/par/spectr/curstep");
+            var means = Doubles("/par/spectr/mean");
+            var agc = Doubles("/par/spectr/agc/mean");
+            var nOut = Math.Max(1, Math.Min(255, Int("/par/spectr/n_out", 10)));
+            var size = (int)Math.Round(BandWidth / (steps.FirstOrDefault() > 0 ? steps[0] : 0.1));
+            for (var k0 = 0; bands.Count > 0 && k0 < size; k0 += nOut)
+            {
+                var cnt = Math.Min(nOut, size - k0);
+                yield return Msg("sP", w =>
+                {
+                    w.Write((short)k0); w.Write((short)(size - 1)); w.Write((byte)cnt); w.Write((byte)bands.Count);
+                    foreach (var b in bands)
+                    {
+                        var step = b < steps.Length && steps[b] > 0 ? steps[b] : 0.1;
+                        for (var k = k0; k < k0 + cnt; k++) w.Write(SpecValue(e.Index, b, k, (b < means.Length ? means[b] : 35) * 10, step));
+                        var a = agc.Length > 0 ? agc[b % agc.Length] : 60;
+                        for (var k = 0; k < cnt; k++) w.Write((byte)(a - 2));
+                        for (var k = 0; k < cnt; k++) w.Write((byte)(a + 2));
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// "sj" while /par/raw/spoof/mode is on: for each system seen, one message per signal slot with the number of its
+        /// satellites and the noise; the last slot of a system (its weakest signal) fades out for 3 s in every 6.
+        /// </summary>
+        private IEnumerable<byte[]> SpoofMessages(Epoch e)
+        {
+            if (Params.Get("/par/raw/spoof/mode") != "on") yield break;
+            foreach (var g in e.Sats.GroupBy(s => s[0] < 38 ? 1 : s[0] < 71 ? 2 : s[0] < 211 ? 4 : 6).OrderBy(g => g.Key))
+            {
+                var slots = g.Key == 1 || g.Key == 6 ? 6 : 5;
+                for (var slot = 0; slot < slots - (int)(e.Index / 30 % 2); slot++)
+                    yield return Msg("sj", w =>
+                    {
+                        w.Write((byte)g.Key); w.Write((byte)slot); w.Write((short)g.Count()); w.Write((short)0);
+                        w.Write((short)Math.Round(40 + 5 * Noise(e.Index + slot))); w.Write((short)Math.Round(8 + 2 * Noise(e.Index * 3 + slot)));
+                    });
             }
         }
 

@@ -149,7 +149,7 @@ namespace Tests.Gnss
 					Assert.True(await rc.SendInitSettings(10, "max", 100));
 					Assert.Equal(SpectrumMode.max, (await rc.GetSpecInitParamsAsync()).MAver);
 					var bands = ((SpectrumParams)await rc.GetSpecParams()).BandsFreqs.Single();
-					Assert.Equal(("G2", 1236.0, 0.1), (bands.Bands[4], bands.MinFreq[4], bands.FreqSteps[4]));
+					Assert.Equal(("Gln2", 1236.0, 0.1), (bands.Bands[4], bands.MinFreq[4], bands.FreqSteps[4]));
 
 					var sp = new BufferBlock<IGnssMessage>();
 					session.LinkFilteredMessageBlock(sp, new DataflowLinkOptions(), x => x?.MessType == "Sp");
@@ -157,7 +157,7 @@ namespace Tests.Gnss
 					Assert.Equal("", await rc.StartGnssSpec(4));
 					var head = (NewSpecMessage)GnssMsgDecoder.DecodeTelnerenMessage(await sp.ReceiveAsync(TimeSpan.FromSeconds(10)));
 					var tail = (NewSpecMessage)GnssMsgDecoder.DecodeTelnerenMessage(await sp.ReceiveAsync(TimeSpan.FromSeconds(10)));
-					Assert.Equal((4, 0, 100, 200, "G2"), (head.NameId, head.Frq0, head.NOut, head.CurSize, head.Band));
+					Assert.Equal((4, 0, 100, 200, "Gln2"), (head.NameId, head.Frq0, head.NOut, head.CurSize, head.Band));
 					Assert.Equal(0.1f, head.CurStep, 3);
 					Assert.Equal((4, 100, 100, 0), (tail.NameId, tail.Frq0, tail.NOut, tail.CurSize));
 					Assert.InRange(tail.Points[0] - head.Points[0], 150, 350); // the carrier in mid-band

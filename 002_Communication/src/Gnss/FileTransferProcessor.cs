@@ -8,11 +8,12 @@ namespace Communication.Gnss
 {
 	/// <summary>
 	/// One XMODEM-CRC file transfer over a session; a subclass moves the data in TransferFile.
-	/// Progress goes to FileMonitor.
+	/// Progress goes to FileMonitor; CancelFileTransfer ends a running transfer as cancelled by the user.
 	/// </summary>
 	public abstract class FileTransferProcessor : IObserver<int>
 	{
 		private readonly ICommunicationSession _session;
+		private XmodemFullDotNet _xModem;
 
 		public FileLoadObservable FileMonitor { get; } = new FileLoadObservable();
 
@@ -37,7 +38,7 @@ namespace Communication.Gnss
 
 		public async Task<bool> StartLoading()
 		{
-			using (var xModem = new XmodemFullDotNet(_session, XmodemFullDotNet.Variants.XMODEM_CRC, 0x1a, 4))
+			using (var xModem = _xModem = new XmodemFullDotNet(_session, XmodemFullDotNet.Variants.XMODEM_CRC, 0x1a, 4))
 			using (xModem.Subscribe(this))
 			{
 				try
@@ -52,6 +53,10 @@ namespace Communication.Gnss
 				}
 			}
 		}
+
+		public void CancelFileTransfer() => _xModem?.CancelFileTransfer();
+
+		public IDisposable Subscribe(IObserver<IFileLoadStatus> observer) => FileMonitor.Subscribe(observer);
 
 		public void OnNext(int value)
 		{

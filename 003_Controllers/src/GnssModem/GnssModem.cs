@@ -486,7 +486,7 @@ namespace Controllers.GnssModem
                     pcmd = GreisParamUtilities.GetModemModeAndStatePacket(driver.ToString());
                     res = await _rcModel.SendParamPackAsync(pcmd);
 
-                    if (res.Length < 1)
+                    if (res.Length < 2)
                     {
                         continue;
                     }

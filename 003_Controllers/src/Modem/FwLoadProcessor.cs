@@ -33,7 +33,8 @@ namespace Controllers.Modem
 		private static FwUploadSymbol[] _sigma = 
         {
 			FwUploadSymbol.Error,
-			FwUploadSymbol.Ok
+			FwUploadSymbol.Ok,
+			FwUploadSymbol.Next
 		};
 		/// <summary>
 		/// Ok mostly repeats a state and Next advances it. A successful Loading passes through
@@ -43,7 +44,7 @@ namespace Controllers.Modem
 		{
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Start, FwUploadSymbol.Ok, FwUploadState.Intializing),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Intializing, FwUploadSymbol.Ok, FwUploadState.Intializing),
-			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Intializing, FwUploadSymbol.Error, FwUploadState.Completed),
+			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Intializing, FwUploadSymbol.Error, FwUploadState.Error),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Intializing, FwUploadSymbol.Next, FwUploadState.CmdWaiting),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.CmdWaiting, FwUploadSymbol.Ok, FwUploadState.CmdWaiting),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.CmdWaiting, FwUploadSymbol.Error, FwUploadState.Error),
@@ -52,7 +53,7 @@ namespace Controllers.Modem
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Rebooting, FwUploadSymbol.Error, FwUploadState.Error),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Rebooting, FwUploadSymbol.Next, FwUploadState.Waiting),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Waiting, FwUploadSymbol.Ok,FwUploadState.Loading),
-			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Waiting, FwUploadSymbol.Error, FwUploadState.Completed),
+			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Waiting, FwUploadSymbol.Error, FwUploadState.Error),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Loading, FwUploadSymbol.Ok, FwUploadState.Reset),
 			new Transition<FwUploadState, FwUploadSymbol>(FwUploadState.Loading, FwUploadSymbol.Error, FwUploadState.Error),
 			new Transition<FwUploadState,FwUploadSymbol>(FwUploadState.Error,FwUploadSymbol.Ok,FwUploadState.Completed),
@@ -127,7 +128,7 @@ namespace Controllers.Modem
 				_fwMonitor.Update(new FwUploadStatus() { IsRebooting = true});
 				// When a reboot is needed, command mode is cycled off and on. On success, control
 				// falls through to the base step for Rebooting.
-				if (!NeedReboot) return FwUploadSymbol.Ok;
+				if (!NeedReboot) return FwUploadSymbol.Next;
 				// Reboot
 				await Session.CmdModeOff(_commander.GetCommand(ModemCommands.CmdModeOff));
 				if (!await Session.CmdModeOn(_commander.GetCommand(ModemCommands.CmdOn))) return FwUploadSymbol.Error;
@@ -135,7 +136,7 @@ namespace Controllers.Modem
 			if ( state == FwUploadState.Intializing )
 			{
 				if (!await Session.CmdModeOn(_commander.GetCommand(ModemCommands.CmdOn))) return FwUploadSymbol.Error;
-				return FwUploadSymbol.Ok;
+				return FwUploadSymbol.Next;
 			}
 			if ( state == FwUploadState.Start )
 			{
@@ -144,7 +145,9 @@ namespace Controllers.Modem
 				return FwUploadSymbol.Ok;
 
 			}
-			return await base.PermitNextStep(state);
+			// A valid answer to xmod (CmdWaiting) or boot (Rebooting) moves the upload on.
+			var symbol = await base.PermitNextStep(state);
+			return symbol == FwUploadSymbol.Ok && (state == FwUploadState.CmdWaiting || state == FwUploadState.Rebooting) ? FwUploadSymbol.Next : symbol;
 		}
 		public IDisposable Subscribe(IObserver<IFwUploadStatus> observer)
 		{

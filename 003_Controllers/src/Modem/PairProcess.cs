@@ -85,8 +85,9 @@ namespace Controllers.Modem
         }
         protected override PairingSymbol GetSymbol(ModemAnswer result)
         {
-            // OkCmd counts as success whatever the reply, even a null one.
-            if ( LastCommand == ModemCommands.OkCmd ) return PairingSymbol.Ok;
+            // OkCmd, and None that ends every commander's sequence (it sends nothing), count as
+            // success whatever the reply, even a null one.
+            if ( LastCommand == ModemCommands.OkCmd || LastCommand == ModemCommands.None ) return PairingSymbol.Ok;
             if( result == null || !result.Valid || result.NotSupported || result.IsExit ) return PairingSymbol.Error;
             if( Commander.IsPairIntermediate(LastCommand) ) return PairingSymbol.Next;
             return PairingSymbol.Ok;

@@ -52,6 +52,8 @@ namespace Controllers.Processors
                     DestAddr = addrAndPin[0].Trim('"');
                     BltPin = addrAndPin[1].Trim('"');
                 }
+                // The commanders' sequences start after CmdOn: the modem is put in command mode first.
+                await Session.CmdModeOn();
                 var result = await Process() == PairingState.Completed
                              && (!pairing || await _receiver.OwnAddressSendAsync(_bltPort, Session.OwnAddress));
                 _monitor.Notify(new PairingStatus { ModemState = result ? PairingState.Completed : PairingState.Error, Pairing = pairing });

@@ -9,7 +9,7 @@ using Utilities;
 
 namespace Controllers.Receiver
 {
-    public class FileDownloader : FileTransferProcessor
+    public class FileDownloader : FileTransferProcessor, IFileTransferProcess
     {
         private string _path;
         public FileDownloader(ICommunicationSession session, int blockSize, bool stream) 

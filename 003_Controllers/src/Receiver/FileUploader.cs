@@ -5,7 +5,7 @@ using Communication.Radio;
 
 namespace Controllers.Receiver
 {
-    public class FileUploader : FileTransferProcessor
+    public class FileUploader : FileTransferProcessor, IFileTransferProcess
     {
         private byte[] _bytes = new byte[0];
         public FileUploader(ICommunicationSession session, int blockSize, bool stream) 

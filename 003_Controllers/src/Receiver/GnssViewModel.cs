@@ -174,6 +174,7 @@ namespace Controllers.Receiver
         double CalibMatrixCheck { get;}
         Task GetSpecParams();
         Task<SpectrumCondition> GetSpectrumCondition();
+        Task<bool> CollectSpectrum(SpectrumBase collector, IDynSpectraInterface spectra);
         Task<IEnumerable<RcCommunInerface>> GetDeviceStatesAsync();
         Task<IGreisReply> GetSingleReply(GreisCommand command);
         bool IsLinux { get; }

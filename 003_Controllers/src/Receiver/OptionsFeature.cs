@@ -541,7 +541,7 @@ namespace Controllers.Receiver
 
         private static readonly Lazy<XDocument> lazy =
            new Lazy<XDocument>(() => XDocument.Load(Path.Combine(
-               Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Resources\\Options.xml")));
+               Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Resources", "Options.xml")));
 
         /// <summary>
         /// Option xml document

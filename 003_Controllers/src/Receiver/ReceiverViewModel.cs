@@ -1193,6 +1193,27 @@ namespace Controllers.Receiver
 
         public Task<SpectrumCondition> GetSpectrumCondition() => _rcModel.GetSpectrumCondition();
 
+        /// <summary>
+        /// Collects a spectrum (SpecCollector or RadioSpecCollector) into a spectra view model: the
+        /// model is set up with the collector's parameters and its SpecAction takes the values until
+        /// the last one (the radio scan runs until the collector is cancelled).
+        /// </summary>
+        public async Task<bool> CollectSpectrum(SpectrumBase collector, IDynSpectraInterface spectra)
+        {
+            var init = await GetSpectrumInitParams();
+            if (!await collector.Init(init) || collector is RadioSpectrum radio && !string.IsNullOrEmpty(await radio.WaitForParams()))
+                return false;
+            spectra.InitDyn(collector.SpectrumParams, init.NAver);
+            spectra.InitParamsDyn(collector.SpectrumParams);
+            collector.SpecTarget = spectra.SpecAction;
+            var res = await collector.Collect();
+            await collector.Stop();
+            spectra.SpecAction.Complete();
+            await spectra.SpecAction.Completion;
+            await spectra.Complete();
+            return res;
+        }
+
         #endregion
 
         #region Calibration
