@@ -147,7 +147,9 @@ namespace Tests.ReceiverJobs
 			{
 				Config.Instance.OafUri = $"http://127.0.0.1:{service.Port}/";
 				Assert.True(await rc.CheckOptions(rc.OafServiceClient));
-				var options = await rc.DownloadOptions(rc.OafServiceClient, TimeSpan.FromSeconds(10));
+				// Mono's WCF client completes a call on the caller's SynchronizationContext, so a call made
+				// while the UI loop waits for it would never end: call from a pool thread here.
+				var options = await Task.Run(() => rc.DownloadOptions(rc.OafServiceClient, TimeSpan.FromSeconds(10)));
 				Assert.Equal(lines, options.Select(o => o.data));
 			}
 		});
