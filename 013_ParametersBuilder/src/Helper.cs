@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Gnss;
 using NetFwBase;
+using Utilities;
 
 namespace ParametersBuilder
 {

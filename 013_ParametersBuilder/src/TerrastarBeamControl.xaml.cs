@@ -181,8 +181,8 @@ namespace ParametersBuilder
         {
             var res = new List<TerBeam>();
             // Groups: 2 freq and 3 rate are digits, 4 name, 5 a single word character, 6 SVLong, 7
-            // access digits, 8 elev, which may be empty.
-            var r = new Regex(@"({(\d+),(\d+),(.+),(\w),(.+),(\d+),(.*)})");
+            // access digits, 8 elev, which may be empty. Lazy, so each beam of a one-line list is a match.
+            var r = new Regex(@"({(\d+),(\d+),(.+?),(\w),(.+?),(\d+),(.*?)})");
             var index = 0;
             for (var match = r.Match(value.Replace(" ","").Replace("{{","{").Replace("}}","}")); match.Success; match = match.NextMatch(), index++)
             {

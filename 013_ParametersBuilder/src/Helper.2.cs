@@ -1,9 +1,0 @@
-using System.Windows;
-using System.Windows.Controls;
-using Gnss;
-using Utilities;
-
-
-namespace ParametersBuilder
-{
-}
