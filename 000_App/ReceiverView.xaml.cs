@@ -58,6 +58,9 @@ namespace App
             if (Receiver == null) return;
             Receiver.CreateSpecProc();
             if (!await Receiver.CollectSpectrum(Receiver.SpecCollector, _gnss)) return;
+            // The receiver's AGC and noise statistics of the bands go with the spectrum.
+            await Receiver.SpecCollector.GetStatistic();
+            if (Receiver.SpecCollector is Gnss.RcSpectrum spec && spec.Statistic != null) _gnss.StatisticUpdate(spec.Statistic);
             var path = SpectraViewModel.GetPath(Receiver.Id);
             if (string.IsNullOrEmpty(path)) return;
             _gnss.SpectrumFolder = path;

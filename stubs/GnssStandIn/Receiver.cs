@@ -48,6 +48,7 @@ namespace GnssStandIn
         public readonly List<Connection> Clients = new List<Connection>();
         public readonly HashSet<int> SpecBands = new HashSet<int>();
         private readonly string _dataFile;
+        private readonly string _model; // --model: the model reported instead of the data file's
         private readonly Stopwatch _clock = Stopwatch.StartNew();
         private DateTime _started = DateTime.UtcNow;
         private double _lat, _lon, _alt;
@@ -71,9 +72,10 @@ namespace GnssStandIn
             .Concat(Enumerable.Range(71, 26).Select(i => new double[] { i, 50680 }))
             .Concat(Enumerable.Range(211, 16).Select(i => new double[] { i, 46404 })).ToList();
 
-        public Receiver(string dataFile)
+        public Receiver(string dataFile, string model = null)
         {
             _dataFile = dataFile;
+            _model = model;
             Load(true);
             new Thread(Loop) { IsBackground = true }.Start();
         }
@@ -110,6 +112,7 @@ namespace GnssStandIn
                 else Params.Set(ParamTree.Norm(key), val);
             }
             foreach (var f in Files.Keys) SetFileAttrs(f);
+            if (_model != null) Params.Set("/par/rcv/model", _model);
         }
 
         private static double D(string s) => double.Parse(s.Trim(), CultureInfo.InvariantCulture);
@@ -165,7 +168,7 @@ namespace GnssStandIn
             // A calibration step takes 1 s: the compass collects its data by 40 % and checks it at 100 %; the accelerometer
             // calibrates the edge it is held on (the one asked for), and is done when all six are.
             int Progress(string dev) => _calib.TryGetValue(dev, out var t) ? Math.Min(100, (int)((DateTime.UtcNow - t).TotalMilliseconds / 10)) : 0;
-            const string c = "/par/dev/compass/calibr", a = "/par/dev/accel/calibr";
+            const string c = "/par/dev/compass/calibr", a = "/par/dev/accel/calibr", g = "/par/dev/gyro/calibr";
             if (_calib.ContainsKey(c))
             {
                 var pr = Progress(c);
@@ -184,6 +187,13 @@ namespace GnssStandIn
                 Params.Set(a + "/orient", edge.ToString(CultureInfo.InvariantCulture));
                 Params.Set("/par/dev/accel/calib/result", pr.All(x => x == 100) ? "y" : "n");
                 if (pr.All(x => x == 100)) Params.Set("/par/dev/accel/calib/prm", AccelPrm);
+            }
+            if (_calib.ContainsKey(g)) // the gyroscope as the compass: coefficients and offsets at 100 %
+            {
+                var pr = Progress(g);
+                Params.Set(g + "/progr", pr.ToString(CultureInfo.InvariantCulture));
+                Params.Set(g + "/result", pr == 100 ? "y" : "n");
+                if (pr == 100) { Params.Set("/par/dev/gyro/calib/k", "{1.012,0.994,1.007}"); Params.Set("/par/dev/gyro/calib/offs", "{0.21,-0.13,0.08}"); }
             }
         }
 
@@ -209,8 +219,8 @@ namespace GnssStandIn
             if (p.StartsWith("/par/dev/blt/") && p.EndsWith("/chan/addr")) Params.Set(p.Replace("/addr", "/curaddr"), v);
             if (p.StartsWith("/cur/file/") && v.Length > 0 && !Files.ContainsKey(v)) AddFile(v);
             // A sensor calibration starts with calibr (the accelerometer's with "edge,y"); init drops it and its progress.
-            if (p == "/par/dev/compass/calibr" && on || p == "/par/dev/accel/calibr") _calib[p] = DateTime.UtcNow;
-            if (p == "/par/dev/compass/init" || p == "/par/dev/accel/init")
+            if ((p == "/par/dev/compass/calibr" || p == "/par/dev/gyro/calibr") && on || p == "/par/dev/accel/calibr") _calib[p] = DateTime.UtcNow;
+            if (p == "/par/dev/compass/init" || p == "/par/dev/accel/init" || p == "/par/dev/gyro/init")
             {
                 _calib.Remove(p.Replace("/init", "/calibr"));
                 Params.Set(p.Replace("/init", "/calibr/progr"), p.Contains("accel") ? "{0,0,0,0,0,0}" : "0");
@@ -459,6 +469,14 @@ namespace GnssStandIn
             if (id == "sP") return FullSpecMessages(e);
             if (id == "sj") return SpoofMessages(e);
             float hdop = 0.6f + 6f / Math.Max(1, e.Sats.Count);
+            // Attitude (rad): heading turns 1 deg/s from 45 deg, pitch 2 deg, roll -1.5 deg; MR and mr carry it as a rotation matrix.
+            double h = (45 + e.Tod / 1000.0) % 360 * Math.PI / 180, pt = 2 * Math.PI / 180, r = -1.5 * Math.PI / 180;
+            Action<BinaryWriter> rot = w =>
+            {
+                w.Write(e.Tod); w.Write((float)(Math.Cos(pt) * Math.Cos(h))); w.Write((float)(Math.Cos(pt) * Math.Sin(h)));
+                w.Write((float)-Math.Sin(pt)); w.Write((float)(Math.Sin(r) * Math.Cos(pt))); w.Write(0.1f); w.Write(0.3f); w.Write(0.2f);
+                w.Write(new byte[] { 1, 1, 1, 0 });
+            };
             Action<BinaryWriter> body = null;
             switch (id)
             {
@@ -480,6 +498,15 @@ namespace GnssStandIn
                 case "DP": body = w => { w.Write(hdop); w.Write(hdop * 1.5f); w.Write(hdop * 0.8f); w.Write((byte)1); w.Write(hdop * 0.7f); }; break;
                 case "TO": body = w => { w.Write(1e-8 * Noise(e.Index)); w.Write(2e-9); }; break;
                 case "DO": body = w => { w.Write(1e-6f * (float)Noise(e.Index)); w.Write(2e-7f); }; break;
+                case "ha": body = w => { w.Write((float)(h * 180 / Math.PI)); w.Write(2f); w.Write((byte)1); }; break;
+                case "AR": body = w => { w.Write(e.Tod); w.Write(2f); w.Write(-1.5f); w.Write((float)(h * 180 / Math.PI)); w.Write(0.2f); w.Write(0.3f); w.Write(0.1f); w.Write((byte)0); }; break;
+                case "MR": body = rot; break;
+                // mr: antennas 2-4 at 1 m from the first, 90 deg apart, starting along the heading
+                case "mr": body = w => { rot(w); for (var k = 0; k < 3; k++) { w.Write((float)Math.Sin(h + k * Math.PI / 2)); w.Write((float)Math.Cos(h + k * Math.PI / 2)); w.Write(0f); } }; break;
+                // MA: gravity (g) and the Earth's field (uT, 17 north, 48 down) in the body frame; magnitude, temperature, calibrated
+                case "MA": body = w => { w.Write(e.Tod); w.Write((float)Math.Sin(pt)); w.Write((float)(-Math.Sin(r) * Math.Cos(pt))); w.Write((float)(Math.Cos(r) * Math.Cos(pt)));
+                    w.Write((float)(17 * Math.Cos(h))); w.Write((float)(-17 * Math.Sin(h))); w.Write(48f); w.Write(50.92f); w.Write(31.5f); w.Write((byte)1); }; break;
+                case "aV": body = w => { w.Write(0f); w.Write(0f); w.Write((float)(Math.PI / 180)); }; break; // rotation rates (rad/s)
             }
             return body == null ? new byte[0][] : new[] { Msg(id, body) };
         }
