@@ -20,16 +20,21 @@ namespace Tests.Controllers
 	/// <summary>
 	/// One receiver stand-in connected through the main view model, shared by the receiver tests.
 	/// </summary>
-	public sealed class ReceiverFixture : IDisposable
+	public class ReceiverFixture : IDisposable
 	{
 		private readonly UiLoop _loop = new UiLoop();
 		private Task _session;
-		public readonly StandIn StandIn = new StandIn(Receiver);
+		public readonly StandIn StandIn;
 		public MainViewModel Main { get; private set; }
 		public ReceiverViewModel Rc => (ReceiverViewModel)Main.Devices.Single();
 
-		public ReceiverFixture()
+		public ReceiverFixture() : this("")
 		{
+		}
+
+		protected ReceiverFixture(string standInArgs)
+		{
+			StandIn = new StandIn(Receiver, standInArgs);
 			Run(async () =>
 			{
 				Main = new MainViewModel();

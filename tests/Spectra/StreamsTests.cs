@@ -62,32 +62,10 @@ namespace Tests.Spectra
 	/// <summary>
 	/// A four-antenna receiver (the stand-in reporting model Qua3) connected through the main view model.
 	/// </summary>
-	public sealed class MultiAntFixture : IDisposable
+	public sealed class MultiAntFixture : ReceiverFixture
 	{
-		private readonly UiLoop _loop = new UiLoop();
-		private readonly StandIn _standIn = new StandIn(Receiver, "--model Qua3");
-		private MainViewModel _main;
-		private Task _session;
-		public ReceiverViewModel Rc => (ReceiverViewModel)_main.Devices.Single();
-
-		public MultiAntFixture() => Run(async () =>
+		public MultiAntFixture() : base("--model Qua3")
 		{
-			_main = new MainViewModel();
-			_session = _main.ConnectGnss(_main.CommunicationViewModel.GetTcpPort("127.0.0.1", _standIn.Port.ToString()));
-			Assert.True(await Until(() => _main.CurrentDevice is ReceiverViewModel));
-		});
-
-		public void Run(Func<Task> body, int seconds = 30) => _loop.Run(body, seconds);
-
-		public void Dispose()
-		{
-			Run(async () =>
-			{
-				await _main.DisconnectAll();
-				await Task.WhenAny(_session, Task.Delay(10000));
-			});
-			_standIn.Dispose();
-			_loop.Dispose();
 		}
 	}
 
