@@ -411,13 +411,16 @@ namespace Communication.Radio
                 throw new ArgumentNullException("okAnswer");
             }
 
+            // The wait is set up before the command goes out, so a reply that comes back at once is
+            // not lost to the previous wait.
+            var answer = WaitAnswer(validAnswer, okAnswer, timeout);
             if (!string.IsNullOrEmpty(command))
             {
                 _session.Send(command);
 
                _commandMonitor.Notify(command);
             }
-            return await WaitAnswer(validAnswer, okAnswer, timeout);
+            return await answer;
         }
 
         /// <summary>
