@@ -24,7 +24,7 @@ namespace App
             if (SerialList.SelectedItem is IPort serial) return serial;
             if (UsbList.SelectedItem is IPort usb) return usb;
             if (TcpList.SelectedItem is IPort tcp) return tcp;
-            return _model.CommunicationViewModel.GetTcpPort(Address.Text, PortNumber.Text, null, Raw.IsChecked == true);
+            return _model.CommunicationViewModel.GetTcpPort(Address.Text, PortNumber.Text, Password.Password, Raw.IsChecked == true);
         }
 
         private async void ConnectReceiver(object sender, RoutedEventArgs e) => await _model.ConnectGnss(SelectedPort());
@@ -40,13 +40,10 @@ namespace App
         private async void DisconnectAll(object sender, RoutedEventArgs e) => await _model.DisconnectAll();
 
         /// <summary>
-        /// Sends the terminal's command line (Tag), with a line end when the terminal asks for one.
+        /// Disconnects the selected device and takes it off the list (a terminal saves its history).
         /// </summary>
-        private void SendTerminal(object sender, RoutedEventArgs e)
-        {
-            var button = (FrameworkElement)sender;
-            if (button.DataContext is Controllers.Terminal.TerminalViewModel terminal)
-                terminal.Send(terminal.IsEndline ? button.Tag + "\r\n" : (string)button.Tag);
-        }
+        private void CloseDevice(object sender, RoutedEventArgs e) => _model.RemoveDevice(_model.CurrentDevice);
+
+        private void CloseDevices(object sender, System.EventArgs e) => _model.ClearAll();
     }
 }

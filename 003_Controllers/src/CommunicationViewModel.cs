@@ -37,13 +37,15 @@ namespace Controllers
         }
 
         /// <summary>
-        /// The recent host with this address and port, or a new one (it joins the list when a
-        /// receiver connects on it).
+        /// The recent host with this address and port, taking the password and raw flag given now,
+        /// or a new one (it joins the list when a receiver connects on it).
         /// </summary>
         public TcpPort GetTcpPort(string address, string port, string password = null, bool raw = false)
         {
-            return TcpPorts.FirstOrDefault(p => p.Address == address && p.Port == port)
-                   ?? new TcpPort { Address = address, Port = port, Password = password, Raw = raw };
+            var tcpPort = TcpPorts.FirstOrDefault(p => p.Address == address && p.Port == port) ?? new TcpPort { Address = address, Port = port };
+            tcpPort.Password = password;
+            tcpPort.Raw = raw;
+            return tcpPort;
         }
 
         public ConnectionChannel GetChannel(IPort port)

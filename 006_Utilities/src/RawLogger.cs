@@ -20,9 +20,7 @@ namespace Utilities
         {
             if (_logFile != null)
                 StopLog();
-            // OpenOrCreate does not truncate. A shorter log written over an existing file leaves
-            // the old file's tail after the new data.
-            _logFile = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+            _logFile = new FileStream(fileName, FileMode.Create, FileAccess.Write);
         }
 
         public void StopLog()

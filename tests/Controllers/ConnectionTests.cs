@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Communication.Radio;
 using Controllers;
+using Controllers.Connections;
 using Controllers.Modem;
 using Controllers.Receiver;
 using Controllers.Terminal;
@@ -57,14 +59,42 @@ namespace Tests.Controllers
 				});
 		}
 
+		/// <summary>
+		/// Issue 14: a saved host takes the password typed now, and the receiver logs in with it.
+		/// </summary>
+		[Fact]
+		public void ConnectsSavedHostWithTypedPassword()
+		{
+			using (var loop = new UiLoop())
+			using (var standIn = new StandIn(Receiver, "--password secret"))
+				loop.Run(async () =>
+				{
+					var main = new MainViewModel();
+					main.CommunicationViewModel.TcpPorts.Insert(0, new TcpPort { Address = "127.0.0.1", Port = standIn.Port.ToString(), Password = "old" });
+					var port = main.CommunicationViewModel.GetTcpPort("127.0.0.1", standIn.Port.ToString(), "secret", false);
+					var session = main.ConnectGnss(port);
+					Assert.True(await Until(() => main.CurrentDevice is ReceiverViewModel));
+					await main.CurrentDevice.DisconnectAsync();
+					Assert.Same(session, await Task.WhenAny(session, Task.Delay(10000)));
+				});
+		}
+
+		/// <summary>
+		/// As the terminal view sends (escape sequences on, no line end) and logs into a file that
+		/// exists; closing the terminal saves its toggles and history with the sent command on top.
+		/// </summary>
 		[Fact]
 		public void TerminalSendsLogsAndKeepsHistory()
 		{
 			var file = Path.GetTempFileName();
+			File.WriteAllBytes(file, new byte[3000]);
 			using (var loop = new UiLoop())
 			using (var standIn = new StandIn(Receiver, "--raw"))
 				loop.Run(async () =>
 				{
+					Config.Instance.LastTerminalCommands = new List<string> { "%%" };
+					Config.Instance.TerminalIsEndline = true;
+					Config.Instance.TerminalIsEscapeSeq = false;
 					var main = new MainViewModel();
 					var port = main.CommunicationViewModel.GetTcpPort("127.0.0.1", standIn.Port.ToString(), null, true);
 					var session = main.ConnectTerminal(port);
@@ -73,17 +103,21 @@ namespace Tests.Controllers
 					var shown = "";
 					terminal.Session.PropertyChanged += (s, e) => shown += terminal.Session.Data;
 					terminal.StartLogging(file);
-					var command = "print,/par/rcv/model " + Guid.NewGuid().ToString("N");
+					terminal.IsEndline = false;
+					terminal.IsEscapeSeq = true;
+					var command = @"print,/par/rcv/model\n";
+					terminal.Send(Regex.Unescape(command));
+					terminal.ClearCommand(command);
 					terminal.LastCommands.Insert(0, command);
-					terminal.Send("print,/par/rcv/model\n");
-					Assert.True(await Until(() => shown.Contains("TRIUMPH2")));
+					Assert.True(await Until(() => shown.Contains("TRIUMPH2") && new FileInfo(file).Length == shown.Length));
 					terminal.StopLogging();
-					Assert.Contains("TRIUMPH2", File.ReadAllText(file));
+					Assert.Equal(shown, File.ReadAllText(file));
 
 					main.RemoveDevice(terminal);
 					Assert.Same(session, await Task.WhenAny(session, Task.Delay(10000)));
 					Assert.True(await Until(() => main.Devices.Count == 0));
-					Assert.Equal(command, Config.Instance.LastTerminalCommands[0]);
+					Assert.Equal(new[] { command, "%%" }, Config.Instance.LastTerminalCommands);
+					Assert.Equal((false, true), (Config.Instance.TerminalIsEndline, Config.Instance.TerminalIsEscapeSeq));
 				});
 			File.Delete(file);
 		}
