@@ -135,6 +135,8 @@ namespace ModemControls
                         break;
                     case "cmdSerRoute":
                     case "cmdBltRoute":
+                        // Each button chooses its own route, which SetModemRoute then sends.
+                        model.DataInterface = key == "cmdSerRoute" ? DataInterface.Serial : DataInterface.Wireless;
                         model.Result = await this.SetModemRoute(model);
                         break;
                     case "cmdJLinkReset":
@@ -376,6 +378,8 @@ namespace ModemControls
             }
 
             await model.CheckRoute();
+            // The destination is read again, so the screen shows the one just paired or cleared.
+            await model.Session.GetBltInfo();
             model.SetModemInfo();
             if (!res)
             {
@@ -432,6 +436,7 @@ namespace ModemControls
 
         private async void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            this.SetOemIcon();
             var model = this.DataContext as IModemViewModel;
             if (model == null)
             {

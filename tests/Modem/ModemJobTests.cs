@@ -65,6 +65,19 @@ namespace Tests.Modem
 		});
 
 		[Fact]
+		public void RouteButtonsChooseTheirRoute() => Run("", async (main, modem) =>
+		{
+			// As the modem control's cmdBltRoute, then cmdSerRoute: the button's route, then SetModemRoute; CheckRoute reads the modem again.
+			foreach (var route in new[] { DataInterface.Wireless, DataInterface.Serial })
+			{
+				modem.DataInterface = route;
+				Assert.Equal(OperationResult.Successful, await modem.SetModemRoute());
+				await modem.CheckRoute();
+				Assert.Equal(route, modem.DataInterface);
+			}
+		});
+
+		[Fact]
 		public void UploadsFirmwareFileByXmodem()
 		{
 			var path = Image(4000);
@@ -119,16 +132,23 @@ namespace Tests.Modem
 
 		/// <summary>
 		/// As the modem control (005) pairs: checks the receiver's pair driver, then a PairProcessor
-		/// on the modem session, observed by both view models.
+		/// on the modem session, observed by both view models; then reads the modem's route and
+		/// destination again and asks the receiver whether it is paired with the modem.
 		/// </summary>
 		private static async Task<bool> Pair(IGnssViewModel rc, ModemViewModel modem, bool pair)
 		{
 			if (pair) Assert.True(await rc.Modems.RefreshPairPortAndStateAsync());
 			Assert.Equal("", pair ? await rc.Modems.CheckDevicesForPairingAsync() : await rc.Modems.CheckDevicesForUnpairingAsync(modem.PairedBlt));
 			var proc = new PairProcessor(rc.Modems, modem.Session, (pair ? rc.Modems.PairDriverState.ModemPort : modem.PairedBlt).Last());
+			bool res;
 			using (proc.Subscribe(modem))
 			using (proc.Subscribe(rc))
-				return pair ? await proc.Pair() : await proc.Unpair();
+				res = pair ? await proc.Pair() : await proc.Unpair();
+			await modem.CheckRoute();
+			await modem.Session.GetBltInfo();
+			modem.SetModemInfo();
+			Assert.Equal(pair, await modem.CheckPairedGnss(rc));
+			return res;
 		}
 
 		[Fact]
@@ -151,13 +171,34 @@ namespace Tests.Modem
 					Assert.True(await Pair(rc, modem, true));
 					Assert.Contains(PairingState.Completed, steps);
 					Assert.Contains(infos, i => !string.IsNullOrEmpty(i));
-					await modem.Init(); // reads the modem again and checks which receiver it is paired with
 					Assert.Equal(("0007804A21C3", DataInterface.Wireless), (modem.DestAddr, modem.DataInterface));
 					Assert.Equal((rc, "blt/b"), (modem.Paired as ReceiverViewModel, modem.PairedBlt));
 
+					// Both ends are cleared: the receiver no longer holds the modem's address (Pair asserts it).
 					Assert.True(await Pair(rc, modem, false));
-					await modem.Init();
-					Assert.Equal(("000000000000", DataInterface.Serial), (modem.DestAddr, modem.DataInterface));
+					Assert.Equal(("000000000000", DataInterface.Serial, null), (modem.DestAddr, modem.DataInterface, modem.Paired));
+				});
+		}
+
+		[Fact]
+		public void UpdateServiceOffersEachModemItsOwnFirmware()
+		{
+			// The MCU unit and the radio behind it get their own ids from modems.json, and the service a file for each.
+			var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+			using (var service = new StandIn(ServiceExe, $"--dir \"{dir}\""))
+				Run("--mcu", async (main, modem) =>
+				{
+					var uuids = new[] { modem.Modem.McuInfo.Uuid.ToString(), modem.Modem.RadioInfo.Uuid.ToString() };
+					Assert.DoesNotContain(new Utilities.UUID(string.Empty).ToString(), uuids);
+					Assert.NotEqual(uuids[0], uuids[1]);
+					foreach (var uuid in uuids) Image(10, Path.Combine(dir, uuid + "_1.0.bin"));
+					var uri = Config.Instance.FwUri;
+					Config.Instance.FwUri = $"http://127.0.0.1:{service.Port}/";
+					try
+					{
+						foreach (var uuid in uuids) Assert.Equal(uuid + "_1.0.bin", WebFwUpdater.CheckFwFromInternet(uuid).ShortComment);
+					}
+					finally { Config.Instance.FwUri = uri; }
 				});
 		}
 	}

@@ -44,7 +44,7 @@ namespace Controllers.Modem
         Task McuAwUpload(string path);
         Task FwUpload(string path);
         void SetModemInfo();
-        DataInterface DataInterface { get; }
+        DataInterface DataInterface { get; set; }
         Task<OperationResult> SetModemRoute();
         Task CheckRoute();
         Task JLinkPrepareToCommands();

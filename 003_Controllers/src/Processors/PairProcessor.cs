@@ -11,8 +11,8 @@ namespace Controllers.Processors
     /// <summary>
     /// Pairs or unpairs a radio modem with a receiver's Bluetooth port: runs PairProcess on the
     /// modem with the receiver's address and PIN, then gives the receiver's port the modem's own
-    /// address. Each step goes to the observers as a PairingStatus; the run ends with OnCompleted,
-    /// or OnError when it throws.
+    /// address, or "unknown" when unpairing. Each step goes to the observers as a PairingStatus;
+    /// the run ends with OnCompleted, or OnError when it throws.
     /// </summary>
     public class PairProcessor : PairProcess, IPairProcessor
     {
@@ -54,8 +54,10 @@ namespace Controllers.Processors
                 }
                 // The commanders' sequences start after CmdOn: the modem is put in command mode first.
                 await Session.CmdModeOn();
+                // The receiver's port gets the modem's address when pairing, and loses it when
+                // unpairing, so that neither end stays paired.
                 var result = await Process() == PairingState.Completed
-                             && (!pairing || await _receiver.OwnAddressSendAsync(_bltPort, Session.OwnAddress));
+                             && await _receiver.OwnAddressSendAsync(_bltPort, pairing ? Session.OwnAddress : Communication.Radio.Constants.Unknown);
                 _monitor.Notify(new PairingStatus { ModemState = result ? PairingState.Completed : PairingState.Error, Pairing = pairing });
                 _monitor.NotifyCompleted();
                 return result;
