@@ -37,9 +37,11 @@ namespace Controllers.Processors
         // For Sigma receivers CheckDevicesForPairingAsync has already set the pair driver; the
         // modem side runs the same way.
         public Task<bool> PairSigma() => Run(true);
-        public Task<bool> UnpairSigma() => Run(false);
+        // A Sigma receiver's paired port (the modem's PairedBlt, "blt_addr") names none of its
+        // Bluetooth ports, so unpairing writes nothing to the receiver.
+        public Task<bool> UnpairSigma() => Run(false, false);
 
-        private async Task<bool> Run(bool pairing)
+        private async Task<bool> Run(bool pairing, bool receiverSide = true)
         {
             Pairing = pairing;
             try
@@ -57,7 +59,7 @@ namespace Controllers.Processors
                 // The receiver's port gets the modem's address when pairing, and loses it when
                 // unpairing, so that neither end stays paired.
                 var result = await Process() == PairingState.Completed
-                             && await _receiver.OwnAddressSendAsync(_bltPort, pairing ? Session.OwnAddress : Communication.Radio.Constants.Unknown);
+                             && (!receiverSide || await _receiver.OwnAddressSendAsync(_bltPort, pairing ? Session.OwnAddress : Communication.Radio.Constants.Unknown));
                 _monitor.Notify(new PairingStatus { ModemState = result ? PairingState.Completed : PairingState.Error, Pairing = pairing });
                 _monitor.NotifyCompleted();
                 return result;
