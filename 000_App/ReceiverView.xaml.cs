@@ -1,4 +1,6 @@
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using AuxControls;
@@ -51,21 +53,41 @@ namespace App
         }
 
         /// <summary>
-        /// Collects the receiver's GNSS spectrum into the plots, then keeps it (JSON) in a folder the user picks.
+        /// Collects the receiver's GNSS spectrum into the plots, with the satellites tracked meanwhile, the
+        /// band statistics, the receiver's conditions, interfaces and place, then keeps it (JSON) in a folder the user picks.
         /// </summary>
         private async void CollectGnss(object sender, RoutedEventArgs e)
         {
-            if (Receiver == null) return;
-            Receiver.CreateSpecProc();
-            if (!await Receiver.CollectSpectrum(Receiver.SpecCollector, _gnss)) return;
+            var receiver = Receiver;
+            if (receiver == null) return;
+            receiver.CreateSpecProc();
+            PropertyChangedEventHandler epoch = (s, a) =>
+            {
+                var satellites = receiver.EpochStream.Epoch?.Satellites;
+                if (satellites != null) Dispatcher.InvokeAsync(() => _gnss.EpochUpdate(satellites.Value));
+            };
+            receiver.EpochStream.PropertyChanged += epoch;
+            await receiver.StartEpoch();
+            var collected = await receiver.CollectSpectrum(receiver.SpecCollector, _gnss);
+            await receiver.EpochStreamComplete();
+            receiver.EpochStream.PropertyChanged -= epoch;
+            if (!collected) return;
             // The receiver's AGC and noise statistics of the bands go with the spectrum.
-            await Receiver.SpecCollector.GetStatistic();
-            if (Receiver.SpecCollector is Gnss.RcSpectrum spec && spec.Statistic != null) _gnss.StatisticUpdate(spec.Statistic);
-            var path = SpectraViewModel.GetPath(Receiver.Id);
+            await receiver.SpecCollector.GetStatistic();
+            if (receiver.SpecCollector is Gnss.RcSpectrum spec && spec.Statistic != null) _gnss.StatisticUpdate(spec.Statistic);
+            var devices = (await receiver.RcModel.GetDeviceStatesAsync()).Select(d => new Device { _symbol = d.Symbol, _state = d.State }).ToArray();
+            _gnss.InitAdditional(await receiver.GetSpectrumCondition() ?? new GnssSpectraData.SpectrumCondition(), devices, System.DateTime.Now);
+            await receiver.GetPosition();
+            var path = SpectraViewModel.GetPath(receiver.Id);
             if (string.IsNullOrEmpty(path)) return;
             _gnss.SpectrumFolder = path;
-            _gnss.CashToFile(System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".json", new ReceiverSpectrumInfo(Receiver.StaticInfo), System.DateTime.Now);
+            _gnss.CashToFile(System.DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".json", new ReceiverSpectrumInfo(receiver.StaticInfo), System.DateTime.Now);
         }
+
+        /// <summary>
+        /// Deletes the saved GNSS spectrum shown (after the user confirms), as the radio toolbar does its own.
+        /// </summary>
+        private void DeleteGnss(object sender, RoutedEventArgs e) => radioToolbar.Delete(_gnss);
 
         /// <summary>
         /// Starts the radio scan through the receiver's modem; pressed while it runs, stops it.

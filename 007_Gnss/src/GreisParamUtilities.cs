@@ -2454,7 +2454,7 @@ namespace Gnss
               break;
           }
 
-          stat.Add(new SpectrumStatistic { agc_mean = agcMean, agc_rms = agcRms, mean = spectrMeans[i], calib = calib[0] });
+          stat.Add(new SpectrumStatistic { agc_mean = agcMean, agc_rms = agcRms, mean = spectrMeans[i], calib = calib[i] });
         }
       }
 

@@ -29,6 +29,8 @@ namespace SpectraControls
 			{
 				return;
 			}
+			base.ReceiverInfo = receiverSpectrumFull.receiver_info;
+			base.Date = receiverSpectrumFull.date;
 			base.CompeteLoading(receiverSpectrumFull, filePath);
 		}
 		private ReceiverSpectrumFull LoadFullSpectrumFromFile(string filePath)

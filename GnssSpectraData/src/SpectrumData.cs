@@ -34,7 +34,7 @@ namespace GnssSpectraData
         public SmartCollection<SpectrumPoint> SpectrumWidePoints { get; } = new SmartCollection<SpectrumPoint>();
         public SmartCollection<SpectrumPoint> SpectrumAjmPoints { get; } = new SmartCollection<SpectrumPoint>();
 
-        public SpectrumSummary Summary { get; set; }
+        public virtual SpectrumSummary Summary { get; set; }
 
         public bool IsWideBand => W1(Band) || W2(Band) || W3(Band);
         // A band that holds other bands: the wide ones and Galileo E5 (E5a + E5b).

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 
 namespace GnssSpectraData
@@ -7,8 +8,14 @@ namespace GnssSpectraData
     /// A band being collected: adds the receiver statistics and the per-epoch signal summaries
     /// that are averaged when the statistics arrive.
     /// </summary>
-    public class SpectrumDataWrapper : SpectrumData
+    public class SpectrumDataWrapper : SpectrumData, INotifyPropertyChanged
     {
+        private SpectrumStatistic _statistic;
+        private SpectrumSummary _summary;
+
+        // The statistics row shows Statistic and Summary, which come after the plots are built.
+        public event PropertyChangedEventHandler PropertyChanged;
+
         private readonly List<SpectrumSummary> _epochs = new List<SpectrumSummary>();
 
         public SpectrumDataWrapper(string band)
@@ -16,7 +23,17 @@ namespace GnssSpectraData
             Band = band;
         }
 
-        public SpectrumStatistic Statistic { get; set; }
+        public SpectrumStatistic Statistic
+        {
+            get => _statistic;
+            set { _statistic = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Statistic))); }
+        }
+
+        public override SpectrumSummary Summary
+        {
+            get => _summary;
+            set { _summary = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Summary))); }
+        }
 
         /// <summary>
         /// Signal slot of the band's main signal in the epoch (0 C/A L1, 1 P L1, 2 P L2, 3 L2C /

@@ -417,6 +417,9 @@ namespace Controllers.Receiver
             await stream.Complete();
             var pg = stream.GeodeticPosition;
             GdPosition = pg == null ? null : new GeodeticPosition { Geo = new Geodetic(pg.Alt) { BDeg = pg.DecLatDouble, LDeg = pg.DecLonDouble } };
+            // The receiver's place, kept with what it saves (a GNSS spectrum's latitude, longitude and altitude).
+            if (pg != null)
+                _staticInfo.GeoPoint = new GeoPoint { Lat = pg.Lat, Lon = pg.Lon, Alt = pg.Alt.ToString(System.Globalization.CultureInfo.InvariantCulture), LatDouble = pg.DecLatDouble, LonDouble = pg.DecLonDouble };
             CtPosition = stream.CartesianPosition;
         }
 
