@@ -23,9 +23,14 @@ namespace GnssSpectraControls
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The check box has already written Checked: the option is announced to switch its lines on or off.
+        /// </summary>
         private void EnabledChecked(object sender, RoutedEventArgs e)
         {
-
+            var option = DataContext as DoubleOption;
+            if (option == null) return;
+            ChangedCommand.ItemChangedCommand.Execute(option, this);
         }
 
         /// <summary>

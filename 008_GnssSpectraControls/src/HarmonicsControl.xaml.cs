@@ -31,8 +31,8 @@ namespace GnssSpectraControls
         }
         private void HarmExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            // CommandParameter is bound to each DoubleOption item in the list, so a click passes
-            // that item here.
+            // Each DoubleEnabledControl of the list passes its DoubleOption here, Checked already
+            // set by its check box.
             var newHarm = e.Parameter as DoubleOption;
             // The parameterless constructor leaves _control null, so in that case the command does
             // nothing.
