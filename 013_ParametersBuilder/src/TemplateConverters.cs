@@ -28,6 +28,22 @@ namespace ParametersBuilder
         }
     }
 
+    /// <summary>
+    /// A boolean parameter's "y" or "n" as a check box's state, and the state back as "y" or "n".
+    /// </summary>
+    public class YesNoConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value as string == "y";
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is bool b && b ? "y" : "n";
+        }
+    }
+
     public class YNArrayControl : ControlBase, IBoolHelperHolder
     {
         public override string Value
@@ -40,9 +56,11 @@ namespace ParametersBuilder
                 // IsChanged is reset because a loaded value is not a user edit.
                 var arr = value.Trim('{', '}').Replace("\r\n", "").Split(',');
                 BoolValues.Clear();
+                // The check boxes are numbered from the type's first index ("array [0…6] of boolean").
+                var first = ParType != null && ParType.Contains("[1…") ? 1 : 0;
                 foreach (var str in arr)
                 {
-                    var bh = new BooleanHelper() { Value = (str == "y"), Access = Access };
+                    var bh = new BooleanHelper() { Value = (str == "y"), Access = Access, Number = first + BoolValues.Count };
                     bh.PropertyChanged += Val_PropertyChanged;
                     BoolValues.Add(bh);
                 }
