@@ -109,7 +109,15 @@ namespace GnssStandIn
                         foreach (var id in DefSet) foreach (var m in Build(id, ep)) Append(v[0], m);
                     }
                 }
-                else Params.Set(ParamTree.Norm(key), val);
+                else
+                {
+                    // A key with {a..h} or {0..15} stands for one leaf a letter or a number of the range.
+                    var range = System.Text.RegularExpressions.Regex.Match(key, @"\{(\w+)\.\.(\w+)\}");
+                    var names = !range.Success ? new[] { "" } : int.TryParse(range.Groups[1].Value, out var from)
+                        ? Enumerable.Range(from, int.Parse(range.Groups[2].Value) - from + 1).Select(i => i.ToString(CultureInfo.InvariantCulture))
+                        : Enumerable.Range(range.Groups[1].Value[0], range.Groups[2].Value[0] - range.Groups[1].Value[0] + 1).Select(c => ((char)c).ToString());
+                    foreach (var name in names) Params.Set(ParamTree.Norm(range.Success ? key.Replace(range.Value, name) : key), val);
+                }
             }
             foreach (var f in Files.Keys) SetFileAttrs(f);
             if (_model != null) Params.Set("/par/rcv/model", _model);
@@ -164,6 +172,9 @@ namespace GnssStandIn
         {
             Params.Set("/par/rcv/uptime", ((int)(DateTime.UtcNow - _started).TotalSeconds).ToString(CultureInfo.InvariantCulture));
             Params.Set("/par/dev/blk/a/files", Files.Count.ToString(CultureInfo.InvariantCulture));
+            // The TCP port's clients ({address,port,port letter} each), and which session jobs run (those set active).
+            Params.Set("/par/net/stat/tcpd", "{" + string.Join(",", Clients.Select(c => "{" + c.Peer + "," + c.Term.Last() + "}")) + "}");
+            foreach (var n in Params.Children("/par/sess/active")) Params.Set("/par/sess/stat/active/" + n, Params.Get("/par/sess/active/" + n));
             Params.Set("/par/dev/blk/a/free", (Int("/par/dev/blk/a/size", 0) - Files.Values.Sum(f => f.Count)).ToString(CultureInfo.InvariantCulture));
             // A calibration step takes 1 s: the compass collects its data by 40 % and checks it at 100 %; the accelerometer
             // calibrates the edge it is held on (the one asked for), and is done when all six are.
@@ -362,11 +373,14 @@ namespace GnssStandIn
         public List<string> OutLines()
         {
             var ports = Clients.Select(c => c.Term).Concat(Outputs.Select(o => o.Name)).Where(n => n.StartsWith("/dev/")).Distinct();
-            return new[] { "/par/out={" }.Concat(ports.Select(n => n.Substring(1) + "={" + string.Join(",", Outputs.Where(o => o.Name == n)
-                    .SelectMany(o => o.Subs).Select(x => "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id) + "={"
-                        + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}")) + "}"))
-                .Concat(new[] { "}" }).ToList();
+            return new[] { "/par/out={" }.Concat(ports.Select(n => n.Substring(1) + "=" + PortOut(n))).Concat(new[] { "}" }).ToList();
         }
+
+        /// <summary>The messages ordered on one port: "{telneren/PO={1.00,0.00,0,0x0},rtcm3/1006={10.00,0.00,0,0x0},...}".</summary>
+        public string PortOut(string port) =>
+            "{" + string.Join(",", Outputs.Where(o => o.Name == port).SelectMany(o => o.Subs).Select(x => (x.Id.Contains("/") ? x.Id
+                : "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id)) + "={"
+                + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}")) + "}";
 
         public void Subscribe(Output o, List<Sub> subs)
         {

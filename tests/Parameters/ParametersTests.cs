@@ -6,7 +6,10 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Gnss;
 using Gnss.Greis;
+using Gnss.Messages;
+using ParametersBuilder;
 using NetFwBase;
+using NetInterfaces;
 using Tests.Communication;
 using Utilities;
 using Xunit;
@@ -53,10 +56,19 @@ namespace Tests.Parameters
 			// MarkupBuilder reads the markup document's first node.
 			var cats = new XmlMarkupReader((XContainer)XDocument.Load(Res("ParamsMarkup.xml")).Nodes().First())
 				.GetCategories().Cast<Category>().ToList();
-			Assert.Equal(new[] { "Receiver", "Position" }, cats.Select(c => c.Name));
+			Assert.Equal(new[] { "Receiver", "Position", "Ports", "Sessions", "Terrastar" }, cats.Select(c => c.Name));
 			var items = cats.SelectMany(Items).ToList();
-			foreach (var item in items)
+			// A port output item's path is the port (PortOutput reads /par/out/dev/<port>:on).
+			foreach (var item in items.Where(i => i.Handler != "PortOut"))
 				Assert.Equal(item.Path, Find(tree, item.Path).Name);
+			// Every editor of GroupHandler is reached: serial ports, session jobs, Terrastar stations and beams, port
+			// outputs and the TCP clients; the check boxes (MarkupBuilder.BuildControl) of a boolean and a yes/no array.
+			Assert.Equal(new[] { "PortSer", "SessionsJobs", "TerrastarStationsHandler", "TerrastarBeamHandler" },
+				cats.Skip(2).SelectMany(c => c.Items.OfType<Group>()).Select(g => g.Handler).Where(h => h != "DefaultHandler"));
+			Assert.Equal(new[] { "ser/a", "ser/b", "ser/c", "ser/d" }, items.Where(i => i.Handler == "PortOut").Select(i => i.Path));
+			Assert.Equal("/par/net/tcp/port", items.Single(i => i.Handler == "TCPStatIP").Path);
+			Assert.Equal(("boolean", "y,n"), (Find(tree, "/par/dev/ser/a/rtscts").Type, Find(tree, "/par/dev/ser/a/rtscts").Values));
+			Assert.Contains("[0…6]", Find(tree, "/par/sess/days").Type);
 
 			var dep = items.OfType<DependentItem>().Single();
 			Assert.Equal(("/par/raw/msint", "1000", true), (dep.MainItem, dep.ValueMap.Last().DependValue, dep.Visibility));
@@ -77,7 +89,12 @@ namespace Tests.Parameters
 		[Fact]
 		public async Task StandInAnswersEveryParameterAndTakesThePositionWrite()
 		{
-			var names = Params(Tree()).Select(p => p.Name).Where(n => !n.Contains("[ID]")).ToList();
+			// The serial port and job editors read ports a to h and jobs 0 to 15 through the first one's parameters, the
+			// output editor each port's messages.
+			var names = Params(Tree()).Select(p => p.Name).Where(n => !n.Contains("[ID]"))
+				.SelectMany(n => n.Contains("/ser/a/") ? "abcdefgh".Select(c => n.Replace("/a/", "/" + c + "/"))
+					: n.Contains("/0") ? Enumerable.Range(0, 16).Select(j => n.Replace("/0", "/" + j)) : new[] { n })
+				.Concat("abcd".Select(c => "/par/out/dev/ser/" + c + ":on")).ToList();
 			using (var standIn = new StandIn(Receiver))
 			{
 				var session = new GnssSession(await CommunicationTests.OpenTcp(standIn.Port));
@@ -98,6 +115,57 @@ namespace Tests.Parameters
 					});
 					Assert.True(replies[0].Ok, replies[0].Raw);
 					Assert.Equal(geo, replies[1].Reply.Trim());
+				}
+			}
+		}
+
+		/// <summary>
+		/// What the editors write and read back: a port's output (PortOutput: dm, then em of a correction set at its
+		/// period), the TCP clients (TcpStatIP), Terrastar stations and beams, a check box and a yes/no array.
+		/// </summary>
+		[Fact]
+		public async Task EditorsWritesReachTheStandInAndReadBack()
+		{
+			using (var standIn = new StandIn(Receiver))
+			{
+				var session = new GnssSession(await CommunicationTests.OpenTcp(standIn.Port));
+				session.StartAsync();
+				Assert.True(await session.DetectDevice());
+				using (var rc = new GnssReceiver(session))
+				{
+					async Task<string> Print(string path) => (await rc.SendParamPackAsync(new IGreisCommand[]
+						{ new GreisCommand(GreisCommandType.print, path, path) { IsList = true } }))[0].Reply.Trim();
+					var sets = new List<OutMsgSet> { new OutMsgSet(SetType.None) }.Concat(new PortsOutput().BaseCorrectionSets).ToList();
+					var gd = sets.Single(s => s.Name == "RTK RTCM3 GD min");
+					var replies = await rc.SendParamPackAsync(new IGreisCommand[]
+					{
+						new GreisCommand(GreisCommandType.dm_port, "OutPort:ser/b", "", "dev/ser/b"),
+						new GreisCommand(GreisCommandType.em, "OutPort:ser/b", "dev/ser/b", gd.BuildCustomRequest("0.5"))
+					});
+					Assert.All(replies, r => Assert.True(r.Ok, r.Raw));
+					// As PortOutput parses the reply: after the first '=', type/id={rate,...} each.
+					var output = await Print("/par/out/dev/ser/b:on");
+					var reply = System.Text.RegularExpressions.Regex.Matches(output.Substring(output.IndexOf('=') + 1), "([A-Za-z0-9]+?)/([A-Za-z0-9]+?)={(.+?),(.+?)}")
+						.Cast<System.Text.RegularExpressions.Match>().Select(m => new OutMsg
+							{ Type = (MessageType)Enum.Parse(typeof(MessageType), m.Groups[1].Value), MsgID = m.Groups[2].Value, Rate = m.Groups[3].Value }).ToList();
+					double period = 0;
+					Assert.Equal((gd.Name, 0.5), (sets.First(s => s.Compare(reply, out period)).Name, period));
+					Assert.Equal("/par/out/dev/ser/c={}", await Print("/par/out/dev/ser/c:on"));
+
+					Assert.Matches(@"^\{\{127\.0\.0\.1,[0-9]+,[a-e]\}\}$", await Print("/par/net/stat/tcpd"));
+					Assert.Equal(3, TerStation.ParseStationList(await Print("/par/lband/ter/stations")).Length);
+					Assert.Equal("IOR", TerBeam.ParseBeamList(await Print("/par/lband/beams"))[2].Name);
+
+					replies = await rc.SendParamPackAsync(new IGreisCommand[]
+					{
+						new GreisCommand(GreisCommandType.set, "s", "/par/lband/ter/str/1", "0012+0056"),
+						new GreisCommand(GreisCommandType.set, "r", "/par/dev/ser/h/rtscts", "y"),
+						new GreisCommand(GreisCommandType.set, "d", "/par/sess/days", "{n,y,y,y,y,y,n}"),
+						new GreisCommand(GreisCommandType.set, "a", "/par/sess/active/15", "y")
+					});
+					Assert.All(replies, r => Assert.True(r.Ok, r.Raw));
+					Assert.Equal(new[] { "0012+0056", "y", "{n,y,y,y,y,y,n}", "y" }, new[] { await Print("/par/lband/ter/str/1"),
+						await Print("/par/dev/ser/h/rtscts"), await Print("/par/sess/days"), await Print("/par/sess/stat/active/15") });
 				}
 			}
 		}

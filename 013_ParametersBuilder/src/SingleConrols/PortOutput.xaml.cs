@@ -35,6 +35,7 @@ namespace ParametersBuilder.SingleConrols
             {
                 IsStandAlone = true,
                 Name = "OutPort:" + item.Path,
+                Label = item.Path,
                 Content = this
             };
             DataContext = _baseControl;
