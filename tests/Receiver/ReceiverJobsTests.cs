@@ -62,6 +62,18 @@ namespace Tests.ReceiverJobs
 		}, 90);
 
 		/// <summary>
+		/// A file the receiver lacks: its own error comes back, no file is left, and the channel's next command gets its reply.
+		/// </summary>
+		[Fact]
+		public void DownloadOfMissingFileGivesReceiversError() => _f.Run(async () =>
+		{
+			var dir = TempDir();
+			Assert.Contains("no such file: none8.jps", await _f.Rc.StartDownloadFile(dir, "none8.jps", null));
+			Assert.False(File.Exists(Path.Combine(dir, "none8.jps")));
+			Assert.True(await _f.Rc.CheckFileExists("log0601a.jps"));
+		});
+
+		/// <summary>
 		/// A transfer cancelled by the user ends at once: the receiver keeps no file and the channel takes commands.
 		/// </summary>
 		[Fact]

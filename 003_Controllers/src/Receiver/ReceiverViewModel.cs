@@ -839,7 +839,8 @@ namespace Controllers.Receiver
 
         /// <summary>
         /// Receives the file into the folder by XMODEM on a channel locked for it. Empty on
-        /// success, otherwise why it failed.
+        /// success, otherwise why it failed. The receiver answers get only when it refuses it
+        /// (its error is returned and no transfer starts); otherwise the transfer follows.
         /// </summary>
         public async Task<string> StartDownloadFile(string path, string fileName, IObserver<IFileLoadStatus> observer)
         {
@@ -854,8 +855,11 @@ namespace Controllers.Receiver
             {
                 Directory.CreateDirectory(path);
                 StartTransfer(downloader, fileName, size, observer);
-                session.Send(GreisParamUtilities.GetGetCommand(fileName, session.ChannelParams.BlockSize).GetCommand);
-                if (!await downloader.FileDownload(Path.Combine(path, fileName), (int)size))
+                var get = GreisParamUtilities.GetGetCommand(fileName, session.ChannelParams.BlockSize);
+                var refused = (await session.GetReplyAsync(get.GetCommand, get.Comment, get.Timeout))?.FirstOrDefault(r => !r.Ok);
+                if (refused != null)
+                    error = refused.Raw.Trim();
+                else if (!await downloader.FileDownload(Path.Combine(path, fileName), (int)size))
                     error = "error";
             }
             catch (Exception e)
