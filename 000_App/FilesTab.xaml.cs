@@ -1,0 +1,139 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using AuxControls;
+using Controllers.Receiver;
+using Gnss;
+using NetInterfaces;
+
+namespace App
+{
+    /// <summary>
+    /// The files tab of the receiver's screen: the receiver's files with their sizes, downloading
+    /// the selected ones into a folder the user picks and uploading a picked file (with progress),
+    /// deleting them, and recording a file on a log.
+    /// </summary>
+    public partial class FilesTab : UserControl
+    {
+        public FilesTab()
+        {
+            InitializeComponent();
+        }
+
+        private IGnssViewModel Receiver => DataContext as IGnssViewModel;
+
+        private string[] SelectedNames => files.SelectedItems.Cast<TelnerenFile>().Select(f => f.Name).ToArray();
+
+        private char Log => string.IsNullOrEmpty(log.Text) ? 'a' : log.Text[0];
+
+        /// <summary>
+        /// Runs a job and shows its result; the list is read again after it (file sizes and
+        /// recording change in place, so the rows are redrawn).
+        /// </summary>
+        private async Task Run(Func<Task<string>> job)
+        {
+            if (Receiver == null) return;
+            try
+            {
+                result.Text = await job();
+                await Receiver.RefreshFileList();
+            }
+            catch (Exception ex)
+            {
+                result.Text = ex.Message;
+            }
+            files.Items.Refresh();
+        }
+
+        private static string Result(string error) => string.IsNullOrEmpty(error) ? "OK" : error;
+
+        private async void RefreshFiles(object sender, RoutedEventArgs e) => await Run(() => Task.FromResult(string.Empty));
+
+        /// <summary>
+        /// Downloads the selected files one by one into the picked folder; the error of each file
+        /// that failed is shown.
+        /// </summary>
+        private async void DownloadFiles(object sender, RoutedEventArgs e)
+        {
+            var names = SelectedNames;
+            if (Receiver == null || names.Length == 0) return;
+            var folder = UIUtilities.GetSaveFolderPath();
+            if (string.IsNullOrEmpty(folder)) return;
+            await Run(async () =>
+            {
+                var errors = "";
+                foreach (var name in names)
+                {
+                    var error = await Receiver.StartDownloadFile(folder, name, new TransferProgress(progress));
+                    if (!string.IsNullOrEmpty(error)) errors += name + ": " + error + Environment.NewLine;
+                }
+                return Result(errors.Trim());
+            });
+        }
+
+        private void CancelTransfer(object sender, RoutedEventArgs e) => Receiver?.CancelFileTransfer();
+
+        private async void UploadFile(object sender, RoutedEventArgs e)
+        {
+            if (Receiver == null) return;
+            var path = UIUtilities.OpenFile(string.Empty, LocalResources.Properties.Resources.FileTransferingString);
+            if (string.IsNullOrEmpty(path)) return;
+            await Run(async () => (await Receiver.StartUploadFile(path, Path.GetFileName(path), new TransferProgress(progress))).ToString());
+        }
+
+        private async void DeleteFiles(object sender, RoutedEventArgs e)
+        {
+            var names = SelectedNames;
+            if (names.Length > 0 && UIUtilities.LongRemovalOperation(names.Length))
+                await Run(async () => Result(await Receiver.DeleteFiles(names) ? null : "error"));
+        }
+
+        private async void DeleteAllFiles(object sender, RoutedEventArgs e)
+        {
+            if (Receiver != null && UIUtilities.DeleteAllConfirmation(Receiver.TelnerenFiles.Count))
+                await Run(async () => Result(await Receiver.DeleteAllFiles() ? null : "error"));
+        }
+
+        private async void CreateFile(object sender, RoutedEventArgs e) => await Run(async () => Result(await Receiver.CreateFile(fileName.Text, Log)));
+
+        private async void SetCurFile(object sender, RoutedEventArgs e) => await Run(async () => Result(await Receiver.SetCurFile(fileName.Text, Log)));
+
+        private async void StartFile(object sender, RoutedEventArgs e) =>
+            await Run(async () => Result(await Receiver.StartFile(Log, double.Parse(interval.Text, CultureInfo.InvariantCulture))));
+
+        private async void StopFile(object sender, RoutedEventArgs e) => await Run(async () => Result(await Receiver.StoptFile(Log)));
+
+        /// <summary>
+        /// The file recording on each log.
+        /// </summary>
+        private async void ShowRecording(object sender, RoutedEventArgs e) => await Run(async () =>
+            string.Join(Environment.NewLine, (await Receiver.GetRecordingAsync()).Select(r => r.Key + ": " + r.Value)));
+    }
+
+    /// <summary>
+    /// Shows a transfer's progress (its observer is called off the UI thread) in a progress bar.
+    /// </summary>
+    internal sealed class TransferProgress : IObserver<IFileLoadStatus>
+    {
+        private readonly ProgressBar _bar;
+
+        public TransferProgress(ProgressBar bar)
+        {
+            _bar = bar;
+        }
+
+        public void OnNext(IFileLoadStatus value) => _bar.Dispatcher.BeginInvoke(new Action(() =>
+        {
+            _bar.Maximum = Math.Max(value.FileLength, value.FileLoaded);
+            _bar.Value = value.FileLoaded;
+        }));
+
+        public void OnError(Exception error) { }
+
+        public void OnCompleted() { }
+    }
+}

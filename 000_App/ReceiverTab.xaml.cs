@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using AuxControls;
+using Controllers.Receiver;
+using Gnss;
+using Gnss.Greis;
+
+namespace App
+{
+    /// <summary>
+    /// The receiver tab of the receiver's screen: its identity and info, a command line whose
+    /// replies are shown, the maintenance commands, its interfaces and its output ports. Each
+    /// handler calls the receiver view model and shows its reply or error below.
+    /// </summary>
+    public partial class ReceiverTab : UserControl
+    {
+        public ReceiverTab()
+        {
+            InitializeComponent();
+        }
+
+        private IGnssViewModel Receiver => DataContext as IGnssViewModel;
+
+        /// <summary>
+        /// Shows what a job returns; a job that throws shows its message.
+        /// </summary>
+        private async Task Show(Func<Task<string>> job)
+        {
+            if (Receiver == null) return;
+            try
+            {
+                reply.Text = await job();
+            }
+            catch (Exception ex)
+            {
+                reply.Text = ex.Message;
+            }
+        }
+
+        private async void ShowInfo(object sender, RoutedEventArgs e) => await Show(() => Receiver.GetTotalInfo());
+
+        private async void ShowAllParameters(object sender, RoutedEventArgs e) => await Show(() => Receiver.GetAllParameters());
+
+        /// <summary>
+        /// Sends the command line (one GREIS command a line) and shows the receiver's replies; the
+        /// error text of the first command that failed comes with them.
+        /// </summary>
+        private async void SendCommand(object sender, RoutedEventArgs e) => await Show(async () =>
+        {
+            var commands = command.Text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(c => (IGreisCommand)GreisParamUtilities.Parse(c)).ToArray();
+            if (commands.Length == 0) return string.Empty;
+            var replies = await Receiver.GetParams(commands);
+            var error = replies.Length < commands.Length ? "error" : string.Empty;
+            return string.Join(Environment.NewLine, replies.Select(r => r.Raw.Trim()).Concat(new[] { error }));
+        });
+
+        /// <summary>
+        /// A maintenance command's result: the receiver's error, or OK.
+        /// </summary>
+        private async Task Maintain(Func<Task<string>> job) => await Show(async () =>
+        {
+            var error = await job();
+            return string.IsNullOrEmpty(error) ? "OK" : error;
+        });
+
+        private async void ResetReceiver(object sender, RoutedEventArgs e) => await Maintain(() => Receiver.ResetReceiver());
+
+        private async void ResetRtk(object sender, RoutedEventArgs e) => await Maintain(() => Receiver.ResetRtk());
+
+        private async void InitParam(object sender, RoutedEventArgs e) => await Maintain(() => Receiver.InitParam());
+
+        private async void ClearNVRam(object sender, RoutedEventArgs e) => await Maintain(() => Receiver.ClearNVRam());
+
+        /// <summary>
+        /// Initialising the file system removes every file: asked first.
+        /// </summary>
+        private async void InitFs(object sender, RoutedEventArgs e)
+        {
+            if (Receiver != null && UIUtilities.InitFileSystemConfirmation(Receiver.InfoParams.FileCount))
+                await Maintain(() => Receiver.InitFs());
+        }
+
+        private async void ShowInterfaces(object sender, RoutedEventArgs e) => await Show(async () =>
+            string.Join(Environment.NewLine, (await Receiver.GetDeviceStatesAsync()).Select(i => i.Symbol + ": " + i.State)));
+
+        private async void RefreshPorts(object sender, RoutedEventArgs e) => await Maintain(() => Receiver.RefreshPorts());
+
+        /// <summary>
+        /// Stops the output on the selected port, then reads the ports again.
+        /// </summary>
+        private async void StopPort(object sender, RoutedEventArgs e)
+        {
+            if (ports.SelectedItem is PortOut port)
+                await Maintain(async () => await Receiver.DmPort("/" + port.Name) + await Receiver.RefreshPorts());
+        }
+
+        private async void StopAllPorts(object sender, RoutedEventArgs e) => await Maintain(async () => await Receiver.DmAllPorts() + await Receiver.RefreshPorts());
+    }
+}
