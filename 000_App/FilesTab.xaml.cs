@@ -82,7 +82,11 @@ namespace App
             if (Receiver == null) return;
             var path = UIUtilities.OpenFile(string.Empty, LocalResources.Properties.Resources.FileTransferingString);
             if (string.IsNullOrEmpty(path)) return;
-            await Run(async () => (await Receiver.StartUploadFile(path, Path.GetFileName(path), new TransferProgress(progress))).ToString());
+            await Run(async () =>
+            {
+                var loaded = await Receiver.StartUploadFile(path, Path.GetFileName(path), new TransferProgress(progress));
+                return Result(loaded == OperationResult.Success ? null : loaded.ToString());
+            });
         }
 
         private async void DeleteFiles(object sender, RoutedEventArgs e)

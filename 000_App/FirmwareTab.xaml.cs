@@ -43,8 +43,11 @@ namespace App
             }
         }
 
-        private async Task<string> UpdateFw(string path) =>
-            (await Receiver.UpdateFw(new[] { path }, new TransferProgress(progress))).ToString();
+        private async Task<string> UpdateFw(string path)
+        {
+            var loaded = await Receiver.UpdateFw(new[] { path }, new TransferProgress(progress));
+            return loaded == OperationResult.Success ? "OK" : loaded.ToString();
+        }
 
         private async void UpdateFromFile(object sender, RoutedEventArgs e)
         {

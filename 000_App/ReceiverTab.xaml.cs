@@ -54,8 +54,8 @@ namespace App
                 .Select(c => (IGreisCommand)GreisParamUtilities.Parse(c)).ToArray();
             if (commands.Length == 0) return string.Empty;
             var replies = await Receiver.GetParams(commands);
-            var error = replies.Length < commands.Length ? "error" : string.Empty;
-            return string.Join(Environment.NewLine, replies.Select(r => r.Raw.Trim()).Concat(new[] { error }));
+            var text = string.Join(Environment.NewLine, replies.Select(r => r.Raw.Trim()));
+            return replies.Length < commands.Length ? text + Environment.NewLine + "error" : text;
         });
 
         /// <summary>
