@@ -839,8 +839,9 @@ namespace Controllers.Receiver
 
         /// <summary>
         /// Receives the file into the folder by XMODEM on a channel locked for it. Empty on
-        /// success, otherwise why it failed. The receiver answers get only when it refuses it
-        /// (its error is returned and no transfer starts); otherwise the transfer follows.
+        /// success, otherwise why it failed. The receiver answers get only when it refuses it, so
+        /// its answer is awaited for the command's timeout: its error is returned and no transfer
+        /// starts; otherwise the transfer follows.
         /// </summary>
         public async Task<string> StartDownloadFile(string path, string fileName, IObserver<IFileLoadStatus> observer)
         {
