@@ -1039,7 +1039,8 @@ namespace Gnss
 
     public static GreisCommand SetModemOutputPacket(string output)
     {
-      return new GreisCommand(GreisCommandType.raw, "modem_out", "/par/modem/", output, "");
+      // A raw command sends its text as it is: the em command that puts the outputs back.
+      return new GreisCommand(GreisCommandType.raw, "modem_out", output);
     }
 
     public static GreisCommand[] ModemModeStorePacket(string port, string modemDriver)

@@ -30,6 +30,13 @@ namespace SpectraControls {
         private ChartPanelObject _hmarker;
 
         /// <summary>
+        /// The amplitude window, dBm, and the frequency units in a MHz: the receiver's "ms" messages
+        /// and its scan range give whole dBm and kHz.
+        /// </summary>
+        public const int MinAmp = -140, MaxAmp = -40;
+        public const double FreqPerMHz = 1e3;
+
+        /// <summary>
         /// Both chart axes are hidden; only the dependent freqAxis and ampAxis are shown.
         /// </summary>
         public RadioSpectrumPlot() {
@@ -55,17 +62,15 @@ namespace SpectraControls {
         public bool IsCompleted { get; set; }
 
         /// <summary>
-        /// Binds the three curves and fixes the amplitude window. The raw axis range -1400..-400 is
-        /// shown divided by 10, as -140..-40.
+        /// Binds the three curves and fixes the amplitude window, MinAmp..MaxAmp dBm.
         /// </summary>
         public void Init(SmartCollection<ModemSpectrum> spectrumData,
             SmartCollection<ModemSpectrum> lastsSpectrum, SmartCollection<ModemSpectrum> meanSpectrum,
             ModemSpectrumParams modemParams)
         {
             BeginUpdate();
-            ampAxis.DependentAxisConverter = val => val / 10;
-            chart.View.AxisY.Min = -1400;
-            chart.View.AxisY.Max = -400;
+            chart.View.AxisY.Min = MinAmp;
+            chart.View.AxisY.Max = MaxAmp;
 
             freqPlot.ItemsSource = spectrumData;
             maxPlot.ItemsSource = lastsSpectrum;
@@ -84,7 +89,7 @@ namespace SpectraControls {
         }
 
         /// <summary>
-        /// Frequency values are shown in MHz, e.g. 1.5e9 shows as 1500. A zero MinFreq or MaxFreq
+        /// Frequency values are shown in MHz, e.g. 403000 kHz shows as 403. A zero MinFreq or MaxFreq
         /// skips the axis change. The control is hidden while the range changes and shown again
         /// even if it fails.
         /// </summary>
@@ -93,7 +98,7 @@ namespace SpectraControls {
                 Visibility = Visibility.Hidden;
                 BeginUpdate();
                 if (radioParams.MinFreq != 0 && radioParams.MaxFreq != 0) {
-                    freqAxis.DependentAxisConverter = val => val / 1e+06;
+                    freqAxis.DependentAxisConverter = val => val / FreqPerMHz;
                     // Order matters: if the new range lies wholly above the current one, setting
                     // Min first would make Min exceed the old Max, so Max is raised first.
                     if (chart.View.AxisX.Max < radioParams.MinFreq) {

@@ -214,7 +214,11 @@ namespace GnssStandIn
             if (!Params.IsLeaf(p)) return false;
             Params.Set(p, v);
             if (p.StartsWith("/par/modem/") && p.EndsWith("/mode"))
+            {
                 Params.Set(p.Substring(0, p.Length - 4) + "state", v == "scan" ? "scanning" : v);
+                // A scanning modem takes its port over: the messages output there stop.
+                if (v == "scan") Outputs.RemoveAll(o => o.Name == Params.Get(p.Substring(0, p.Length - 4) + "port"));
+            }
             // A Bluetooth port given its peer's address connects to it at once: no radio here.
             if (p.StartsWith("/par/dev/blt/") && p.EndsWith("/chan/addr")) Params.Set(p.Replace("/addr", "/curaddr"), v);
             if (p.StartsWith("/cur/file/") && v.Length > 0 && !Files.ContainsKey(v)) AddFile(v);
@@ -362,11 +366,13 @@ namespace GnssStandIn
         public List<string> OutLines()
         {
             var ports = Clients.Select(c => c.Term).Concat(Outputs.Select(o => o.Name)).Where(n => n.StartsWith("/dev/")).Distinct();
-            return new[] { "/par/out={" }.Concat(ports.Select(n => n.Substring(1) + "={" + string.Join(",", Outputs.Where(o => o.Name == n)
-                    .SelectMany(o => o.Subs).Select(x => "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id) + "={"
-                        + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}")) + "}"))
-                .Concat(new[] { "}" }).ToList();
+            return new[] { "/par/out={" }.Concat(ports.Select(PortOut)).Concat(new[] { "}" }).ToList();
         }
+
+        /// <summary>One port's outputs (print,/par/out/dev/ser/d:on): "dev/ser/d={telneren/PO={1.00,0.00,0,0x0},...}".</summary>
+        public string PortOut(string port) => port.Substring(1) + "={" + string.Join(",", Outputs.Where(o => o.Name == port)
+            .SelectMany(o => o.Subs).Select(x => "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id) + "={"
+                + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}")) + "}";
 
         public void Subscribe(Output o, List<Sub> subs)
         {

@@ -560,8 +560,7 @@ namespace Controllers.GnssModem
                             _modemModeToRestore = r.Reply.Trim();
                             break;
                         case "modem_out":
-                            // Parsed from the raw reply line, not from Reply.
-                            Out = GreisParamUtilities.ParseOutToEm(r.Raw, port);
+                            Out = GreisParamUtilities.ParseOutToEm(r.Reply, port);
                             break;
                     }
                 }

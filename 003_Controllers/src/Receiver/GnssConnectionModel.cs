@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Communication;
 using Communication.Transport;
@@ -56,6 +57,9 @@ namespace Controllers.Receiver
                 return false;
             }
             _portMonitor.Update(PortState.GetDetectingState(Resources.DetectingString, Session.PortBaudRate));
+            // Only a TCP login names the terminal; on other connections the receiver is asked.
+            if (string.IsNullOrEmpty(Session.CurTerm))
+                Session.CurTerm = (await Session.GetReplyAsync(new IGreisCommand[] { GreisParamUtilities.CurTermPacket }))?.FirstOrDefault(r => r.Ok)?.Reply.Trim();
             var info = RcUtils.GetStaticInfo(await Session.GetReplyAsync(GreisParamUtilities.MainInfoPacket) ?? new IGreisReply[0]);
             if (!string.IsNullOrEmpty(info.ID)) Session.Id = info.ID;
             if (!string.IsNullOrEmpty(info.Model)) Session.Model = info.Model;

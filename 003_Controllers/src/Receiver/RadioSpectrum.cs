@@ -68,8 +68,15 @@ namespace Controllers.Receiver
                 new DataflowLinkOptions {PropagateCompletion = true}, x => x != null && x.MessType == "ms");
         }
 
+        /// <summary>
+        /// The scan is collecting from its set-up until Stop has put the modem back, so a second
+        /// press stops it rather than starting another.
+        /// </summary>
         public override async Task<string> InitParams(SpectrumInitParams spectrumInitParams)
         {
+            IsCollecting = true;
+            // The modem's port is known only once its state is read.
+            await _modem.RefreshSpecPortAndStateAsync();
             await _modem.ModemModeStoreAsync(_modem.SpecDriver, _modem.SpecDriverState.ModemPort);
             Error = await _modem.PrepareSpectrum();
             if (string.IsNullOrEmpty(Error))
@@ -78,6 +85,7 @@ namespace Controllers.Receiver
             if (!string.IsNullOrEmpty(Error))
             {
                 await _modem.ModemModeRestoreAsync();
+                IsCollecting = false;
                 return Error;
             }
 
@@ -93,8 +101,9 @@ namespace Controllers.Receiver
             {
                 Error = await InitScanParams();
             }
-
-            IsCollecting = string.IsNullOrEmpty(Error);
+            // A cancel during the set-up ends the scan.
+            if (IsCanceled)
+                Error = Resources.RadioScanErrorString;
 
             return Error;
         }

@@ -601,6 +601,8 @@ namespace Controllers.Receiver
                 ManualCaptured = null;
             if (DaisyChaned?.Uuid == uuid)
                 DaisyChaned = null;
+            if (_rtSession?.Uuid == uuid)
+                _rtSession = null;
             if (!_rcModel.Connected)
                 Finish();
             return session != null;
@@ -1201,8 +1203,14 @@ namespace Controllers.Receiver
         public async Task<bool> CollectSpectrum(SpectrumBase collector, IDynSpectraInterface spectra)
         {
             var init = await GetSpectrumInitParams();
-            if (!await collector.Init(init) || collector is RadioSpectrum radio && !string.IsNullOrEmpty(await radio.WaitForParams()))
+            if (!await collector.Init(init))
                 return false;
+            // A radio scan whose set-up fails or is cancelled leaves the modem scanning: Stop puts it back.
+            if (collector is RadioSpectrum radio && !string.IsNullOrEmpty(await radio.WaitForParams()))
+            {
+                await collector.Stop();
+                return false;
+            }
             spectra.InitDyn(collector.SpectrumParams, init.NAver);
             spectra.InitParamsDyn(collector.SpectrumParams);
             collector.SpecTarget = spectra.SpecAction;
@@ -1331,8 +1339,12 @@ namespace Controllers.Receiver
 
         public async Task DisconnectAsync()
         {
-            if (_rcModel != null)
-                await _rcModel.DisconnectAllAsync();
+            if (_rcModel == null)
+                return;
+            // Locked channels are out of the pool: they are closed first, then the pooled ones.
+            foreach (var session in new[] { ManualCaptured, DaisyChaned, FileTransfer, _rtSession }.Where(s => s != null).Distinct().ToList())
+                await session.CloseSessionAsync(true);
+            await _rcModel.DisconnectAllAsync();
         }
 
         public void Finish()
@@ -1341,8 +1353,14 @@ namespace Controllers.Receiver
             State = ReceiverState.Disconnected;
         }
 
+        /// <summary>
+        /// A receiver already back through another of its channels waits for nothing: only Init
+        /// ends a reconnect, and it runs for the first channel back.
+        /// </summary>
         public void TryRestoreConnection(string info)
         {
+            if (Connected)
+                return;
             _activity.StartAction(ReceiverAction.Reconnecting);
             _activity.WaitingInfo = info;
         }
@@ -1356,6 +1374,8 @@ namespace Controllers.Receiver
         public void WaitRestoreConnection(int delay, string info)
         {
             RestoreDelay = delay;
+            if (Connected)
+                return;
             _activity.StartAction(ReceiverAction.WaitingForReceiver);
             _activity.WaitingInfo = info;
         }

@@ -83,7 +83,8 @@ namespace Gnss
         }
 
         /// <summary>
-        /// Starts the spectrum and waits until its last value has been handed on (or Cancel).
+        /// Starts the spectrum and waits until its last value has been handed on (or Cancel). It is
+        /// collecting until Stop.
         /// </summary>
         public virtual async Task<bool> Collect()
         {
@@ -93,7 +94,6 @@ namespace Gnss
             if (!string.IsNullOrEmpty(Error)) return false;
             IsCollecting = true;
             await LastReceived;
-            IsCollecting = false;
             return CheckValues();
         }
 
