@@ -366,13 +366,14 @@ namespace GnssStandIn
         public List<string> OutLines()
         {
             var ports = Clients.Select(c => c.Term).Concat(Outputs.Select(o => o.Name)).Where(n => n.StartsWith("/dev/")).Distinct();
-            return new[] { "/par/out={" }.Concat(ports.Select(PortOut)).Concat(new[] { "}" }).ToList();
+            return new[] { "/par/out={" }.Concat(ports.Select(n => n.Substring(1) + "={" + string.Join(",", PortOuts(n)) + "}"))
+                .Concat(new[] { "}" }).ToList();
         }
 
-        /// <summary>One port's outputs (print,/par/out/dev/ser/d:on): "dev/ser/d={telneren/PO={1.00,0.00,0,0x0},...}".</summary>
-        public string PortOut(string port) => port.Substring(1) + "={" + string.Join(",", Outputs.Where(o => o.Name == port)
-            .SelectMany(o => o.Subs).Select(x => "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id) + "={"
-                + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}")) + "}";
+        /// <summary>The messages output on a port ("/dev/ser/d"), "telneren/PO={1.00,0.00,0,0x0}" each.</summary>
+        public List<string> PortOuts(string port) => Outputs.Where(o => o.Name == port).SelectMany(o => o.Subs)
+            .Select(x => "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id) + "={"
+                + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}").ToList();
 
         public void Subscribe(Output o, List<Sub> subs)
         {

@@ -76,8 +76,8 @@ namespace Tests.ReceiverJobs
 					var port = await SecondChannel(f);
 					Assert.NotNull(await rc.LockChannelAsync(rc.Sessions[1].Uuid, GnssSessionMode.Manual));
 					await f.Main.DisconnectAll();
-					Assert.True(await Until(() => f.Main.CommunicationViewModel.GetChannel(port).State.State == ConnectionState.Disconnected));
-					Assert.Equal((false, null), (rc.Connected, rc.ManualCaptured));
+					Assert.True(await Until(() => f.Main.CommunicationViewModel.GetChannel(port).State.State == ConnectionState.Disconnected && !rc.Connected));
+					Assert.Null(rc.ManualCaptured);
 				});
 		}
 	}
