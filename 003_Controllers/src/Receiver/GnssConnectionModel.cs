@@ -57,15 +57,15 @@ namespace Controllers.Receiver
                 return false;
             }
             _portMonitor.Update(PortState.GetDetectingState(Resources.DetectingString, Session.PortBaudRate));
-            // Only a TCP login names the terminal; on other connections the receiver is asked (once
-            // more when a late bare reply to the detection's "%%" took the first answer).
-            for (var i = 0; i < 2 && string.IsNullOrEmpty(Session.CurTerm); i++)
-                Session.CurTerm = (await Session.GetReplyAsync(new IGreisCommand[] { GreisParamUtilities.CurTermPacket }))?.FirstOrDefault(r => r.Ok)?.Reply.Trim();
             var info = RcUtils.GetStaticInfo(await Session.GetReplyAsync(GreisParamUtilities.MainInfoPacket) ?? new IGreisReply[0]);
             if (!string.IsNullOrEmpty(info.ID)) Session.Id = info.ID;
             if (!string.IsNullOrEmpty(info.Model)) Session.Model = info.Model;
             Vendor = info.Vendor;
             Sn = info.Serial;
+            // Only a TCP login names the terminal; on other connections the receiver is asked (after
+            // the main info, whose first request takes a late bare reply to the detection's "%%").
+            if (string.IsNullOrEmpty(Session.CurTerm))
+                Session.CurTerm = (await Session.GetReplyAsync(new IGreisCommand[] { GreisParamUtilities.CurTermPacket }))?.FirstOrDefault(r => r.Ok)?.Reply.Trim();
             if (string.IsNullOrEmpty(Id))
                 _portMonitor.Update(PortState.GetErrorState(Resources.ReceiverNotDetectedString));
             return !string.IsNullOrEmpty(Id);
