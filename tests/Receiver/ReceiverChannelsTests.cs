@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Controllers;
@@ -66,6 +68,18 @@ namespace Tests.ReceiverJobs
 				});
 		}
 
+		private sealed class OnProgress : IObserver<IFileLoadStatus>
+		{
+			public Action Then;
+			public void OnNext(IFileLoadStatus value) { var then = Then; Then = null; then?.Invoke(); }
+			public void OnError(Exception error) { }
+			public void OnCompleted() { }
+		}
+
+		/// <summary>
+		/// Disconnected while one channel is locked for the terminal and the other carries an upload: both close, the
+		/// upload ends and no channel goes back to the pool.
+		/// </summary>
 		[Fact]
 		public void DisconnectClosesLockedChannels()
 		{
@@ -75,9 +89,14 @@ namespace Tests.ReceiverJobs
 					var rc = f.Rc;
 					var port = await SecondChannel(f);
 					Assert.NotNull(await rc.LockChannelAsync(rc.Sessions[1].Uuid, GnssSessionMode.Manual));
-					await f.Main.DisconnectAll();
+					var file = Path.GetTempFileName();
+					File.WriteAllBytes(file, new byte[256 * 1024]);
+					Task disconnect = null;
+					var upload = rc.StartUploadFile(file, "big16.jps", new OnProgress { Then = () => disconnect = f.Main.DisconnectAll() });
+					Assert.Same(upload, await Task.WhenAny(upload, Task.Delay(10000)));
+					await disconnect;
 					Assert.True(await Until(() => f.Main.CommunicationViewModel.GetChannel(port).State.State == ConnectionState.Disconnected && !rc.Connected));
-					Assert.Null(rc.ManualCaptured);
+					Assert.Equal((null, 0), (rc.ManualCaptured, rc.Sessions.Length));
 				});
 		}
 	}

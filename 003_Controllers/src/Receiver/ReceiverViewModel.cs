@@ -586,7 +586,9 @@ namespace Controllers.Receiver
             if (FileTransfer == session)
                 FileTransfer = null;
             session.Mode = GnssSessionMode.Cmd;
-            await _rcModel.AddSession(session);
+            // A channel closed meanwhile (the receiver disconnected) does not go back to the pool.
+            if (!session.ClosedByUser)
+                await _rcModel.AddSession(session);
         }
 
         /// <summary>
@@ -1341,7 +1343,9 @@ namespace Controllers.Receiver
         {
             if (_rcModel == null)
                 return;
-            // Locked channels are out of the pool: they are closed first, then the pooled ones.
+            // Locked channels are out of the pool: they are closed first (a transfer is cancelled), then
+            // the pooled ones.
+            CancelFileTransfer();
             foreach (var session in new[] { ManualCaptured, DaisyChaned, FileTransfer, _rtSession }.Where(s => s != null).Distinct().ToList())
                 await session.CloseSessionAsync(true);
             await _rcModel.DisconnectAllAsync();
