@@ -225,7 +225,11 @@ namespace GnssStandIn
             if (!Params.IsLeaf(p)) return false;
             Params.Set(p, v);
             if (p.StartsWith("/par/modem/") && p.EndsWith("/mode"))
+            {
                 Params.Set(p.Substring(0, p.Length - 4) + "state", v == "scan" ? "scanning" : v);
+                // A scanning modem takes its port over: the messages output there stop.
+                if (v == "scan") Outputs.RemoveAll(o => o.Name == Params.Get(p.Substring(0, p.Length - 4) + "port"));
+            }
             // A Bluetooth port given its peer's address connects to it at once: no radio here.
             if (p.StartsWith("/par/dev/blt/") && p.EndsWith("/chan/addr")) Params.Set(p.Replace("/addr", "/curaddr"), v);
             if (p.StartsWith("/cur/file/") && v.Length > 0 && !Files.ContainsKey(v)) AddFile(v);
@@ -373,14 +377,14 @@ namespace GnssStandIn
         public List<string> OutLines()
         {
             var ports = Clients.Select(c => c.Term).Concat(Outputs.Select(o => o.Name)).Where(n => n.StartsWith("/dev/")).Distinct();
-            return new[] { "/par/out={" }.Concat(ports.Select(n => n.Substring(1) + "=" + PortOut(n))).Concat(new[] { "}" }).ToList();
+            return new[] { "/par/out={" }.Concat(ports.Select(n => n.Substring(1) + "={" + string.Join(",", PortOuts(n)) + "}"))
+                .Concat(new[] { "}" }).ToList();
         }
 
-        /// <summary>The messages ordered on one port: "{telneren/PO={1.00,0.00,0,0x0},rtcm3/1006={10.00,0.00,0,0x0},...}".</summary>
-        public string PortOut(string port) =>
-            "{" + string.Join(",", Outputs.Where(o => o.Name == port).SelectMany(o => o.Subs).Select(x => (x.Id.Contains("/") ? x.Id
-                : "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id)) + "={"
-                + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}")) + "}";
+        /// <summary>The messages output on a port ("/dev/ser/d"), "telneren/PO={1.00,0.00,0,0x0}" or "rtcm3/1006={10.00,0.00,0,0x0}" each.</summary>
+        public List<string> PortOuts(string port) => Outputs.Where(o => o.Name == port).SelectMany(o => o.Subs)
+            .Select(x => (x.Id.Contains("/") ? x.Id : "telneren/" + (x.Id == "~~" ? "RT" : x.Id == "::" ? "ET" : x.Id)) + "={"
+                + (x.PeriodMs / 1000.0).ToString("0.00", CultureInfo.InvariantCulture) + ",0.00,0,0x0}").ToList();
 
         public void Subscribe(Output o, List<Sub> subs)
         {

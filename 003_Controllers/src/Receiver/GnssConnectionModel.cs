@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Communication;
 using Communication.Transport;
@@ -61,6 +62,10 @@ namespace Controllers.Receiver
             if (!string.IsNullOrEmpty(info.Model)) Session.Model = info.Model;
             Vendor = info.Vendor;
             Sn = info.Serial;
+            // Only a TCP login names the terminal; on other connections the receiver is asked (after
+            // the main info, whose first request takes a late bare reply to the detection's "%%").
+            if (string.IsNullOrEmpty(Session.CurTerm))
+                Session.CurTerm = (await Session.GetReplyAsync(new IGreisCommand[] { GreisParamUtilities.CurTermPacket }))?.FirstOrDefault(r => r.Ok)?.Reply.Trim();
             if (string.IsNullOrEmpty(Id))
                 _portMonitor.Update(PortState.GetErrorState(Resources.ReceiverNotDetectedString));
             return !string.IsNullOrEmpty(Id);
