@@ -99,5 +99,16 @@ namespace App
         }
 
         private async void StopAllPorts(object sender, RoutedEventArgs e) => await Maintain(async () => await Receiver.DmAllPorts() + await Receiver.RefreshPorts());
+
+        /// <summary>
+        /// Reads the receiver's predefined message sets and shows each with its messages; the
+        /// errors of sets that failed come first.
+        /// </summary>
+        private async void ShowMessageSets(object sender, RoutedEventArgs e) => await Show(async () =>
+        {
+            var error = await Receiver.GetPredifSetsMessages();
+            var sets = Receiver.PortsOut.PredifSets.Select(s => s.Name + ": " + s.Description);
+            return string.Join(Environment.NewLine, new[] { error }.Concat(sets).Where(l => !string.IsNullOrEmpty(l)));
+        });
     }
 }
