@@ -13,7 +13,7 @@ namespace App
     /// <summary>
     /// The receiver's screen: its GNSS spectra (with harmonics) and radio spectrum, each view driven
     /// by its spectra view model; a folder of saved spectra is stepped through, the shown plots are
-    /// saved as images, and a saved spectrum opens in a plots window.
+    /// saved as images or copied elsewhere, and a saved spectrum opens in a plots window.
     /// </summary>
     public partial class ReceiverView : UserControl
     {
@@ -31,6 +31,8 @@ namespace App
             // The arrows read the model's navigation when pressed: nothing to refresh after a delete.
             radioToolbar.NavigateUpdate += (s, e) => { };
             harmonicsHost.Content = new HarmonicsControl(_gnss, _gnss.Harmonics);
+            plotSettings.DataContext = _gnss;
+            filterMode.ItemsSource = System.Enum.GetValues(typeof(SpectraInterfaces.SpectrumMode));
         }
 
         private IGnssViewModel Receiver => DataContext as IGnssViewModel;
@@ -120,6 +122,26 @@ namespace App
         private void Previous(object sender, RoutedEventArgs e) => _current?.LoadPrevious();
 
         private void Next(object sender, RoutedEventArgs e) => _current?.LoadNext();
+
+        private void First(object sender, RoutedEventArgs e) => _current?.LoadFirst();
+
+        private void Last(object sender, RoutedEventArgs e) => _current?.LoadLast();
+
+        /// <summary>
+        /// Copies the spectrum shown to a file the user picks.
+        /// </summary>
+        private void SaveSpectrum(object sender, RoutedEventArgs e) => _current?.SaveToFile();
+
+        /// <summary>
+        /// Copies the spectra of the folder stepped through to a folder the user picks.
+        /// </summary>
+        private void CopyFolder(object sender, RoutedEventArgs e) => _current?.SaveToAll();
+
+        private void ApplyFilter(object sender, RoutedEventArgs e) => _gnss.ApplyFilter(_gnss.FilterMode, _gnss.FilterResolution);
+
+        private void ClearFilters(object sender, RoutedEventArgs e) => _gnss.ClearFilters();
+
+        private void SelectAjmPlot(object sender, SelectionChangedEventArgs e) => _gnss.SelectAjmPlot(((ComboBox)sender).SelectedIndex);
 
         private async void SaveImages(object sender, RoutedEventArgs e)
         {

@@ -36,6 +36,8 @@ namespace Tests.Spectra
 			Assert.Equal((3, -90, true), (model.Count(), Shown(), model.IsFirst()));
 			model.LoadNext();
 			Assert.Equal((1, -80, "00A7_s1"), (model.CurrentNumber(), Shown(), model.GetSaveToName()));
+			model.LoadFirst();
+			Assert.Equal((0, -90, true), (model.CurrentNumber(), Shown(), model.IsFirst()));
 			model.LoadLast();
 			Assert.Equal((-70, true), (Shown(), model.IsLast()));
 
