@@ -69,15 +69,20 @@ namespace App
                 if (satellites != null) Dispatcher.InvokeAsync(() => _gnss.EpochUpdate(satellites.Value));
             };
             receiver.EpochStream.PropertyChanged += epoch;
-            await receiver.StartEpoch();
-            var collected = await receiver.CollectSpectrum(receiver.SpecCollector, _gnss);
-            await receiver.EpochStreamComplete();
-            receiver.EpochStream.PropertyChanged -= epoch;
-            if (!collected) return;
+            try
+            {
+                await receiver.StartEpoch();
+                if (!await receiver.CollectSpectrum(receiver.SpecCollector, _gnss)) return;
+            }
+            finally
+            {
+                await receiver.EpochStreamComplete();
+                receiver.EpochStream.PropertyChanged -= epoch;
+            }
             // The receiver's AGC and noise statistics of the bands go with the spectrum.
             await receiver.SpecCollector.GetStatistic();
             if (receiver.SpecCollector is Gnss.RcSpectrum spec && spec.Statistic != null) _gnss.StatisticUpdate(spec.Statistic);
-            var devices = (await receiver.RcModel.GetDeviceStatesAsync()).Select(d => new Device { _symbol = d.Symbol, _state = d.State }).ToArray();
+            var devices = (await receiver.GetDeviceStatesAsync()).Select(d => new Device { _symbol = d.Symbol, _state = d.State }).ToArray();
             _gnss.InitAdditional(await receiver.GetSpectrumCondition() ?? new GnssSpectraData.SpectrumCondition(), devices, System.DateTime.Now);
             await receiver.GetPosition();
             var path = SpectraViewModel.GetPath(receiver.Id);

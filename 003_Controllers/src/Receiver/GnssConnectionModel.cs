@@ -65,7 +65,10 @@ namespace Controllers.Receiver
             // Only a TCP login names the terminal; on other connections the receiver is asked (after
             // the main info, whose first request takes a late bare reply to the detection's "%%").
             if (string.IsNullOrEmpty(Session.CurTerm))
-                Session.CurTerm = (await Session.GetReplyAsync(new IGreisCommand[] { GreisParamUtilities.CurTermPacket }))?.FirstOrDefault(r => r.Ok)?.Reply.Trim();
+            {
+                var term = await Session.GetSingleReplyAsync(GreisParamUtilities.CurTermPacket);
+                if (term?.Ok == true) Session.CurTerm = term.Reply.Trim();
+            }
             if (string.IsNullOrEmpty(Id))
                 _portMonitor.Update(PortState.GetErrorState(Resources.ReceiverNotDetectedString));
             return !string.IsNullOrEmpty(Id);

@@ -1224,8 +1224,16 @@ namespace Controllers.Receiver
             spectra.InitDyn(collector.SpectrumParams, init.NAver);
             spectra.InitParamsDyn(collector.SpectrumParams);
             collector.SpecTarget = spectra.SpecAction;
-            var res = await collector.Collect();
-            await collector.Stop();
+            bool res;
+            // Stop ends the collecting (and puts a radio scan's modem back) whatever the collect did.
+            try
+            {
+                res = await collector.Collect();
+            }
+            finally
+            {
+                await collector.Stop();
+            }
             spectra.SpecAction.Complete();
             await spectra.SpecAction.Completion;
             await spectra.Complete();
