@@ -7,13 +7,16 @@ using AuxControls;
 using Controllers.Receiver;
 using Gnss;
 using Gnss.Greis;
+using Gnss.Messages;
 
 namespace App
 {
     /// <summary>
     /// The receiver tab of the receiver's screen: its identity and info, a command line whose
-    /// replies are shown, the maintenance commands, its interfaces and its output ports. Each
-    /// handler calls the receiver view model and shows its reply or error below.
+    /// replies are shown, the maintenance commands, its interfaces and its output ports (with a
+    /// message set stored for a port), the daisy chain, Bluetooth pairing, the antenna's free event
+    /// and the base parameters. Each handler calls the receiver view model and shows its reply or
+    /// error below.
     /// </summary>
     public partial class ReceiverTab : UserControl
     {
@@ -109,6 +112,59 @@ namespace App
             var error = await Receiver.GetPredifSetsMessages();
             var sets = Receiver.PortsOut.PredifSets.Select(s => s.Name + ": " + s.Description);
             return string.Join(Environment.NewLine, new[] { error }.Concat(sets).Where(l => !string.IsNullOrEmpty(l)));
+        });
+
+        /// <summary>
+        /// The sets a port can be given: predefined, base corrections and custom.
+        /// </summary>
+        private void ListMessageSets(object sender, EventArgs e)
+        {
+            if (Receiver != null)
+                messageSets.ItemsSource = Receiver.PortsOut.PredifSets.Cast<MsgSet>()
+                    .Concat(Receiver.PortsOut.BaseCorrectionSets).Concat(Receiver.PortsOut.CustomSets).ToList();
+        }
+
+        /// <summary>
+        /// Stores the chosen set for the selected port to output later, then reads the ports again.
+        /// </summary>
+        private async void StoreDeferredSet(object sender, RoutedEventArgs e)
+        {
+            if (ports.SelectedItem is PortOut port && messageSets.SelectedItem is MsgSet set)
+                await Maintain(() =>
+                {
+                    Receiver.StoreDefferMsgSet(port.Name, set);
+                    return Receiver.RefreshPorts();
+                });
+        }
+
+        private async void ClearDeferredSets(object sender, RoutedEventArgs e) => await Maintain(() =>
+        {
+            Receiver.ClearAllDefferMsgSets();
+            return Receiver.RefreshPorts();
+        });
+
+        /// <summary>
+        /// Chains the selected channel to the receiver's modem; off ends the chain of the channel chained.
+        /// </summary>
+        private async void DaisyChainOn(object sender, RoutedEventArgs e)
+        {
+            if (channels.SelectedItem is SessionInfo channel)
+                await Maintain(async () => await Receiver.DaisyChainOnAsync(channel) ? null : "error");
+        }
+
+        private async void DaisyChainOff(object sender, RoutedEventArgs e) =>
+            await Maintain(async () => await Receiver.DaisyChainOffAsync(Receiver.DaisyChaned?.CurTerm ?? string.Empty) ? null : "error");
+
+        private async void ShowBltPairing(object sender, RoutedEventArgs e) => await Show(async () =>
+            "Bluetooth paired: " + await Receiver.CheckBltPaired() + ", waiting pairing: " + await Receiver.CheckWaitingPairing());
+
+        private async void SendFreeEvent(object sender, RoutedEventArgs e) => await Maintain(async () =>
+            await Receiver.SendFreeEvent(siteName.Text, antennaType.Text, antennaHeight.Text, antennaSlant.IsChecked == true) ? null : "error");
+
+        private async void ReadBaseParams(object sender, RoutedEventArgs e) => await Maintain(async () =>
+        {
+            await Receiver.GetBaseParams();
+            return null;
         });
     }
 }
