@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,7 +16,8 @@ namespace App
     /// <summary>
     /// The files tab of the receiver's screen: the receiver's files with their sizes, downloading
     /// the selected ones into a folder the user picks and uploading a picked file (with progress),
-    /// deleting them, and recording a file on a log.
+    /// deleting them, downloading the selected ones into the cache folder, refreshing the list on a
+    /// loop, and recording a file on a log with its parameters.
     /// </summary>
     public partial class FilesTab : UserControl
     {
@@ -110,6 +112,57 @@ namespace App
             await Run(async () => Result(await Receiver.StartFile(Log, double.Parse(interval.Text, CultureInfo.InvariantCulture))));
 
         private async void StopFile(object sender, RoutedEventArgs e) => await Run(async () => Result(await Receiver.StoptFile(Log)));
+
+        /// <summary>
+        /// Sets the log's elevation mask, interval and messages; starts it with the messages.
+        /// </summary>
+        private async void SetFileParams(object sender, RoutedEventArgs e) => await Run(async () =>
+            Result(await Receiver.SetCurFileParams(Log, int.Parse(mask.Text), double.Parse(interval.Text, CultureInfo.InvariantCulture), messages.Text)));
+
+        private async void StartFileWithMessages(object sender, RoutedEventArgs e) =>
+            await Run(async () => Result(await Receiver.StartFile(Log, double.Parse(interval.Text, CultureInfo.InvariantCulture), messages.Text)));
+
+        /// <summary>
+        /// Marks the selected files and downloads them into the cache folder; the error of each
+        /// file that failed is shown.
+        /// </summary>
+        private async void DownloadToCache(object sender, RoutedEventArgs e)
+        {
+            var marked = files.SelectedItems.Cast<TelnerenFile>().ToArray();
+            if (Receiver == null || marked.Length == 0) return;
+            foreach (var file in marked)
+                file.State = TelnerenFileState.Selected;
+            await Run(async () =>
+            {
+                await Receiver.StartDownload();
+                return Result(string.Join(Environment.NewLine, marked.Where(f => !string.IsNullOrEmpty(f.Info)).Select(f => f.Name + ": " + f.Info)));
+            });
+        }
+
+        private void CancelCacheDownload(object sender, RoutedEventArgs e) => Receiver?.CancelAllFileCashing();
+
+        private CancellationTokenSource _autoRefresh;
+
+        private static readonly TimeSpan AutoRefreshPeriod = TimeSpan.FromSeconds(5);
+
+        /// <summary>
+        /// Refreshes the recording files on a loop until unchecked; the rows change in place, so
+        /// they are redrawn each period.
+        /// </summary>
+        private async void AutoRefreshOn(object sender, RoutedEventArgs e)
+        {
+            if (Receiver == null) return;
+            _autoRefresh = new CancellationTokenSource();
+            var loop = Receiver.UpdateFileList(AutoRefreshPeriod, _autoRefresh.Token);
+            while (!loop.IsCompleted)
+            {
+                files.Items.Refresh();
+                await Task.WhenAny(loop, Task.Delay(AutoRefreshPeriod));
+            }
+            files.Items.Refresh();
+        }
+
+        private void AutoRefreshOff(object sender, RoutedEventArgs e) => _autoRefresh?.Cancel();
 
         /// <summary>
         /// The file recording on each log.

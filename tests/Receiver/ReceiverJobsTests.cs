@@ -6,6 +6,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Controllers;
 using Controllers.Rtpk;
+using Gnss;
+using Gnss.Greis;
 using NetInterfaces;
 using Tests.Communication;
 using Tests.Controllers;
@@ -218,5 +220,51 @@ namespace Tests.ReceiverJobs
 			Assert.True(rc.IsActive);
 			Assert.Equal((false, "Finished"), (logger.IsStarted, logger.Status));
 		}, 60);
+
+		[Fact]
+		public void ReadsBaseParams() => _f.Run(async () =>
+		{
+			var rc = _f.Rc;
+			await rc.GetBaseParams();
+			Assert.Equal((false, 0, 3), (rc.BaseParams.Valid, rc.BaseParams.StationId, rc.BaseParams.Xyz.Length));
+			Assert.Equal("N00d00m00.000000s", rc.BaseParams.Geo[0]);
+		});
+
+		[Fact]
+		public void SendsFreeEvent() => _f.Run(async () => Assert.True(await _f.Rc.SendFreeEvent("site8", "JAVTRIUMPH_2A", "1.500", true)));
+
+		/// <summary>
+		/// The marked files go into the cache folder; a cancel at the start of a transfer ends it and unmarks the rest.
+		/// </summary>
+		[Fact]
+		public void DownloadsMarkedFilesIntoCacheAndCancels() => _f.Run(async () =>
+		{
+			var rc = _f.Rc;
+			await rc.RefreshFileList();
+			var cache = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), global::Controllers.Constants.AppPath, "Files", rc.Id);
+			rc.TelnerenFiles.Single(f => f.Name == "log0601a.jps").State = TelnerenFileState.Selected;
+			await rc.StartDownload();
+			Assert.Equal(7260, new FileInfo(Path.Combine(cache, "log0601a.jps")).Length);
+
+			File.Delete(Path.Combine(cache, "log0601a.jps"));
+			foreach (var f in rc.TelnerenFiles.Where(f => f.Name.EndsWith("0601a.jps") || f.Name.EndsWith("0601b.jps")))
+				f.State = TelnerenFileState.Selected;
+			var download = rc.StartDownload();
+			Assert.True(await Until(() => rc.CurrentTransferring == "base0601b.jps"));
+			rc.CancelAllFileCashing();
+			await download;
+			Assert.True(new FileInfo(Path.Combine(cache, "base0601b.jps")).Length < 21780);
+			Assert.False(File.Exists(Path.Combine(cache, "log0601a.jps")));
+		}, 60);
+
+		[Fact]
+		public void SetsCurrentFileParams() => _f.Run(async () =>
+		{
+			var rc = _f.Rc;
+			Assert.Equal("", await rc.SetCurFileParams('b', 10, 0.5, "def"));
+			var replies = await rc.GetParams(new IGreisCommand[] { new GreisCommand(GreisCommandType.print, "m", "/par/out/elm/cur/file/b"),
+				new GreisCommand(GreisCommandType.print, "p", "/par/log/b/sc/period") });
+			Assert.Equal(new[] { "10", "0.5" }, replies.Select(r => r.Reply.Trim()));
+		});
 	}
 }

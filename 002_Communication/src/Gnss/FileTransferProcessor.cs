@@ -54,12 +54,21 @@ namespace Communication.Gnss
 			}
 		}
 
-		public void CancelFileTransfer() => _xModem?.CancelFileTransfer();
+		/// <summary>
+		/// A cancel that comes before the XMODEM transfer has begun ends it at its first block.
+		/// </summary>
+		public void CancelFileTransfer()
+		{
+			Canceled = true;
+			_xModem?.CancelFileTransfer();
+		}
 
 		public IDisposable Subscribe(IObserver<IFileLoadStatus> observer) => FileMonitor.Subscribe(observer);
 
 		public void OnNext(int value)
 		{
+			if (Canceled)
+				_xModem?.CancelFileTransfer();
 			FileMonitor.Update(new FileLoadStatus { FileLoaded = value, FileLength = Length });
 		}
 
