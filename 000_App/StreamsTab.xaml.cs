@@ -8,7 +8,7 @@ using Controllers.Receiver;
 namespace App
 {
     /// <summary>
-    /// The receiver's data streams: epochs (satellites per system, position), the compass, levels and
+    /// The receiver's data streams: epochs (satellites per system, position, the last epoch as text), the compass, levels and
     /// gyro values, and a multi-antenna receiver's orientation at 1 or 10 Hz.
     /// </summary>
     public partial class StreamsTab : UserControl
@@ -39,6 +39,8 @@ namespace App
         private void StartEpochs(object sender, RoutedEventArgs e) => Run(r => r.StartEpoch());
 
         private void StopEpochs(object sender, RoutedEventArgs e) => Run(r => r.EpochStreamComplete());
+
+        private void ShowTotalEpoch(object sender, RoutedEventArgs e) => totalEpoch.Text = Receiver?.GetTotalEpoch();
 
         private void ReadCompassLevels(object sender, RoutedEventArgs e) => Run(r => r.CompassLevelsUpdate());
 
