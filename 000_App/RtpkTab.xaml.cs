@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -9,8 +10,9 @@ using NetInterfaces;
 namespace App
 {
     /// <summary>
-    /// The receiver's RTPK job: a file on the receiver is set as its input, processing runs until the
-    /// receiver is ready again, and the report it wrote is shown.
+    /// The receiver's RTPK job: a new input file is recorded on a log (started, stopped, continued), or a
+    /// file on the receiver is set as its input; processing runs until the receiver is ready again, and
+    /// the report it wrote is shown.
     /// </summary>
     public partial class RtpkTab : UserControl
     {
@@ -43,6 +45,40 @@ namespace App
                 UIUtilities.ShowErrorMessageBox(Rtpk.Processor.Error);
         }
 
+        private char Log => string.IsNullOrEmpty(log.Text) ? 'a' : log.Text[0];
+
+        /// <summary>
+        /// Records a new file of the given name on the log at the given interval; it becomes the RTPK file.
+        /// </summary>
+        private async void StartCollecting(object sender, RoutedEventArgs e)
+        {
+            if (!await Init()) return;
+            Rtpk.Collector.NewName = newName.Text;
+            Rtpk.Interval = double.Parse(interval.Text, CultureInfo.InvariantCulture);
+            if (await Rtpk.StartCollectingAsync(Receiver, Log) != OperationResult.Success)
+                UIUtilities.ShowErrorMessageBox(string.IsNullOrEmpty(Rtpk.Collector.Error) ? Rtpk.Processor.Error : Rtpk.Collector.Error);
+        }
+
+        private async void StopCollecting(object sender, RoutedEventArgs e)
+        {
+            if (!await Init()) return;
+            if (await Rtpk.StopCollectingAsync(Receiver, Log) != OperationResult.Success)
+                UIUtilities.ShowErrorMessageBox(Rtpk.Collector.Error);
+            await Rtpk.UpdateCollectorAsync(Receiver);
+        }
+
+        /// <summary>
+        /// Records on the log again into the collected file (made anew if it is gone).
+        /// </summary>
+        private async void ContinueCollecting(object sender, RoutedEventArgs e)
+        {
+            if (!await Init()) return;
+            Rtpk.Interval = double.Parse(interval.Text, CultureInfo.InvariantCulture);
+            if (await Rtpk.ContinueCollectingAsync(Receiver, Log) != OperationResult.Success)
+                UIUtilities.ShowErrorMessageBox(Rtpk.Collector.Error);
+            await Rtpk.UpdateCollectorAsync(Receiver);
+        }
+
         /// <summary>
         /// Starts the job on the set file (the receiver must be Ready), follows it to its end and shows its report.
         /// </summary>
@@ -57,6 +93,7 @@ namespace App
             }
             await Rtpk.StartUpdateAsync(Receiver);
             report.Text = await Rtpk.GetReportAsync(Receiver, Rtpk.Processor.CurReport);
+            await Rtpk.UpdateReportAsync(Receiver, Rtpk.Processor.CurReport);
         }
     }
 }

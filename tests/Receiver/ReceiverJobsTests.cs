@@ -191,6 +191,33 @@ namespace Tests.ReceiverJobs
 			Assert.Equal(55.7522, BitConverter.ToDouble(Convert.FromBase64String((string)report.BLH[0]), 0), 4);
 		}, 60);
 
+		/// <summary>
+		/// The RTPK tab's collecting: a new file recorded on a log, stopped, then continued into the same file.
+		/// </summary>
+		[Fact]
+		public void RtpkCollectingStartsStopsAndContinues() => _f.Run(async () =>
+		{
+			var rc = _f.Rc;
+			rc.CreateRtpkModel();
+			var rtpk = (RtpkViewModel)rc.RtpkViewModel;
+			await rtpk.InitAsync(rc);
+			rtpk.Collector.NewName = "col8.jps";
+			Assert.Equal(OperationResult.Success, await rtpk.StartCollectingAsync(rc, 'e'));
+			await Task.Delay(1500);
+			Assert.Equal(OperationResult.Success, await rtpk.StopCollectingAsync(rc, 'e'));
+			await rtpk.UpdateCollectorAsync(rc);
+			Assert.Equal(("col8.jps", false), (rtpk.Collector.CurrentName, rtpk.Collector.IsRecording));
+			var size = await rc.GetFileSizeAsync("col8.jps");
+			Assert.True(size > 0);
+
+			Assert.Equal(OperationResult.Success, await rtpk.ContinueCollectingAsync(rc, 'e'));
+			await Task.Delay(1500);
+			await rtpk.UpdateCollectorAsync(rc);
+			Assert.Equal(('e', true), (rtpk.Collector.CurrentPort, rtpk.Collector.IsRecording));
+			Assert.True(rtpk.Collector.Epochs >= 1 && await rc.GetFileSizeAsync("col8.jps") > size);
+			Assert.Equal(OperationResult.Success, await rtpk.StopCollectingAsync(rc, 'e'));
+		}, 60);
+
 		[Fact]
 		public void RealTimeLoggingWritesReportsAndConvertsFiles() => _f.Run(async () =>
 		{

@@ -129,13 +129,13 @@ namespace Controllers.Rtpk
         }
 
         /// <summary>
-        /// Ports is replaced only when the receiver reports a new port or a different file name for
-        /// a port. Replacing it raises IsRecording.
+        /// Ports is replaced only when the receiver reports a new port, a different file name for
+        /// a port or fewer ports. Replacing it raises IsRecording.
         /// </summary>
         public async Task UpdatePorts(IGnssViewModel model)
         {
             var newPorts = await model.GetRecordingAsync();
-            var isDiff = false;
+            var isDiff = newPorts.Count != Ports.Count;
             foreach (var kvp in newPorts)
             {
                 if (!Ports.ContainsKey(kvp.Key) || Ports[kvp.Key] != kvp.Value)
@@ -175,7 +175,7 @@ namespace Controllers.Rtpk
             await UpdatePorts(model);
             Epochs = await model.GetCurEpochAsync(CurrentPort); 
 
-            if (CurrentPort != 0 && !string.IsNullOrEmpty(Ports[CurrentPort]))
+            if (IsRecording && !string.IsNullOrEmpty(Ports[CurrentPort]))
             {
                 CurrentName = Ports[CurrentPort];
                 return;
