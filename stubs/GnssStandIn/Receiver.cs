@@ -1,5 +1,5 @@
 // Stand-in for a GNSS receiver: a device that can't be had here.
-// Its state (parameters, files, satellites, position, spectra) and the binary message output.
+// Its state (parameters, files, satellites, position, spectra) and the binary message output (GREIS, RTCM3 1006).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -289,11 +289,16 @@ namespace GnssStandIn
             });
         }
 
-        /// <summary>The messages of a log file: id and body without its checksum; stops at bytes that are no message.</summary>
+        /// <summary>The messages of a log file: id and body without its checksum; RTCM3 frames are passed over; stops at bytes that are no message.</summary>
         public static IEnumerable<(string Id, byte[] Body)> Messages(List<byte> f)
         {
             for (var i = 0; i + 5 <= f.Count;)
             {
+                if (f[i] == 0xD3)
+                {
+                    i += 6 + ((f[i + 1] & 3) << 8 | f[i + 2]);
+                    continue;
+                }
                 if (!int.TryParse(Encoding.ASCII.GetString(f.GetRange(i + 2, 3).ToArray()), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var n)
                     || n < 1 || i + 5 + n > f.Count) yield break;
                 yield return (Encoding.ASCII.GetString(f.GetRange(i, 2).ToArray()), f.GetRange(i + 5, n - 1).ToArray());
@@ -407,6 +412,33 @@ namespace GnssStandIn
             foreach (var s in subs.OrderBy(s => Array.IndexOf(Order, s.Id) < 0 ? Array.IndexOf(Order, "::") - 1 : Array.IndexOf(Order, s.Id)))
                 foreach (var m in Build(s.Id, ep))
                     o.Write(s.Wrap >= 0 ? Frame(s.Wrap, m) : m);
+            // The rover's RTCM3 output (/par/rtcm3/rover/out/port) follows each epoch on its port: 1006, the position.
+            if (Params.Get("/par/rtcm3/rover/out/port") == o.Name && subs.Any(s => s.Id == "~~")) o.Write(Rtcm3Position(ep));
+        }
+
+        /// <summary>RTCM3 1006 (station 0, GPS, GLONASS, Galileo; ECEF in 0.1 mm) in its frame: 0xD3, length, body, CRC-24Q.</summary>
+        public static byte[] Rtcm3Position(Epoch e)
+        {
+            var fields = new (long V, int N)[] { (1006, 12), (0, 12), (0, 6), (0b1110, 4), ((long)Math.Round(e.X * 1e4), 38), (0, 2),
+                ((long)Math.Round(e.Y * 1e4), 38), (0, 2), ((long)Math.Round(e.Z * 1e4), 38), (0, 16) };
+            var f = new byte[3 + 21 + 3];
+            f[0] = 0xD3;
+            f[2] = 21;
+            var bit = 24;
+            foreach (var (v, n) in fields)
+                for (var k = n - 1; k >= 0; k--, bit++)
+                    if ((v >> k & 1) != 0) f[bit / 8] |= (byte)(0x80 >> bit % 8);
+            uint crc = 0;
+            for (var i = 0; i < 24; i++)
+            {
+                crc ^= (uint)f[i] << 16;
+                for (var k = 0; k < 8; k++)
+                    crc = (crc & 0x800000) != 0 ? crc << 1 ^ 0x1864CFB : crc << 1;
+            }
+            f[24] = (byte)(crc >> 16);
+            f[25] = (byte)(crc >> 8);
+            f[26] = (byte)crc;
+            return f;
         }
 
         private void Loop()

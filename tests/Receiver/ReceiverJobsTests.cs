@@ -192,7 +192,7 @@ namespace Tests.ReceiverJobs
 		}, 60);
 
 		/// <summary>
-		/// The RTPK tab's collecting: a new file recorded on a log, stopped, then continued into the same file.
+		/// The RTPK tab's collecting: a new file recorded on a log, stopped, then continued into the same file, with RTCM3.
 		/// </summary>
 		[Fact]
 		public void RtpkCollectingStartsStopsAndContinues() => _f.Run(async () =>
@@ -216,6 +216,11 @@ namespace Tests.ReceiverJobs
 			Assert.Equal(('e', true), (rtpk.Collector.CurrentPort, rtpk.Collector.IsRecording));
 			Assert.True(rtpk.Collector.Epochs >= 1 && await rc.GetFileSizeAsync("col8.jps") > size);
 			Assert.Equal(OperationResult.Success, await rtpk.StopCollectingAsync(rc, 'e'));
+			// The file carries the rover's RTCM3 output: 1006 frames (0xD3, length 21, message number 0x3EE).
+			var dir = TempDir();
+			Assert.Equal("", await rc.StartDownloadFile(dir, "col8.jps", null));
+			var bytes = File.ReadAllBytes(Path.Combine(dir, "col8.jps"));
+			Assert.Contains(Enumerable.Range(0, bytes.Length - 5), i => bytes[i] == 0xD3 && bytes[i + 2] == 21 && bytes[i + 3] == 0x3E && bytes[i + 4] >> 4 == 0xE);
 		}, 60);
 
 		[Fact]
