@@ -274,9 +274,10 @@ namespace Tests.ReceiverJobs
 			var rc = _f.Rc;
 			await rc.RefreshFileList();
 			var cache = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), global::Controllers.Constants.AppPath, "Files", rc.Id);
-			rc.TelnerenFiles.Single(f => f.Name == "log0601a.jps").State = TelnerenFileState.Selected;
+			var file = rc.TelnerenFiles.Single(f => f.Name == "log0601a.jps");
+			file.State = TelnerenFileState.Selected;
 			await rc.StartDownload();
-			Assert.Equal(7260, new FileInfo(Path.Combine(cache, "log0601a.jps")).Length);
+			Assert.Equal(file.Size, new FileInfo(Path.Combine(cache, "log0601a.jps")).Length);
 
 			File.Delete(Path.Combine(cache, "log0601a.jps"));
 			foreach (var f in rc.TelnerenFiles.Where(f => f.Name.EndsWith("0601a.jps") || f.Name.EndsWith("0601b.jps")))
@@ -285,7 +286,7 @@ namespace Tests.ReceiverJobs
 			Assert.True(await Until(() => rc.CurrentTransferring == "base0601b.jps"));
 			rc.CancelAllFileCashing();
 			await download;
-			Assert.True(new FileInfo(Path.Combine(cache, "base0601b.jps")).Length < 21780);
+			Assert.True(new FileInfo(Path.Combine(cache, "base0601b.jps")).Length < rc.TelnerenFiles.Single(f => f.Name == "base0601b.jps").Size);
 			Assert.False(File.Exists(Path.Combine(cache, "log0601a.jps")));
 		}, 60);
 
