@@ -56,16 +56,18 @@ namespace Tests.Parameters
 			// MarkupBuilder reads the markup document's first node.
 			var cats = new XmlMarkupReader((XContainer)XDocument.Load(Res("ParamsMarkup.xml")).Nodes().First())
 				.GetCategories().Cast<Category>().ToList();
-			Assert.Equal(new[] { "Receiver", "Position", "Ports", "Sessions", "Terrastar" }, cats.Select(c => c.Name));
+			Assert.Equal(new[] { "Receiver", "Position", "Ports", "Sessions", "Terrastar", "TCP out" }, cats.Select(c => c.Name));
 			var items = cats.SelectMany(Items).ToList();
 			// A port output item's path is the port (PortOutput reads /par/out/dev/<port>:on).
 			foreach (var item in items.Where(i => i.Handler != "PortOut"))
 				Assert.Equal(item.Path, Find(tree, item.Path).Name);
-			// Every editor of GroupHandler is reached: serial ports, session jobs, Terrastar stations and beams, port
-			// outputs and the TCP clients; the check boxes (MarkupBuilder.BuildControl) of a boolean and a yes/no array.
-			Assert.Equal(new[] { "PortSer", "SessionsJobs", "TerrastarStationsHandler", "TerrastarBeamHandler" },
+			// Every editor of GroupHandler is reached: serial ports, list parameters, session jobs and commands, notes,
+			// Terrastar stations and beams, port outputs (the TCP out ports numbered from their first port by
+			// TCPO_Numbers) and the TCP clients; the check boxes (MarkupBuilder.BuildControl) of a boolean and a yes/no array.
+			Assert.Equal(new[] { "PortSer", "ListHandler", "SessionsJobs", "SessionsCmds", "Notes", "TerrastarStationsHandler", "TerrastarBeamHandler" },
 				cats.Skip(2).SelectMany(c => c.Items.OfType<Group>()).Select(g => g.Handler).Where(h => h != "DefaultHandler"));
-			Assert.Equal(new[] { "ser/a", "ser/b", "ser/c", "ser/d" }, items.Where(i => i.Handler == "PortOut").Select(i => i.Path));
+			Assert.Equal("TCPO_Numbers", cats.Last().Handler);
+			Assert.Equal(new[] { "ser/a", "ser/b", "ser/c", "ser/d", "tcpo/a", "tcpo/b" }, items.Where(i => i.Handler == "PortOut").Select(i => i.Path));
 			Assert.Equal("/par/net/tcp/port", items.Single(i => i.Handler == "TCPStatIP").Path);
 			Assert.Equal(("boolean", "y,n"), (Find(tree, "/par/dev/ser/a/rtscts").Type, Find(tree, "/par/dev/ser/a/rtscts").Values));
 			Assert.Contains("[0…6]", Find(tree, "/par/sess/days").Type);
@@ -89,12 +91,15 @@ namespace Tests.Parameters
 		[Fact]
 		public async Task StandInAnswersEveryParameterAndTakesThePositionWrite()
 		{
-			// The serial port and job editors read ports a to h and jobs 0 to 15 through the first one's parameters, the
-			// output editor each port's messages.
+			// The serial port, job and session command editors read ports a to h and jobs 0 to 15 through the first one's
+			// parameters, the notes editor notes 0 to 7 through note 1's, the output editor each port's messages and the
+			// TCP out tab its first port (TcpoControlContainer).
 			var names = Params(Tree()).Select(p => p.Name).Where(n => !n.Contains("[ID]"))
 				.SelectMany(n => n.Contains("/ser/a/") ? "abcdefgh".Select(c => n.Replace("/a/", "/" + c + "/"))
-					: n.Contains("/0") ? Enumerable.Range(0, 16).Select(j => n.Replace("/0", "/" + j)) : new[] { n })
-				.Concat("abcd".Select(c => "/par/out/dev/ser/" + c + ":on")).ToList();
+					: n.Contains("/0") ? Enumerable.Range(0, 16).Select(j => n.Replace("/0", "/" + j))
+					: n.StartsWith("/par/notes/") ? Enumerable.Range(0, 8).Select(j => n.Replace("/1", "/" + j)) : new[] { n })
+				.Concat(new[] { "ser/a", "ser/b", "ser/c", "ser/d", "tcpo/a", "tcpo/b" }.Select(c => "/par/out/dev/" + c + ":on")).ToList();
+			Assert.Contains("/par/net/tcpo/port", names);
 			using (var standIn = new StandIn(Receiver))
 			{
 				var session = new GnssSession(await CommunicationTests.OpenTcp(standIn.Port));
@@ -161,11 +166,14 @@ namespace Tests.Parameters
 						new GreisCommand(GreisCommandType.set, "s", "/par/lband/ter/str/1", "0012+0056"),
 						new GreisCommand(GreisCommandType.set, "r", "/par/dev/ser/h/rtscts", "y"),
 						new GreisCommand(GreisCommandType.set, "d", "/par/sess/days", "{n,y,y,y,y,y,n}"),
-						new GreisCommand(GreisCommandType.set, "a", "/par/sess/active/15", "y")
+						new GreisCommand(GreisCommandType.set, "a", "/par/sess/active/15", "y"),
+						new GreisCommand(GreisCommandType.set, "n", "/par/notes/7", "\"mast 2\""),
+						new GreisCommand(GreisCommandType.set, "f", "/par/dev/ser/h/oframe/mode", "period")
 					});
 					Assert.All(replies, r => Assert.True(r.Ok, r.Raw));
 					Assert.Equal(new[] { "0012+0056", "y", "{n,y,y,y,y,y,n}", "y" }, new[] { await Print("/par/lband/ter/str/1"),
 						await Print("/par/dev/ser/h/rtscts"), await Print("/par/sess/days"), await Print("/par/sess/stat/active/15") });
+					Assert.Equal(("\"mast 2\"", "period"), (await Print("/par/notes/7"), await Print("/par/dev/ser/h/oframe/mode")));
 				}
 			}
 		}
