@@ -21,8 +21,6 @@ namespace Tests.Modem
 	/// </summary>
 	public class ModemJobTests
 	{
-		private const string ModemExe = "stubs/ModemStandIn/bin/Debug/net48/ModemStandIn.exe";
-		private const string ReceiverExe = "stubs/GnssStandIn/bin/Debug/net48/GnssStandIn.exe";
 		private const string ServiceExe = "stubs/UpdateService/bin/Debug/net48/UpdateService.exe";
 
 		private static async Task<T> Until<T>(Func<T> get, int seconds = 40) where T : class
@@ -34,7 +32,7 @@ namespace Tests.Modem
 		private static void Run(string modemArgs, Func<MainViewModel, ModemViewModel, Task> body)
 		{
 			using (var loop = new UiLoop())
-			using (var standIn = new StandIn(ModemExe, modemArgs))
+			using (var standIn = new StandIn(ConnectionTests.Modem, modemArgs))
 				loop.Run(async () =>
 				{
 					var main = new MainViewModel();
@@ -158,7 +156,7 @@ namespace Tests.Modem
 			var data = Path.GetTempFileName();
 			File.WriteAllText(data, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/GnssStandIn/params.txt"))
 				.Replace("b/mode=uhf", "b/mode=off").Replace("b/state=uhf", "b/state=off").Replace("b/port=/dev/ser/d", "b/port=/dev/blt/b"));
-			using (var receiver = new StandIn(ReceiverExe, $"--data \"{data}\""))
+			using (var receiver = new StandIn(ConnectionTests.Receiver, $"--data \"{data}\""))
 				Run("", async (main, modem) =>
 				{
 					var _ = main.ConnectGnss(main.CommunicationViewModel.GetTcpPort("127.0.0.1", receiver.Port.ToString()));
