@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using Controllers;
 
 namespace App
@@ -26,6 +27,19 @@ namespace App
             if (TcpList.SelectedItem is IPort tcp) return tcp;
             return _model.CommunicationViewModel.GetTcpPort(Address.Text, PortNumber.Text, Password.Password, Raw.IsChecked == true);
         }
+
+        /// <summary>
+        /// A pick in one list drops the others' selection, and typing a host drops them all, so
+        /// SelectedPort returns what the user chose last.
+        /// </summary>
+        private void PortPicked(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.AddedItems.Count == 0) return;
+            foreach (var list in new[] { SerialList, UsbList, TcpList })
+                if (list != sender) list.SelectedItem = null;
+        }
+
+        private void HostTyped(object sender, RoutedEventArgs e) => SerialList.SelectedItem = UsbList.SelectedItem = TcpList.SelectedItem = null;
 
         private async void ConnectReceiver(object sender, RoutedEventArgs e) => await _model.ConnectGnss(SelectedPort());
 

@@ -69,7 +69,7 @@ namespace GnssSpectraControls
 
             double value;
             // The result is ignored; unparsable text, or a minus sign that these styles reject,
-            // sets the value to 0.
+            // sets the value to 0, which the chart draws no harmonic lines for.
             double.TryParse(tb.Text, System.Globalization.NumberStyles.AllowDecimalPoint,
                 System.Globalization.CultureInfo.InvariantCulture, out value);
 

@@ -529,7 +529,8 @@ namespace GnssSpectraControls
         #region Harmonics
         public void AddHarmonic(double harm, string description)
         {
-            if (_spectrumData == null) return;
+            // A harmonic of 0 or less adds no lines: its multiples never pass the band's top.
+            if (_spectrumData == null || harm <= 0) return;
             double min = _spectrumData.MinFreq;
             // The upper bound is the frequency one step past the last point. A negative step swaps
             // the bounds so that min < max.
