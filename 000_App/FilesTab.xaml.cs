@@ -56,8 +56,13 @@ namespace App
         private async void RefreshFiles(object sender, RoutedEventArgs e) => await Run(() => Task.FromResult(string.Empty));
 
         /// <summary>
-        /// Downloads the selected files one by one into the picked folder; the error of each file
-        /// that failed is shown.
+        /// Set by Cancel transfer: the download of the selected files ends with the file in progress.
+        /// </summary>
+        private bool _downloadCanceled;
+
+        /// <summary>
+        /// Downloads the selected files one by one into the picked folder, until cancelled; the
+        /// error of each file that failed is shown.
         /// </summary>
         private async void DownloadFiles(object sender, RoutedEventArgs e)
         {
@@ -65,10 +70,11 @@ namespace App
             if (Receiver == null || names.Length == 0) return;
             var folder = UIUtilities.GetSaveFolderPath();
             if (string.IsNullOrEmpty(folder)) return;
+            _downloadCanceled = false;
             await Run(async () =>
             {
                 var errors = "";
-                foreach (var name in names)
+                foreach (var name in names.TakeWhile(n => !_downloadCanceled))
                 {
                     var error = await Receiver.StartDownloadFile(folder, name, new TransferProgress(progress));
                     if (!string.IsNullOrEmpty(error)) errors += name + ": " + error + Environment.NewLine;
@@ -77,7 +83,11 @@ namespace App
             });
         }
 
-        private void CancelTransfer(object sender, RoutedEventArgs e) => Receiver?.CancelFileTransfer();
+        private void CancelTransfer(object sender, RoutedEventArgs e)
+        {
+            _downloadCanceled = true;
+            Receiver?.CancelFileTransfer();
+        }
 
         private async void UploadFile(object sender, RoutedEventArgs e)
         {

@@ -11,8 +11,8 @@ namespace App
 {
     /// <summary>
     /// The receiver's RTPK job: a new input file is recorded on a log (started, stopped, continued), or a
-    /// file on the receiver is set as its input; processing runs until the receiver is ready again, and
-    /// the report it wrote is shown.
+    /// file on the receiver is set as its input; processing runs until the receiver is ready again or the
+    /// user stops following it, and the report it wrote is shown.
     /// </summary>
     public partial class RtpkTab : UserControl
     {
@@ -80,7 +80,8 @@ namespace App
         }
 
         /// <summary>
-        /// Starts the job on the set file (the receiver must be Ready), follows it to its end and shows its report.
+        /// Starts the job on the set file (the receiver must be Ready), follows it to its end (or until
+        /// Stop processing) and shows its report.
         /// </summary>
         private async void StartProcessing(object sender, RoutedEventArgs e)
         {
@@ -95,5 +96,10 @@ namespace App
             report.Text = await Rtpk.GetReportAsync(Receiver, Rtpk.Processor.CurReport);
             await Rtpk.UpdateReportAsync(Receiver, Rtpk.Processor.CurReport);
         }
+
+        /// <summary>
+        /// Stops following the job (one that ended in an error, with no data or full, keeps it polling), so its report is shown.
+        /// </summary>
+        private void StopProcessing(object sender, RoutedEventArgs e) => Rtpk?.StopUpdate();
     }
 }

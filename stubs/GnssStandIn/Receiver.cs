@@ -325,7 +325,7 @@ namespace GnssStandIn
         #region output
 
         /// <summary>
-        /// Parses an em/dm message list such as "telneren/{RD,SI:{1,,-2}}:{,,-1}", "telneren/RT:{0.1,,-1}" or "def:1":
+        /// Parses an em/dm message list such as "telneren/{RD,SI:{1,,-2}}:{,,-1}", "telneren/RT:{0.1,,-1}", "def:1" or "/msg/usr/0":
         /// options {period,phase,-N} apply to the item they follow and to everything inside it.
         /// </summary>
         public List<Sub> ParseMsgs(string spec, double period = 0, int wrap = -1)
@@ -348,6 +348,8 @@ namespace GnssStandIn
                 var slash = IndexTop(item, '/');
                 if (slash >= 0 && (item.StartsWith("telneren/") || item.StartsWith("jps/"))) item = item.Substring(slash + 1);
                 if (item.StartsWith("{")) res.AddRange(ParseMsgs(item.Substring(1, item.Length - 2), p, w));
+                else if (item.StartsWith("/msg/")) // a message set of the receiver's: its messages, each at its own rate
+                    res.AddRange(ParseMsgs(string.Join(",", Params.Flat(item).Skip(1).Where(l => l != "}").Select(l => l.Replace("={", ":{"))), p, w));
                 else if (item == "def") res.AddRange(DefSet.Select(id => new Sub { Id = id, PeriodMs = Math.Max(10, (long)(p * 1000)), Wrap = w }));
                 else if (item.Length > 0)
                     res.Add(new Sub { Id = item == "RT" ? "~~" : item == "ET" ? "::" : item, PeriodMs = Math.Max(10, (long)(p * 1000)), Wrap = w });

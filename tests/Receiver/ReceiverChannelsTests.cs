@@ -68,6 +68,28 @@ namespace Tests.ReceiverJobs
 				});
 		}
 
+		/// <summary>
+		/// Issue 24: a set stored for a port is output on it when the user disconnects the receiver; a cleared one is not.
+		/// </summary>
+		[Fact]
+		public void StoredSetIsOutputOnDisconnect()
+		{
+			using (var f = new ReceiverFixture())
+				f.Run(async () =>
+				{
+					var rc = f.Rc;
+					rc.StoreDefferMsgSet("dev/ser/c", rc.PortsOut.PredifSets[3]);
+					rc.StoreDefferMsgSet("dev/ser/d", rc.PortsOut.PredifSets[0]);
+					rc.ClearDefferMsgSet("dev/ser/c");
+					await rc.DisconnectAsync();
+					_ = f.Main.ConnectGnss(new TcpPort { Address = "127.0.0.1", Port = f.StandIn.Port.ToString() });
+					Assert.True(await Until(() => f.Rc.IsActive));
+					Assert.Equal("", await f.Rc.RefreshPorts());
+					Assert.Equal(12, f.Rc.Ports.Single(p => p.Name == "dev/ser/d").Messages.Count);
+					Assert.Empty(f.Rc.Ports.Where(p => p.Name == "dev/ser/c").SelectMany(p => p.Messages));
+				});
+		}
+
 		private sealed class OnProgress : IObserver<IFileLoadStatus>
 		{
 			public Action Then;

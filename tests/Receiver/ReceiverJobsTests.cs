@@ -194,6 +194,29 @@ namespace Tests.ReceiverJobs
 		}, 60);
 
 		/// <summary>
+		/// Issue 24: a run whose input is gone ends in an error, which keeps the job polling until Stop processing.
+		/// </summary>
+		[Fact]
+		public void RtpkRunEndingInErrorIsStopped() => _f.Run(async () =>
+		{
+			var rc = _f.Rc;
+			rc.CreateRtpkModel();
+			var rtpk = (RtpkViewModel)rc.RtpkViewModel;
+			var path = Path.Combine(TempDir(), "gone.bin");
+			File.WriteAllBytes(path, new byte[16]);
+			Assert.Equal(OperationResult.Success, await rc.StartUploadFile(path, "gone8.jps", null));
+			Assert.Equal(OperationResult.Success, await rtpk.Processor.SetRtpkFileAsync(rc, "gone8.jps"));
+			Assert.True(await rc.DeleteFile("gone8.jps"));
+			Assert.Equal(OperationResult.Success, await rtpk.StartProcessingAsync(rc));
+			var update = rtpk.StartUpdateAsync(rc);
+			Assert.True(await Until(() => rtpk.Processor.RtpkStatus.State == RtpkState.Error));
+			await Task.Delay(1500);
+			Assert.False(update.IsCompleted);
+			rtpk.StopUpdate();
+			Assert.Same(update, await Task.WhenAny(update, Task.Delay(3000)));
+		});
+
+		/// <summary>
 		/// The RTPK tab's collecting: a new file recorded on a log, stopped, then continued into the same file, with RTCM3.
 		/// </summary>
 		[Fact]

@@ -1359,6 +1359,10 @@ namespace Controllers.Receiver
         {
             if (_rcModel == null)
                 return;
+            // The sets stored for ports (cleared ones are gone) are output on them as the first channel closes.
+            var em = Ports.Where(p => p.DelayMsgSet != null).SelectMany(p => p.DelayMsgSet.BuildEm("/" + p.Name)).ToArray();
+            if (em.Length > 0 && Sessions.Length > 0)
+                _rcModel.SetBeforeCloseCommands(Sessions[0].Uuid, em);
             // Locked channels are out of the pool: they are closed first (a transfer is cancelled), then
             // the pooled ones.
             CancelFileTransfer();
