@@ -42,23 +42,20 @@ namespace Communication
 
             string newbuffer = string.Empty;
 
+            string chunk = string.Empty;
+
             lock (_locker)
             {
                 newbuffer = buffer + Encoding.UTF8.GetString(data);
-            }
 
-            string chunk = string.Empty;
+                int index = newbuffer.Length - 1;
+                var n = newbuffer.LastIndexOfAny(TerminateSymbols, index);
 
-            int index = newbuffer.Length - 1;
-            var n = newbuffer.LastIndexOfAny(TerminateSymbols, index);
+                if(n >= 0)
+                {
+                    chunk = newbuffer.Substring(0, n + 1);
+                }
 
-            if(n >= 0)
-            {
-                chunk = newbuffer.Substring(0, n + 1);
-            }
-
-            lock (_locker)
-            {
                 buffer = newbuffer.Substring(n + 1);
             }
 
