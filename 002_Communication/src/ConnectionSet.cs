@@ -80,7 +80,7 @@ namespace Communication
 
 		public override EditedSettings CopySettings()
 		{
-			return CopySettingProperties(new ConnectionSet()) as ConnectionSet;
+			return CopySettingProperties((ConnectionSet)System.Activator.CreateInstance(GetType())) as ConnectionSet;
 		}
 
 		/// <summary>
