@@ -108,6 +108,11 @@ namespace Communication
 				return "Login timed out";
 			}
 
+			if (result.Answer.Contains("Login incorrect"))
+			{
+				return "Login incorrect";
+			}
+
 			if (result.Answer.Contains("root@jlink:~#"))
 			{
 				Lte = true;
