@@ -62,7 +62,7 @@ namespace Communication.Radio
             Commands[ModemCommands.JLinkRouteToSerMapSet] = new ModemCommand { Command = Constants.JLink3GRouteToSerMapSet, ValidAnswer = RebootJLinkAnswer, AnswerOk = "Starting kernel ...", Timeout = 60000 };
             // Boot sends nothing and only waits up to 120 s for the unit to reach a login or
             // password prompt after a restart.
-            Commands[ModemCommands.Boot] = new ModemCommand { Command = string.Empty, AnswerOk = "\r\n", ValidAnswer = ValidLoginAnswer, Timeout = 120000 };  
+            Commands[ModemCommands.Boot] = new ModemCommand { Command = string.Empty, AnswerOk = "\r\n", ValidAnswer = ValidRootAnswer, Timeout = 120000 };  
         }
         #endregion
         #region Overrides
