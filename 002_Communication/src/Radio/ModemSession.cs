@@ -783,7 +783,12 @@ namespace Communication.Radio
             var answer = await GetParam(ModemCommands.Info);
 
             if (string.IsNullOrEmpty(answer))
+            {
+                await CmdModeOff();
+                RestoreCommander();
+                await RestoreRoute();
                 return;
+            }
             Info = Commander.ParseInfo(answer);
 
             uint id;
@@ -881,13 +886,23 @@ namespace Communication.Radio
             var jMap = await GetParam(ModemCommands.JLinkRouterMap);
             var jDict = Commander.ParseDict(jMap);
             
-            if (jDict["uhf_src"] != "Enable")
+            bool routeSer;
+            bool routeBt;
+            try
+            {
+                if (jDict["uhf_src"] != "Enable")
+                {
+                    DataInterface = DataInterface.None;
+                    return;
+                }
+                routeSer = jDict["uhf_ser_dst"] == "Enable";
+                routeBt = jDict["uhf_bt_dst"] == "Enable";
+            }
+            catch (KeyNotFoundException)
             {
                 DataInterface = DataInterface.None;
                 return;
             }
-            var routeSer = jDict["uhf_ser_dst"] == "Enable";
-            var routeBt = jDict["uhf_bt_dst"] == "Enable";
            
             var jAdv = await GetParam(ModemCommands.JLinkAdvsetup);
             var cmdDict = Commander.ParseDict(jAdv);
