@@ -145,9 +145,9 @@ namespace Communication.Transport
         /// <param name="bytes">Массив байт для отправки</param>
         public override void SendBytes(byte[] bytes)
         {
-            // This throws NullReferenceException if the port was never opened, because _comPort is
+            // Nothing is sent if the port was never opened, because _comPort is
             // only assigned by OpenComPort.
-            if (!_comPort.IsOpen)
+            if (_comPort == null || !_comPort.IsOpen)
             {
                 return;
             }
