@@ -166,6 +166,7 @@ namespace Communication.Transport
         {
             if (_disposed)
             {
+                _taskCompletion.TrySetCanceled();
                 return;
             }
             var syncObj = (SyncObjT)iResult.AsyncState;
@@ -435,7 +436,7 @@ namespace Communication.Transport
             // with a 32-byte buffer reads only 32 bytes.
             var bufferLen = Math.Min(pBuffer, descriptorLen);
 
-            var pParamBuffer = Marshal.AllocHGlobal(bufferLen);
+            var pParamBuffer = Marshal.AllocHGlobal(pBuffer);
             Marshal.StructureToPtr(buf, pParamBuffer, false);
 
             if (!UsbNativeUtilities.DeviceIoControl(_usbIoFileWrite.DangerousGetHandle(), iocontrolCode,
