@@ -21,9 +21,10 @@ namespace Controllers.Connections
                 mainModel.AddTerminalViewModel(terminalModel);
                 channel.Session = session;
                 // The wait ends when any of the session's tasks finishes. After that, the view
-                // model is finished.
-                await Task.WhenAny(session.StartAsync());
+                // model is finished, and a task that failed puts the channel in the error state.
+                var finished = await Task.WhenAny(session.StartAsync());
                 terminalModel.Finish();
+                await finished;
             }
             catch (Exception e)
             {
