@@ -647,7 +647,7 @@ namespace Controllers.GnssModem
 
             await RefreshPairPortAndStateAsync();
 
-            if (!PairDriverState.ModemMode.Contains("off"))
+            if (!(PairDriverState.ModemMode?.Contains("off") ?? false))
             {
                 return string.Format(CultureInfo.CurrentUICulture, Resources.ModemModeError, PairDriver);
             }
@@ -864,6 +864,7 @@ namespace Controllers.GnssModem
             catch (Exception ex)
             {
                 Logger.TraceError(ex);
+                return ex.Message;
             }
             return string.Empty;
         }
