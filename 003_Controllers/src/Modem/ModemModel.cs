@@ -187,7 +187,7 @@ namespace Controllers.Modem
             await _session.SetRouteToCurPort();
             var proccessor = new FwLoadProcessor(_session, new McuModemCommander());
             res = await FwUpdate(path, proccessor, observer);
-            if (Session.IsBlt) return true;
+            if (res && Session.IsBlt) return res;
             await _session.RestoreRoute();
             await _session.CmdModeOff();
             await _session.CmdModeOn();
