@@ -381,10 +381,10 @@ namespace Controllers
                 if (string.IsNullOrEmpty(outputFile)) { break; }
                 var commandLine = _job.RinexSettings.CommandLine;
                 // The output directory is added only when the job's own command line has no -o=.
-                // For job path C:\Data this appends " -o=C:\Data\Rin".
+                // For job path C:\Data this appends " -o="C:\Data\Rin"".
                 if (!commandLine.Contains("-o="))
                 {
-                    commandLine = commandLine + " -o=" + _job.Path + "\\Rin";
+                    commandLine = commandLine + " -o=\"" + _job.Path + "\\Rin\"";
                 }
                 try
                 {
@@ -393,7 +393,7 @@ namespace Controllers
                     var convertProcessStartInfo = new ProcessStartInfo
                     {
                         FileName = convertorPath,
-                        Arguments = outputFile + " -v=" + _job.RinexSettings.RinexVersion + " " + commandLine,
+                        Arguments = "\"" + outputFile + "\" -v=" + _job.RinexSettings.RinexVersion + " " + commandLine,
                         RedirectStandardError = false,
                         RedirectStandardOutput = false,
                         WindowStyle = ProcessWindowStyle.Normal,
@@ -533,9 +533,9 @@ namespace Controllers
                         }
                         _rinexConvertQueue.Enqueue(Path.Combine(_job.Path, infph.Trim('~').Trim() + ".telneren"));
                     }
-                    // Counter is 0 after the first close, so with FileCount 3 Stop runs on the
-                    // fourth close.
-                    if ((_job.FileCount > 0) && (Counter >= _job.FileCount))
+                    // CounterForState is 1 after the first close, so with FileCount 3 Stop runs on
+                    // the third close.
+                    if ((_job.FileCount > 0) && (CounterForState >= _job.FileCount))
                     {
                         Stop();
                     }
