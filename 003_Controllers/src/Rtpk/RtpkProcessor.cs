@@ -118,7 +118,9 @@ namespace Controllers.Rtpk
             
             ClearStatus();
             _jobNumber = await GetRtpkJobAsync(model);
-            await SetRtpkJobAsync(model, _jobNumber);
+            Error = await SetRtpkJobAsync(model, _jobNumber);
+            if (!string.IsNullOrEmpty(Error))
+                return OperationResult.Fail;
             RtpkStatus = await GetRtpkStatusAsync(model);
             return OperationResult.Success;
         }
