@@ -89,7 +89,7 @@ namespace Controllers
       if (argument == Constants.RTPrefix && !string.IsNullOrEmpty(Prefics))
         return string.Format(CultureInfo.InvariantCulture, "{0} {1}", Constants.RTPrefix, Prefics);
       if (argument == Constants.RTRinex && Rinex)
-        return string.Empty;
+        return string.Format(CultureInfo.InvariantCulture, "{0} {1}", Constants.RTRinex, GetRinexString());
       if (argument == Constants.RTTimeout && MessagesTimeout > 0)
         return string.Format(CultureInfo.InvariantCulture, "{0} {1}", Constants.RTTimeout, MessagesTimeout * 1000);
       if (argument == Constants.RTTimespan && Period > 0)
