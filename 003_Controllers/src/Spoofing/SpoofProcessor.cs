@@ -219,7 +219,7 @@ namespace Controllers.Spoofing
 
         /// <summary>
         /// Expired when no message arrives within ExpiredTimeSpan (10 s) of linking while still
-        /// waiting. Also expired when, while linked, the last message is older than that.
+        /// waiting. Also expired when, while linked and no longer waiting, the last message is older than that.
         /// </summary>
         public override bool IsExpired
         {
@@ -227,7 +227,7 @@ namespace Controllers.Spoofing
             {
                 if (IsWaiting && (DateTime.Now - _started) > ExpiredTimeSpan)
                     return true;
-                if (IsLinked && (DateTime.Now - LastMessage) > ExpiredTimeSpan)
+                if (!IsWaiting && IsLinked && (DateTime.Now - LastMessage) > ExpiredTimeSpan)
                     return true;
                 return false;
             }
