@@ -41,7 +41,7 @@ namespace ModemControls
                 if (cmd != null)
                 {
                     string keyStr = key.ToString();
-                    CommandManager.RegisterClassCommandBinding(this.GetType(), new CommandBinding(cmd, async (s, e) => { await this.Execute(keyStr, e.OriginalSource, e); }, (s, e) => { e.CanExecute = true; }));
+                    this.CommandBindings.Add(new CommandBinding(cmd, async (s, e) => { await this.Execute(keyStr, e.OriginalSource, e); }, (s, e) => { e.CanExecute = true; }));
                 }
             }
 
