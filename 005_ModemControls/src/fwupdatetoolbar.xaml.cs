@@ -40,12 +40,12 @@ namespace ModemControls
             // registring commands
             foreach (object key in Resources.Keys)
             {
-                // Each RoutedCommand resource gets a class binding. Its key string is the case
-                // label in Execute, so renaming a key in XAML needs the matching case renamed.
+                // Each RoutedCommand resource gets a binding on this toolbar. Its key string is the
+                // case label in Execute, so renaming a key in XAML needs the matching case renamed.
                 var command = Resources[key] as RoutedCommand;
                 if (command == null) continue;
                 var keyStr = key.ToString();
-                CommandManager.RegisterClassCommandBinding(GetType(),
+                CommandBindings.Add(
                     new CommandBinding(command, async (s, e) => await Execute(keyStr),
                         (s, e) =>
                         {
@@ -242,6 +242,7 @@ namespace ModemControls
             {
                 Logger.TraceError(exc);
                 UIUtilities.ShowErrorMessageBox(exc.Message);
+                return false;
             }
 
             return true;
