@@ -35,8 +35,8 @@ namespace Utilities
                 coordinates.Ellipsoid
                 );
 
-            // The returned point uses the default ellipsoid, not the ellipsoid of the input.
-            return new Cartesian { X = coordinates.X + dX, Y = coordinates.Y + dY, Z = coordinates.Z + dZ };
+            // The returned point keeps the ellipsoid of the input.
+            return new Cartesian { X = coordinates.X + dX, Y = coordinates.Y + dY, Z = coordinates.Z + dZ, Ellipsoid = coordinates.Ellipsoid };
         }
 
         public static Cartesian DeductOffsetsFromCartesian(Cartesian coordinates, ENU offsets)
@@ -59,7 +59,7 @@ namespace Utilities
 
             // Uses the local frame at the starting point, so add then deduct only round-trips
             // approximately.
-            return new Cartesian { X = coordinates.X - dX, Y = coordinates.Y - dY, Z = coordinates.Z - dZ };
+            return new Cartesian { X = coordinates.X - dX, Y = coordinates.Y - dY, Z = coordinates.Z - dZ, Ellipsoid = coordinates.Ellipsoid };
         }
 
         public static Geodetic AddOffsetsToGeodetic(Geodetic coordinates, ENU offsets)
@@ -79,15 +79,19 @@ namespace Utilities
                 coordinates.Ellipsoid.SemiMajorAxis, coordinates.Ellipsoid.Flattening);
 
             var FinalCoords = AddOffsetsToCartesian(
-                new Cartesian {X = X1, Y = Y1, Z = Z1}, offsets);
+                new Cartesian {X = X1, Y = Y1, Z = Z1, Ellipsoid = coordinates.Ellipsoid}, offsets);
 
             double bRads, lRads, h;
 
             Transformation.XYZtoBLH(FinalCoords.X, FinalCoords.Y, FinalCoords.Z, 
                 out bRads, out lRads, out h, coordinates.Ellipsoid.SemiMajorAxis, coordinates.Ellipsoid.Flattening);
 
-            // The result keeps the default ellipsoid and a null EllipsoidString.
-            return new Geodetic(bRads, lRads, h);
+            // The result keeps the ellipsoid and EllipsoidString of the input.
+            return new Geodetic(bRads, lRads, h)
+            {
+                Ellipsoid = coordinates.Ellipsoid,
+                EllipsoidString = coordinates.EllipsoidString
+            };
         }
 
         public static Geodetic DeductOffsetsFromGeodetic(Geodetic coordinates, ENU offsets)
@@ -105,14 +109,18 @@ namespace Utilities
                 coordinates.Ellipsoid.SemiMajorAxis, coordinates.Ellipsoid.Flattening);
 
             var FinalCoords = DeductOffsetsFromCartesian(
-                new Cartesian { X = X1, Y = Y1, Z = Z1 }, offsets);
+                new Cartesian { X = X1, Y = Y1, Z = Z1, Ellipsoid = coordinates.Ellipsoid }, offsets);
 
             double bRads, lRads, h;
 
             Transformation.XYZtoBLH(FinalCoords.X, FinalCoords.Y, FinalCoords.Z,
                 out bRads, out lRads, out h, coordinates.Ellipsoid.SemiMajorAxis, coordinates.Ellipsoid.Flattening);
 
-            return new Geodetic(bRads, lRads, h);
+            return new Geodetic(bRads, lRads, h)
+            {
+                Ellipsoid = coordinates.Ellipsoid,
+                EllipsoidString = coordinates.EllipsoidString
+            };
         }
 
 
