@@ -641,8 +641,8 @@ namespace Utilities
             }
 
             var fields = new List<FieldValue>();
-            // Any exception from reflection, ToString or XML conversion ends the walk. The fields
-            // collected up to that point are still returned, so a partial array is possible.
+            // Any exception from reflection, ToString or XML conversion ends the walk. It is
+            // rethrown as a DravirixNetException, so no partial array is returned.
             try
             {
                 foreach (PropertyInfo property in obj.GetType().GetProperties())
@@ -680,7 +680,7 @@ namespace Utilities
                             if (property.PropertyType.GetCustomAttributes(typeof(DbObject), true).Length > 0)
                             {
                                 // A nested DbObject property that is null reaches the null check
-                                // of the recursive call. That exception is caught below, so the
+                                // of the recursive call. That exception is rethrown below, so the
                                 // walk stops there.
                                 fields.AddRange(GetDbFieldsFromProperties(value));
                             }
@@ -692,9 +692,12 @@ namespace Utilities
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exc)
             {
-                // ignored due to reflections can raise expections!
+                // reflection can raise exceptions; report them to the caller
+                throw new DravirixNetException(
+                    string.Format(
+                        CultureInfo.CurrentCulture, "Reading Db fields of {0} failed.", obj.GetType().FullName), exc);
             }
 
             return fields.ToArray();
