@@ -132,8 +132,8 @@ namespace Utilities
                     gpsData.GeoidHeightMeters = char.Parse(data[12]);
                 if (data.Length > 13 && !string.IsNullOrEmpty(data[13]))
                     gpsData.Age = double.Parse(data[13], CultureInfo.InvariantCulture);
-                if (data.Length > 15 && !string.IsNullOrEmpty(data[15]))
-                    gpsData.Diff = int.Parse(data[14], CultureInfo.InvariantCulture);
+                if (data.Length > 14 && !string.IsNullOrEmpty(data[14].Split('*')[0]))
+                    gpsData.Diff = int.Parse(data[14].Split('*')[0], CultureInfo.InvariantCulture);
                 
                 return gpsData;
             } 
