@@ -11,19 +11,20 @@ namespace Utilities
     /// </summary>
     public class Observable<T> : IObservable<T>
     {
-        private readonly object _locker = new object();
+        private readonly object _locker;
         private List<IObserver<T>> observers;
 
         public Observable()
         {
             observers = new List<IObserver<T>>();
+            _locker = observers;
         }
 
         public void Notify(T obj)
         {
             lock (_locker)
             {
-                foreach (var observer in observers)
+                foreach (var observer in observers.ToList())
                     observer.OnNext(obj);
             }
         }
@@ -32,7 +33,7 @@ namespace Utilities
         {
             lock (_locker)
             {
-                foreach (var observer in observers)
+                foreach (var observer in observers.ToList())
                     observer.OnError(ex);
             }
         }
@@ -62,7 +63,6 @@ namespace Utilities
 
         private class Unsubscriber : IDisposable
         {
-            private readonly object _locker = new object();
             private List<IObserver<T>> _observers;
             private readonly IObserver<T> _observer;
 
@@ -74,7 +74,7 @@ namespace Utilities
 
             public void Dispose()
             {
-                lock (_locker)
+                lock (_observers)
                 {
                     if (_observer != null && _observers.Contains(_observer))
                         _observers.Remove(_observer);
