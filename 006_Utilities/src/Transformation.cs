@@ -36,10 +36,10 @@ namespace Utilities
             // the semi-minor axis a·sqrt(1 - e²).
             if (Math.Abs(r - 0.0) < EPSILON)
             {
-                b = Math.Acos(0.0);
+                b = Dsign(Math.Acos(0.0), z);
 
                 double asq = a*Math.Sqrt(flat);
-                h = z - asq;
+                h = Math.Abs(z) - asq;
 
                 return;
             }
@@ -239,7 +239,11 @@ namespace Utilities
 
         public static void XYZtoBLHAccurate(double x, double y, double z, out double b, out double l, out double h, double a, double flattening)
         {
-            Geod(Math.Sqrt(x*x + y*y), z, out b, out h, a, flattening);
+            if (!Geod(Math.Sqrt(x*x + y*y), z, out b, out h, a, flattening))
+            {
+                XYZtoBLH(x, y, z, out b, out l, out h, a, flattening);
+                return;
+            }
             l = Math.Atan2(y, x);
         }
 
