@@ -142,7 +142,7 @@ namespace Utilities
             // modern processors
             byte[] guidBytes = Guid.ToByteArray();
             return (ulong)(guidBytes[8] + ((ulong)guidBytes[9] << 8) + ((ulong)guidBytes[10] << 16) +
-                ((ulong)guidBytes[12] << 24) + ((ulong)guidBytes[13] << 32) + ((ulong)guidBytes[13] << 40) +
+                ((ulong)guidBytes[11] << 24) + ((ulong)guidBytes[12] << 32) + ((ulong)guidBytes[13] << 40) +
                 ((ulong)guidBytes[14] << 48) + ((ulong)guidBytes[15] << 56));
         }
 
