@@ -30,7 +30,10 @@ namespace Gnss
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return (CorrectionSet.GetHashCode() * 397) ^ Freq;
+            }
         }
     }
 }
