@@ -43,7 +43,7 @@ namespace Gnss.Calib
                 // 1.
                 return (Result && MatrixParams != null &&
                         MatrixParams.All(f => Math.Abs(f - 0) > float.Epsilon) &&
-                        MatrixParams.Count(f => Math.Abs(f - 1) == float.Epsilon) <= 1);
+                        MatrixParams.Count(f => Math.Abs(f - 1) <= float.Epsilon) <= 1);
             }
         }
 
@@ -59,8 +59,8 @@ namespace Gnss.Calib
                 return new Dictionary<string, string>
                 {
                     {"result", Result ? "Passed" : "Failed"},
-                    {"matrix", string.Join(" ", MatrixParams)},
-                    {"offsets", string.Join(" ", OffsetsParams) },
+                    {"matrix", string.Join(" ", MatrixParams ?? new float[0])},
+                    {"offsets", string.Join(" ", OffsetsParams ?? new float[0]) },
                     {"m", MagnitudeParams.ToString()}
                 };
             }
