@@ -665,7 +665,7 @@ namespace Gnss
                 replies = await SendParamPackAsync(commands);
                 foreach (var cur in resCur.Where(r => r.Ok && r.Reply.Trim().Trim('"').Replace(":", string.Empty).ToLower() == address.ToLower()))
                 {
-                    foreach (var chan in replies.Where(r => r.Ok && r.Reply.Trim().Trim('"').ToLower() == address.ToLower()))
+                    foreach (var chan in replies.Where(r => r.Ok && r.Reply.Trim().Trim('"').Replace(":", string.Empty).ToLower() == address.ToLower()))
                     {
                         return cur.Comment;
                     }
@@ -864,7 +864,8 @@ namespace Gnss
                 else
                 {
                     var f = RcUtils.AddFileAttr(r.Reply, r.Comment);
-                    TelnerenFiles.Add(f);
+                    if (f != null)
+                        TelnerenFiles.Add(f);
                 }
             }
         }
