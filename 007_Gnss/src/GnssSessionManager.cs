@@ -62,6 +62,7 @@ namespace Gnss
         private IDisposable _sessionSubscriber;
 
         private readonly TaskSortHelper _sortHelper = new TaskSortHelper();
+        private readonly object _taskQueueLock = new object();
 
         #region Methods
 
@@ -150,26 +151,29 @@ namespace Gnss
             // Every task shares the manager's helper, so later SetTaskPriority calls affect tasks
             // that are already queued.
             task.SortHelper = _sortHelper;
-            if (TaskQueue.IsEmpty || task.IsMinPriority)
+            lock (_taskQueueLock)
             {
-                // Queue가 비어있거나 작업의 우선순위가 가장 낮으면 큐의 마지막위치에 추가
-                TaskQueue.Enqueue(task);
-            }
-            else
-            {
-                // Queue가 비어있지 않고, 추가되는 작업의 우선순위가 가장 낮지 않을 때.
-                var taskList = TaskQueue.ToArray();
-                // The queue is re-sorted only when some queued task has a smaller numeric
-                // priority. For queued priorities 1 and 1, a new 2 is sorted in, while a new 1 is
-                // appended, keeping arrival order among equals.
-                if (taskList.Any(t => (int)t.Priority < (int)task.Priority))
+                if (TaskQueue.IsEmpty || task.IsMinPriority)
                 {
-                    // 우선순위 세션을 적용한 대기목록에 기존 목록을 복사하고 추가된 아이템을 삽입
-                    TaskQueue = AddQueueItem(task, taskList);
+                    // Queue가 비어있거나 작업의 우선순위가 가장 낮으면 큐의 마지막위치에 추가
+                    TaskQueue.Enqueue(task);
                 }
                 else
                 {
-                    TaskQueue.Enqueue(task);
+                    // Queue가 비어있지 않고, 추가되는 작업의 우선순위가 가장 낮지 않을 때.
+                    var taskList = TaskQueue.ToArray();
+                    // The queue is re-sorted only when some queued task has a smaller numeric
+                    // priority. For queued priorities 1 and 1, a new 2 is sorted in, while a new 1
+                    // is appended, keeping arrival order among equals.
+                    if (taskList.Any(t => (int)t.Priority < (int)task.Priority))
+                    {
+                        // 우선순위 세션을 적용한 대기목록에 기존 목록을 복사하고 추가된 아이템을 삽입
+                        TaskQueue = AddQueueItem(task, taskList);
+                    }
+                    else
+                    {
+                        TaskQueue.Enqueue(task);
+                    }
                 }
             }
 
@@ -213,7 +217,14 @@ namespace Gnss
 
             // At most one session and task pair is assigned per call. AddSession and AddTask each
             // trigger one attempt.
-            if (SessionQueue.TryDequeue(out var freeSession) && TaskQueue.TryDequeue(out var taskItem))
+            IGnssSession freeSession;
+            IGnssTask taskItem = null;
+            bool assigned;
+            lock (_taskQueueLock)
+            {
+                assigned = SessionQueue.TryDequeue(out freeSession) && TaskQueue.TryDequeue(out taskItem);
+            }
+            if (assigned)
             {
                 await ApplyTask(freeSession, taskItem);
             }
@@ -235,6 +246,8 @@ namespace Gnss
 
             _sessionMonitor.Notify(SessionInfo);
 
+            var wasLocked = !CurrentTasks.Contains(removedTask);
+
             // The bag is rebuilt without the finished task, so the session counts as busy until
             // the task's own ApplyTask returns.
             CurrentTasks = new ConcurrentBag<IGnssTask>(CurrentTasks.Except(new[] { removedTask }));
@@ -246,7 +259,7 @@ namespace Gnss
                 // 실행 취소된 작업의 세션은 재사용 되지 않음.
                 freeSession.Close();
             }
-            else if (!removedTask.TaskCompletion.Task.IsFaulted)
+            else if (!removedTask.TaskCompletion.Task.IsFaulted && !wasLocked)
             {
                 // 실행 취소되거나 에러가 발생한 작업이 아닌경우 작업 완료 후 세션을 재사용
                 await AddSession(freeSession);
@@ -281,8 +294,8 @@ namespace Gnss
             if (taskToRemoved != null)
             {
                 // 작업이 완료되지 않고 세션이 제거되면 미검증으로 취급함.
-                taskToRemoved.TaskCompletion.SetResult(false);
                 CurrentTasks = new ConcurrentBag<IGnssTask>(CurrentTasks.Except(new[] { taskToRemoved }));
+                taskToRemoved.TaskCompletion.SetResult(false);
                 sessionToRemoved = taskToRemoved.Session;
             }
 
