@@ -304,9 +304,9 @@ namespace Gnss.Messages
 
         /// <summary>
         /// Changes the stored DefaultRate of this instance, so the effect carries into later calls.
-        /// A fixed rate becomes the requested rate only when that rate is larger; otherwise it
-        /// falls back to "10". For example, with "10" stored, a rate of 15 gives "15", and a later
-        /// call with 12 gives "10" because 12 is not above 15.
+        /// A fixed rate becomes the requested rate only when that rate is larger than 10; otherwise
+        /// it falls back to "10". For example, a rate of 15 gives "15", and a later call with 12
+        /// gives "12" because 12 is above 10.
         /// </summary>
         private void ChangeDefaultRate(int rate)
         {
@@ -315,7 +315,7 @@ namespace Gnss.Messages
                 int res;
                 // A DefaultRate that does not parse as an integer is left as it is.
                 if (Int32.TryParse(message.DefaultRate, NumberStyles.Any, CultureInfo.InvariantCulture, out res))
-                    message.DefaultRate = rate > res ? rate.ToString(CultureInfo.InvariantCulture) : "10";
+                    message.DefaultRate = rate > 10 ? rate.ToString(CultureInfo.InvariantCulture) : "10";
             }
         }
 
