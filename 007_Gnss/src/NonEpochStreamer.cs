@@ -16,8 +16,8 @@ namespace Gnss
 	{
 		public event PropertyChangedEventHandler PropertyChanged;
 		/// <summary>
-		/// Gains one entry per processed message, whatever its type, and is emptied only by
-		/// ClearMessages.
+		/// Gains one entry per processed message, whatever its type, keeps at most Capacity
+		/// entries by dropping the oldest, and is emptied by ClearMessages.
 		/// </summary>
 		private ICollection<IGnssMessage> MessageSet { get; } = new List<IGnssMessage>();
 		private int Capacity { get; set; } = 1000;
@@ -78,6 +78,8 @@ namespace Gnss
 		protected virtual void ProcessMessage(IGnssMessage message)
 		{
 			MessageSet.Add(message);
+			if (MessageSet.Count > Capacity)
+				MessageSet.Remove(MessageSet.First());
 			var data = GnssMsgDecoder.DecodeTelnerenMessage(message);
 			// Type codes are case-sensitive. Types with no case are still stored and still refresh
 			// LastMessage.
