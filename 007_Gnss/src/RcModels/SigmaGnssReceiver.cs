@@ -48,9 +48,9 @@ namespace Gnss.RcModels
                     if (element.Comment== "state_c" && value== "off")
                     {
                         statec = false;
-                        // The break stops reading further replies, so a later mode_b or state_b is
-                        // not seen once state_c is off.
-                        break;
+                        // Nothing else applies to this reply, so move on; later mode_b or state_b
+                        // replies are still read.
+                        continue;
                     }
                     else if (element.Comment == "mode_c" )
                     {
