@@ -13,8 +13,8 @@ namespace GnssSpectraControls
     public partial class DoubleEnabledControl : System.Windows.Controls.ItemsControl
     {
         /// <summary>
-        /// Last option this control announced; a later edit first unchecks it and re-announces it,
-        /// so only one option stays checked.
+        /// Last option this control announced; an edit of another option first unchecks it and
+        /// re-announces it, so only one option stays checked.
         /// </summary>
         private DoubleOption _harm;
 
@@ -41,7 +41,7 @@ namespace GnssSpectraControls
             var option = DataContext as DoubleOption;
             if (option == null) return;
 
-            if (_harm != null)
+            if (_harm != null && !ReferenceEquals(_harm, option))
             {
                 _harm.Checked = false;
                 ChangedCommand.ItemChangedCommand.Execute(_harm, null);
