@@ -85,11 +85,11 @@ namespace GnssSpectraControls
                 {
                     // IndexOf returns -1 for a band the antenna lacks.
                     var num = Array.IndexOf(f.Bands, band);
-                    // A band is added only when its index is below the array length, so freqs and
-                    // steps can come out shorter than bandsToCollect and no longer line up with
-                    // it.
-                    if (f.MinFreq.Length > num) { freqs.Add(f.MinFreq[num]);}
-                    if (f.FreqSteps.Length > num) { steps.Add(f.FreqSteps[num]); }
+                    // A band is added only when it is found and its index is below the array length,
+                    // so freqs and steps can come out shorter than bandsToCollect and no longer line
+                    // up with it.
+                    if (num >= 0 && f.MinFreq.Length > num) { freqs.Add(f.MinFreq[num]);}
+                    if (num >= 0 && f.FreqSteps != null && f.FreqSteps.Length > num) { steps.Add(f.FreqSteps[num]); }
                 }
                 var ant = new AntSpectrumParams { MinFreq = freqs.ToArray(), FreqSteps = steps.ToArray(), Bands = bandsToCollect };
                 var antSpec = new AntSpectra();
