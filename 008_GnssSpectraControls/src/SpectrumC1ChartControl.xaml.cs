@@ -908,6 +908,10 @@ namespace GnssSpectraControls
             if (!sp.IsWideBand) return;
 
             var numsWide = sp.SpectrumWidePoints.Select(p => p.Number - numOffset);
+            if (Math.Abs(sp.FreqStep - FreqStep) > double.Epsilon)
+            {
+                numsWide = numsWide.Select(num => num / FreqStep * sp.FreqStep);
+            }
             var valuesWide = sp.SpectrumWidePoints.Select(p => p.Spec);
             var dsWid = new XYDataSeries
             {
