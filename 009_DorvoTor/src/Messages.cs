@@ -402,6 +402,10 @@ namespace DorvoTor
                             offset += 1;
                         }
                     }
+                    else
+                    {
+                        offset += 1;
+                    }
                 }
                 else
                 {
