@@ -227,7 +227,7 @@ namespace NetInterfaces
 		{
 			// Any progress report switches the state to FwDownloading, which resets earlier state
 			// once.
-			if ((ReceiverAction)Activity != ReceiverAction.FwDownloading)
+			if (Activity == null || (ReceiverAction)Activity != ReceiverAction.FwDownloading)
 			{
 				StartAction(ReceiverAction.FwDownloading);
 			}
