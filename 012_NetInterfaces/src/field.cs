@@ -48,7 +48,7 @@ namespace NetInterfaces
 			Type = type;
 			_isPrimaryKey = isPrimaryKey;
 			_isAutoIncrement = autoIncrement;
-			_isNotNull = isNull;
+			_isNotNull = !isNull;
 		}
 
 		public override string ToString()
