@@ -205,6 +205,10 @@ namespace ParametersBuilder
     private void SetAntennaOffsets(double[] offsets)
     {
       ClearOffsets();
+      if (offsets.Length < 3)
+      {
+        return;
+      }
       Easting = offsets[0];
       Northing = offsets[1];
       HeightOffset = offsets[2];
