@@ -109,8 +109,7 @@ namespace ParametersBuilder
 
         /// <summary>
         /// Walks the tree. From nested containers the first key seen wins and later duplicates are
-        /// skipped. A direct control whose name is already present makes Dictionary.Add throw
-        /// ArgumentException.
+        /// skipped. A direct control whose name is already present is skipped as well.
         /// </summary>
         public static Dictionary<string, ControlBase> getControls(IEnumerable items, bool edited)
         {
@@ -146,7 +145,7 @@ namespace ParametersBuilder
 
                 var c = (ControlBase)item;
                 
-                if (edited && !c.IsChanged)
+                if ((edited && !c.IsChanged) || ret.ContainsKey(c.Name))
                 {
                     continue;
                 }
