@@ -116,14 +116,14 @@ namespace ParametersBuilder
             {
 
                 // Uses the first map listing this main value, and falls back to an "any" map. With
-                // neither, the method returns and the remaining properties are skipped as well.
+                // neither, this property is skipped and the remaining properties are still applied.
                 var map = dependProp.ValueMaps.FirstOrDefault(val => val.MainValue.Contains(mainVal));
 
                 if (map == null)
                 {
                     map = dependProp.ValueMaps.FirstOrDefault(val => val.MainValue.Contains("any"));
                     if (map == null)
-                        return;
+                        continue;
                 }
                 switch (dependProp.Name)
                 {
