@@ -515,8 +515,11 @@ namespace ParametersBuilder
         case "DefaultTextBoxWithHelp":
           if (conditionItem.Condition == NetFwBase.Condition.Equal)
             controlBases.Last().Style = (Style)Resources["TextBoxWithHelpEq"];
+          else if (conditionItem.Condition == NetFwBase.Condition.NotEqual)
+            controlBases.Last().Style = (Style)Resources["TextBoxWithHelpNotEq"];
           break;
-        // This label is matched only when Resource is "TextBoxWithHelpNotEq".
+        // The switch value ends in "WithHelp", so this label is never matched; a default text box
+        // gets the not-equal style above.
         case "TextBoxWithHelpNotEq":
           if (conditionItem.Condition == NetFwBase.Condition.NotEqual)
             controlBases.Last().Style = (Style)Resources["TextBoxWithHelpNotEq"];
