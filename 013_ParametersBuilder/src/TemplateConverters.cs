@@ -95,7 +95,7 @@ namespace ParametersBuilder
         public override string Value
         {
             // A stored "y,y" reads "y", "n,n" reads "n", and "y,n" reads "{y,n}".
-            get => AllTrue ? "y" : AllFalse ? "n" : "{" + _value + "}";
+            get => AllTrue ? "y" : AllFalse ? "n" : "{" + _value.Trim('{', '}') + "}";
             set
             {
                 _value = value;
