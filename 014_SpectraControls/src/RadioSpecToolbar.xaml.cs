@@ -21,9 +21,8 @@ namespace SpectraControls
 				if (routedCommand != null)
 				{
 					string keyStr = current.ToString();
-					// Class bindings apply to every instance of the type, and each new instance
-					// registers them again.
-					CommandManager.RegisterClassCommandBinding(base.GetType(), new CommandBinding(routedCommand, new ExecutedRoutedEventHandler(delegate(object s, ExecutedRoutedEventArgs e)
+					// Bindings are added to this instance, so each toolbar handles its own commands.
+					this.CommandBindings.Add(new CommandBinding(routedCommand, new ExecutedRoutedEventHandler(delegate(object s, ExecutedRoutedEventArgs e)
 					{
 						this.Execute(keyStr, e);
 					}), delegate(object s, CanExecuteRoutedEventArgs e)
