@@ -109,11 +109,11 @@ namespace SpectraControls {
                         chart.View.AxisX.Max = radioParams.MaxFreq;
                     }
                 }
-                EndUpdate();
             }
             catch (Exception) {
             }
             finally {
+                EndUpdate();
                 Visibility = Visibility.Visible;
                 SetStatus(radioParams);
             }
@@ -193,12 +193,12 @@ namespace SpectraControls {
         void Scale(bool zoomIn) {
             BeginUpdate();
             if (zoomIn) {
-                chart.View.AxisX.Scale -= 0.2;
-                chart.View.AxisY.Scale -= 0.2;
+                chart.View.AxisX.Scale = Math.Max(0.2, chart.View.AxisX.Scale - 0.2);
+                chart.View.AxisY.Scale = Math.Max(0.2, chart.View.AxisY.Scale - 0.2);
             }
             else {
-                chart.View.AxisX.Scale += 0.2;
-                chart.View.AxisY.Scale += 0.2;
+                chart.View.AxisX.Scale = Math.Min(1, chart.View.AxisX.Scale + 0.2);
+                chart.View.AxisY.Scale = Math.Min(1, chart.View.AxisY.Scale + 0.2);
             }
             EndUpdate();
         }
