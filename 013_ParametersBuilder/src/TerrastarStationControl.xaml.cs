@@ -24,8 +24,8 @@ namespace ParametersBuilder
         public ObservableCollection<TerStation> Stations { get; set; } = new ObservableCollection<TerStation>();
 
         /// <summary>
-        /// Each C1ToolbarCommand in Resources gets a class binding. The resource key is captured as
-        /// a string so that Execute can tell the commands apart.
+        /// Each C1ToolbarCommand in Resources gets a binding on this control. The resource key is
+        /// captured as a string so that Execute can tell the commands apart.
         /// </summary>
         public TerStationListControl()
         {
@@ -35,7 +35,7 @@ namespace ParametersBuilder
                 if (Resources[key] is C1ToolbarCommand cmd)
                 {
                     string keyStr = key.ToString();
-                    CommandManager.RegisterClassCommandBinding(GetType(), 
+                    CommandBindings.Add(
                         new CommandBinding(cmd, (s, e) => Execute(keyStr, e.Parameter), 
                             (s, e) => { e.CanExecute = true; }));
                 }
