@@ -113,8 +113,8 @@ namespace Gnss.Calib
             get { return  new Dictionary<string, string>
                 {
                     {"result", IsStrongCalibrated? "Passed" : "Failed"},
-                    {"matrix", string.Join(" ", MatrixParams)},
-                    {"offsets", string.Join(" ", OffsetsParams) },
+                    {"matrix", string.Join(" ", MatrixParams ?? new float[0])},
+                    {"offsets", string.Join(" ", OffsetsParams ?? new float[0]) },
                     {"m", MagnitudeParams.ToString()},
                     { "t", TemperParams.ToString() }
                 };

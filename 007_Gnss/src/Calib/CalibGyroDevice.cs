@@ -47,8 +47,8 @@ namespace Gnss.Calib
                 return new Dictionary<string, string>
                 {
                     {"result", Result ? "Passed" : "Failed"},
-                    {"coeffs", string.Join(" ", K)},
-                    {"offsets", string.Join(" ", OffsetsParams) },
+                    {"coeffs", string.Join(" ", K ?? new float[0])},
+                    {"offsets", string.Join(" ", OffsetsParams ?? new float[0]) },
                     {"w", W.ToString()}
                 };
             }
