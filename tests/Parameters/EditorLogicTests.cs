@@ -94,6 +94,9 @@ namespace Tests.Parameters
 				.Select(m => new OutMsg { Type = MessageType.rtcm3, MsgID = m.Split(':')[0], Rate = m.Split(':')[1] }).ToList();
 			double period = 0;
 			Assert.Equal(("RTK RTCM3 GD min", 0.5), (sets.First(s => s.Compare(reply, out period)).Name, period));
+			// The fixed rates follow a period above 10 s, whatever the set was written with before.
+			gd.BuildCustomRequest("20");
+			Assert.Equal("{rtcm3/1006:16,rtcm3/1008:16,rtcm3/1033:16,rtcm3/1003:16}", gd.BuildCustomRequest("16"));
 		}
 	}
 }
