@@ -18,7 +18,7 @@ using Xunit;
 namespace Tests.Controllers
 {
 	/// <summary>
-	/// Issue 5: the main view model connects ports as the main window does, on a UI thread.
+	/// The main view model connects ports as the main window does, on a UI thread.
 	/// </summary>
 	public class ConnectionTests
 	{
@@ -60,7 +60,7 @@ namespace Tests.Controllers
 		}
 
 		/// <summary>
-		/// Issue 14: a saved host takes the password typed now, and the receiver logs in with it.
+		/// A saved host takes the password typed now, and the receiver logs in with it.
 		/// </summary>
 		[Fact]
 		public void ConnectsSavedHostWithTypedPassword()
@@ -198,7 +198,7 @@ namespace Tests.Controllers
 	}
 
 	/// <summary>
-	/// Issue 5 job 2, apart so that its slow detection runs beside the other connection tests.
+	/// The modem connection, in a class of its own so that its slow detection runs beside the other connection tests.
 	/// </summary>
 	public class ModemConnectionTests
 	{

@@ -58,7 +58,7 @@ namespace Tests.Controllers
 	}
 
 	/// <summary>
-	/// Issue 6: the receiver view model over the main view model's connection, against the stand-in.
+	/// The receiver view model over the main view model's connection, against the stand-in.
 	/// </summary>
 	public class ReceiverTests : IClassFixture<ReceiverFixture>
 	{
@@ -193,7 +193,7 @@ namespace Tests.Controllers
 		});
 
 		/// <summary>
-		/// Issue 4 job 5: the "Sp" collector the view model creates (NewRcSpectrum) turns the stream of two
+		/// The "Sp" collector the view model creates (NewRcSpectrum) turns the stream of two
 		/// bands into spectrum values handed to the target.
 		/// </summary>
 		[Fact]

@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.Modem
 {
 	/// <summary>
-	/// Issue 7: the modem view model's jobs against the modem stand-in, the modem connected by the
+	/// The modem view model's jobs against the modem stand-in, the modem connected by the
 	/// main view model on a UI thread as the main window does.
 	/// </summary>
 	public class ModemJobTests

@@ -16,7 +16,7 @@ using static Tests.Controllers.ConnectionTests;
 namespace Tests.ReceiverJobs
 {
 	/// <summary>
-	/// Issue 16: the receiver's channels (a reset, the daisy chain on a raw connection, the disconnect) through the
+	/// The receiver's channels (a reset, the daisy chain on a raw connection, the disconnect) through the
 	/// receiver view model, each against a stand-in of its own.
 	/// </summary>
 	public class ReceiverChannelsTests
@@ -69,7 +69,7 @@ namespace Tests.ReceiverJobs
 		}
 
 		/// <summary>
-		/// Issue 24: a set stored for a port is output on it when the user disconnects the receiver; a cleared one is not.
+		/// A set stored for a port is output on it when the user disconnects the receiver; a cleared one is not.
 		/// </summary>
 		[Fact]
 		public void StoredSetIsOutputOnDisconnect()

@@ -18,7 +18,7 @@ using static Tests.Controllers.ConnectionTests;
 namespace Tests.ReceiverJobs
 {
 	/// <summary>
-	/// Issue 8: files, firmware, options, RTPK and real-time logging through the receiver view model, against the
+	/// Files, firmware, options, RTPK and real-time logging through the receiver view model, against the
 	/// receiver, options-service, logger and converter stand-ins.
 	/// </summary>
 	public class ReceiverJobsTests : IClassFixture<ReceiverFixture>
@@ -194,7 +194,7 @@ namespace Tests.ReceiverJobs
 		}, 60);
 
 		/// <summary>
-		/// Issue 24: a run whose input is gone ends in an error, which keeps the job polling until Stop processing.
+		/// A run whose input is gone ends in an error, which keeps the job polling until Stop processing.
 		/// </summary>
 		[Fact]
 		public void RtpkRunEndingInErrorIsStopped() => _f.Run(async () =>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.Spectra
 {
 	/// <summary>
-	/// Issue 10 job 2: radio spectra kept as files in the receiver's folder, stepped through by SpectrumsNavigation
+	/// Radio spectra kept as files in the receiver's folder, stepped through by SpectrumsNavigation
 	/// and one deleted as RadioSpecToolbar.Delete does. Its confirmation (UIUtilities.DeleteFileWithConfirmation) is a
 	/// WPF MessageBox no caller can answer, so the test takes the toolbar's steps after a Yes: the file goes, then
 	/// SetNewCashNavigation().

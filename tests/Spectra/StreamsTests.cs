@@ -14,7 +14,7 @@ using static Tests.Controllers.ConnectionTests;
 namespace Tests.Spectra
 {
 	/// <summary>
-	/// Issue 9: gyroscope calibration and the compass (non-epoch) stream through the receiver view model.
+	/// Gyroscope calibration and the compass (non-epoch) stream through the receiver view model.
 	/// </summary>
 	public class StreamsTests : IClassFixture<ReceiverFixture>
 	{
@@ -70,7 +70,7 @@ namespace Tests.Spectra
 	}
 
 	/// <summary>
-	/// Issue 9: multi-antenna orientation (AR, and the baselines of the epoch's mr) at 1 Hz and 10 Hz.
+	/// Multi-antenna orientation (AR, and the baselines of the epoch's mr) at 1 Hz and 10 Hz.
 	/// </summary>
 	public class MultiAntStreamsTests : IClassFixture<MultiAntFixture>
 	{
