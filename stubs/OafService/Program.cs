@@ -1,6 +1,6 @@
 // Stand-in for the options (OAF) web service, which can't be had here.
 // Answers the SOAP 1.1 LatestOAF and DownloadLatestOAF calls of Controllers.Receiver.OAFServiceInterfaceClient
-// (003) on 127.0.0.1 at --port from the option files in --dir.
+// (Controllers) on 127.0.0.1 at --port from the option files in --dir.
 // File naming rule: <machineid>_<stamp>.oaf; the latest is the one with the greatest <stamp> (compared as
 // text, e.g. 20240131). A file holds the options file the program loads (root element with id, oaf and
 // hash); DownloadLatestOAF hands back its oaf text and hash unchanged and one option per non-empty oaf

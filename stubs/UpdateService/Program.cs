@@ -1,5 +1,5 @@
 // Stand-in for the firmware update web service, which can't be had here.
-// Answers the SOAP 1.1 GetUpdateInfo request of FwService.UpdateService (003) on 127.0.0.1 at --port
+// Answers the SOAP 1.1 GetUpdateInfo request of FwService.UpdateService (Controllers) on 127.0.0.1 at --port
 // with the newest firmware file in --dir for the asked UUID, and serves that file on GET /files/<name>.
 // File naming rule: <uuid>_<version>.<ext>, the version being 2 to 4 dotted numbers (e.g.
 // 0016a4000001_2.0.5.bin); the mode asked (release, development, ...) is not told apart. No file for

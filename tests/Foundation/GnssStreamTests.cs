@@ -21,7 +21,7 @@ namespace Tests.Foundation
             return frame.Concat(Encoding.ASCII.GetBytes(cs)).ToArray();
         }
 
-        // As 007 WrapGnssMessage.GetWrappedMessage unwraps it: id, 5-byte inner header, inner body.
+        // As Gnss's WrapGnssMessage.GetWrappedMessage unwraps it: id, 5-byte inner header, inner body.
         private static TelnerenMessage Decode(RawGnss raw) =>
             GnssMsgDecoder.DecodeTelnerenMessage(new GnssMessage(Encoding.UTF8.GetString(raw.Body, 1, 5), raw.Body.Skip(6).ToArray()));
 

@@ -132,8 +132,8 @@ namespace Tests.Gnss
 		}
 
 		/// <summary>
-		/// 007's own collector RcSpectrum takes "sP"; the "Sp" collector (NewRcSpectrum) is 003's and is
-		/// tested with it. Here: the spectrum parameters and the "Sp" stream through 007's session.
+		/// Gnss's own collector RcSpectrum takes "sP"; the "Sp" collector (NewRcSpectrum) is Controllers' and is
+		/// tested with it. Here: the spectrum parameters and the "Sp" stream through Gnss's session.
 		/// </summary>
 		[Fact]
 		public async Task ReadsSpectrumParamsAndStreamsOneBand()

@@ -129,7 +129,7 @@ namespace Tests.Modem
 		}
 
 		/// <summary>
-		/// As the modem control (005) pairs: checks the receiver's pair driver, then a PairProcessor
+		/// As the modem control (ModemControls) pairs: checks the receiver's pair driver, then a PairProcessor
 		/// on the modem session, observed by both view models; then reads the modem's route and
 		/// destination again and asks the receiver whether it is paired with the modem.
 		/// </summary>

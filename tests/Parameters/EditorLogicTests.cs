@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests.Parameters
 {
 	/// <summary>
-	/// What the editor's controls (all WPF) rest on outside WPF: the 006 offset functions RefPositionHandler calls,
+	/// What the editor's controls (all WPF) rest on outside WPF: the Utilities offset functions RefPositionHandler calls,
 	/// with the arguments it passes, and the reply parsers of the Terrastar, Wi-Fi and port output editors.
 	/// </summary>
 	public class EditorLogicTests

@@ -17,8 +17,8 @@ using Xunit;
 namespace Tests.Parameters
 {
 	/// <summary>
-	/// The receiver parameters editor (013) without WPF: its data files as MarkupBuilder reads them
-	/// through 011's readers, the receiver stand-in answering its reads and writes, and the antenna
+	/// The receiver parameters editor (ParametersBuilder) without WPF: its data files as MarkupBuilder reads them
+	/// through NetFwBase's readers, the receiver stand-in answering its reads and writes, and the antenna
 	/// table its AntennaHandler reads through HubDbUtilities.
 	/// </summary>
 	public class ParametersTests
@@ -29,7 +29,7 @@ namespace Tests.Parameters
 		{
 			var root = AppDomain.CurrentDomain.BaseDirectory;
 			while (!File.Exists(Path.Combine(root, "GnssTool.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/', '\\'));
-			return Path.Combine(root, "013_ParametersBuilder", "Resources", file);
+			return Path.Combine(root, "ParametersBuilder", "Resources", file);
 		}
 
 		private static FwPath Tree() => new FwBaseBuilder(XDocument.Load(Res("FwBase.xml"))).FullTree;
