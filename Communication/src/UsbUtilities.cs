@@ -202,7 +202,7 @@ namespace Communication
 
             System.Text.StringBuilder DeviceInstanceId = new System.Text.StringBuilder(0);
             int nRequiredSize = 0;
-            int nBytes = (int)0;
+            int nBytes = 0;
 
             // Called first with an empty buffer only to read nRequiredSize.
             UsbNativeUtilities.SetupDiGetDeviceInstanceId(DeviceInfoSet, ref DeviceInfoData, DeviceInstanceId, nBytes, ref nRequiredSize);

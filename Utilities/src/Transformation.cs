@@ -214,7 +214,7 @@ namespace Utilities
             }
             double r1 = ((z + dsign_val)*dsign_val/a - a)/r;
             double r2 = ((z - dsign_val)*dsign_val/a + a)/r;
-            double p = (r1*r2 + 1.0)*4.0/(double) 3.0;
+            double p = (r1*r2 + 1.0)*4.0/3.0;
             double q = (r1*r1 - r2*r2)*2.0;
             double D = p*p*p + q*q;
             if (D >= 0.0)
