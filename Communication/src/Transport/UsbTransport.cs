@@ -431,12 +431,12 @@ namespace Communication.Transport
                     Marshal.PtrToStructure(pParamDescriptor, typeof(UsbNativeStructures.USB_CONFIGURATION_DESCRIPTOR));
 
             int descriptorLen = configDescriptor.wTotalLength;
-            var pBuffer = Marshal.SizeOf(buf);
+            var bufferSize = Marshal.SizeOf(buf);
             // The second read is capped at the size of InConfBuffer. For example, wTotalLength 39
             // with a 32-byte buffer reads only 32 bytes.
-            var bufferLen = Math.Min(pBuffer, descriptorLen);
+            var bufferLen = Math.Min(bufferSize, descriptorLen);
 
-            var pParamBuffer = Marshal.AllocHGlobal(pBuffer);
+            var pParamBuffer = Marshal.AllocHGlobal(bufferSize);
             Marshal.StructureToPtr(buf, pParamBuffer, false);
 
             if (!UsbNativeUtilities.DeviceIoControl(_usbIoFileWrite.DangerousGetHandle(), iocontrolCode,

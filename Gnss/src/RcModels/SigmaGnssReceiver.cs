@@ -37,8 +37,8 @@ namespace Gnss.RcModels
             bool statec = true;
             string modec = string.Empty;
 
-            bool stete = true;
-            string mode = string.Empty;
+            bool stateb = true;
+            string modeb = string.Empty;
             foreach (var reply in replies)
             {
                 if (reply.Ok)
@@ -58,14 +58,14 @@ namespace Gnss.RcModels
                     }
                     if (element.Comment == "state_b" && value == "off")
                     {
-                        stete = false;
+                        stateb = false;
                         // Also stops the loop; replies after it, including remaining mode_c, are
                         // ignored.
                         break;
                     }
                     else if (element.Comment == "mode_b")
                     {
-                        mode = value;
+                        modeb = value;
                     }
                     
                 }
@@ -94,7 +94,7 @@ namespace Gnss.RcModels
             }
             // Driver b results run after driver c, so they can overwrite Um_980 and UART states
             // set above.
-            if (stete == false)
+            if (stateb == false)
             {
                 foreach (var communInerface in Devices.Where(d => (d.Symbol == CommunInerfaceType.Um_980)))
                 {
@@ -104,7 +104,7 @@ namespace Gnss.RcModels
             else
             {
                 // Any other mode value, including empty, leaves the states unchanged.
-                if (mode == "off")
+                if (modeb == "off")
                 {
                     foreach (var communInerface in Devices.Where(d => (d.Symbol == CommunInerfaceType.Uart    
                     || d.Symbol == CommunInerfaceType.Um_980)))
@@ -112,7 +112,7 @@ namespace Gnss.RcModels
                         communInerface.State = ComInterfaceState.Error_InvalidChannel;
                     }
                 }
-                else if (mode == "fh" || mode == "uhf")
+                else if (modeb == "fh" || modeb == "uhf")
                 {
                     foreach (var communInerface in Devices.Where(d => (d.Symbol == CommunInerfaceType.Um_980)))
                     {
