@@ -583,8 +583,7 @@ namespace Gnss
     {
       try
       {
-        var tmp = GetStringArray(reply);
-        return tmp.Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+        return GetStringArray(reply).Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
       }
       catch (Exception)
       {
