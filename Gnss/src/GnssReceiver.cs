@@ -663,9 +663,9 @@ namespace Gnss
 
                 commands = GreisParamUtilities.BltChanPacket;
                 replies = await SendParamPackAsync(commands);
-                foreach (var cur in resCur.Where(r => r.Ok && r.Reply.Trim().Trim('"').Replace(":", string.Empty).ToLower() == address.ToLower()))
+                foreach (var cur in resCur.Where(r => IsAddress(r, address)))
                 {
-                    foreach (var chan in replies.Where(r => r.Ok && r.Reply.Trim().Trim('"').Replace(":", string.Empty).ToLower() == address.ToLower()))
+                    foreach (var chan in replies.Where(r => IsAddress(r, address)))
                     {
                         return cur.Comment;
                     }
@@ -676,6 +676,15 @@ namespace Gnss
                 Logger.TraceError(e);
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// An Ok reply whose address, with quotes and colons removed, equals the given one without
+        /// case.
+        /// </summary>
+        private static bool IsAddress(IGreisReply reply, string address)
+        {
+            return reply.Ok && reply.Reply.Trim().Trim('"').Replace(":", string.Empty).ToLower() == address.ToLower();
         }
 
         public async Task<string> BltSigmaPairedAsync(string bltAddress)
@@ -695,7 +704,7 @@ namespace Gnss
                 var commands = new IGreisCommand[] { GreisParamUtilities.GetBltAddrClientPack() };
                 var replies = await SendParamPackAsync(commands);
                 var resCur = replies.FirstOrDefault();
-                if (resCur != null && resCur.Ok && resCur.Reply.Trim().Trim('"').Replace(":", string.Empty).ToLower() == address.ToLower())
+                if (resCur != null && IsAddress(resCur, address))
                     return resCur.Comment;
             }
             catch (Exception e)
