@@ -483,7 +483,6 @@ namespace ParametersBuilder
             if (posGroup == null) return;
             var enu = GetEnu();
             var geodeticApc = GeodeticUtilities.AddOffsetsToGeodetic(geodeticValue, enu);
-            geodeticApc.EllipsoidString = geodeticValue.EllipsoidString;
             posGroup.SetGeodeticPosition(geodeticApc);
         }
 
@@ -494,7 +493,6 @@ namespace ParametersBuilder
             if (posGroup == null) return;
             var enu = GetEnu();
             var cartesianApc = GeodeticUtilities.AddOffsetsToCartesian(cartesianValue, enu);
-            cartesianApc.EllipsoidString = cartesianValue.EllipsoidString;
             posGroup.SetCartesianPosition(cartesianApc);
         }
 
@@ -509,7 +507,6 @@ namespace ParametersBuilder
             if (posGroup == null) return;
             var enu = GetEnu();
             var geodeticApc = GeodeticUtilities.DeductOffsetsFromGeodetic(geodeticValue, enu);
-            geodeticApc.EllipsoidString = geodeticValue.EllipsoidString;
             posGroup.SetGeodeticPosition(geodeticApc);
         }
 
@@ -520,7 +517,6 @@ namespace ParametersBuilder
             if (posGroup == null) return;
             var enu = GetEnu();
             var cartesianApc = GeodeticUtilities.DeductOffsetsFromCartesian(cartesianValue, enu);
-            cartesianApc.EllipsoidString = cartesianValue.EllipsoidString;
             posGroup.SetCartesianPosition(cartesianApc);
         }
 

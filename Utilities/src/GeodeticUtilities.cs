@@ -35,8 +35,13 @@ namespace Utilities
                 coordinates.Ellipsoid
                 );
 
-            // The returned point keeps the ellipsoid of the input.
-            return new Cartesian { X = coordinates.X + dX, Y = coordinates.Y + dY, Z = coordinates.Z + dZ, Ellipsoid = coordinates.Ellipsoid };
+            // The returned point keeps the ellipsoid and EllipsoidString of the input.
+            return new Cartesian
+            {
+                X = coordinates.X + dX, Y = coordinates.Y + dY, Z = coordinates.Z + dZ,
+                Ellipsoid = coordinates.Ellipsoid,
+                EllipsoidString = coordinates.EllipsoidString
+            };
         }
 
         public static Cartesian DeductOffsetsFromCartesian(Cartesian coordinates, ENU offsets)
@@ -59,7 +64,12 @@ namespace Utilities
 
             // Uses the local frame at the starting point, so add then deduct only round-trips
             // approximately.
-            return new Cartesian { X = coordinates.X - dX, Y = coordinates.Y - dY, Z = coordinates.Z - dZ, Ellipsoid = coordinates.Ellipsoid };
+            return new Cartesian
+            {
+                X = coordinates.X - dX, Y = coordinates.Y - dY, Z = coordinates.Z - dZ,
+                Ellipsoid = coordinates.Ellipsoid,
+                EllipsoidString = coordinates.EllipsoidString
+            };
         }
 
         public static Geodetic AddOffsetsToGeodetic(Geodetic coordinates, ENU offsets)
