@@ -219,7 +219,8 @@ namespace Controllers.Spoofing
 
         /// <summary>
         /// Expired when no message arrives within ExpiredTimeSpan (10 s) of linking while still
-        /// waiting. Also expired when, while linked and no longer waiting, the last message is older than that.
+        /// waiting. Also expired when, while linked and no longer waiting, the last message is
+        /// older than that.
         /// </summary>
         public override bool IsExpired
         {
