@@ -275,13 +275,8 @@ namespace AuxControls
             DialogResult r = sf.ShowDialog();
             bool success = r == DialogResult.OK;
 
-            // An existing file at the chosen path is deleted as soon as the dialog closes, before
-            // the caller writes anything. If the caller then fails, that file is already gone.
-            if (success && File.Exists(sf.FileName))
-            {
-                File.Delete(sf.FileName);
-            }
-
+            // An existing file at the chosen path is left for the caller to overwrite, so a failed
+            // write, or picking the source file itself, loses nothing.
             // Cancelling returns an empty string, which callers test with IsNullOrEmpty.
             return success ? sf.FileName : string.Empty;
         }
