@@ -117,9 +117,9 @@ namespace Communication.Radio
         JLinkUnpairing,
         [LocalizedEnum("ModemResetingString", NameResourceType = typeof(Resources))]
         JLinkReboot,
-        [LocalizedEnum("Bluetooth On")]
-        JLinkLteUhfOn,
         [LocalizedEnum("UHF On")]
+        JLinkLteUhfOn,
+        [LocalizedEnum("Bluetooth On")]
         JLinkLteBtRouteOn,
         [LocalizedEnum("JLinkResetString", NameResourceType = typeof(Resources))]
         JLinkResetToDefault,
