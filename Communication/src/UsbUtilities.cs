@@ -115,11 +115,12 @@ namespace Communication
 
             while (true)
             {
-                // A failed index is skipped rather than ending the scan. Only ErrorNoMoreFiles
-                // stops the loop.
+                // A failed index is skipped rather than ending the scan. ErrorNoMoreFiles stops the
+                // loop, and so does a set that could not be created, as it fails at every index.
                 if (UsbNativeUtilities.SetupDiEnumDeviceInfo(newDevInfoSet, index, ref mDevinfoData) == 0)
                 {
-                    if (UsbNativeUtilities.GetLastError() == UsbNativeConstants.ErrorNoMoreFiles)
+                    if (UsbNativeUtilities.GetLastError() == UsbNativeConstants.ErrorNoMoreFiles
+                        || newDevInfoSet == UsbNativeStructures.InvalidHandleValue)
                         break;
 
                     ++index;
