@@ -25,7 +25,7 @@ namespace Utilities
 
         public void StopLog()
         {
-            _logFile.Close();            
+            _logFile?.Close();
         }
 
         public void WriteFile(byte[] data)
