@@ -88,6 +88,8 @@ namespace Tests.Parameters
 			Assert.Equal(new[] { "Office", "Lab 2" }, aps.Select(a => a.Ssid));
 
 			var sets = new List<OutMsgSet> { new OutMsgSet(SetType.None) }.Concat(new PortsOutput().BaseCorrectionSets).ToList();
+			// The port's traffic estimate: 1124 is BeiDou MSM4, 10 satellites with 3 signals.
+			Assert.Equal((169 + 10 * (18 + 49 * 3)) * 8, sets.Single(s => s.Name == "RTK RTCM3 MSM GPS+GLO+BDS+GAL").Messages.Last().Length);
 			var gd = sets.Single(s => s.Name == "RTK RTCM3 GD min");
 			Assert.Equal("{rtcm3/1006:10,rtcm3/1008:10,rtcm3/1033:10,rtcm3/1003:0.5}", gd.BuildCustomRequest("0.5"));
 			var reply = new[] { "1006:10.00", "1008:10.00", "1033:10.00", "1003:0.50" }

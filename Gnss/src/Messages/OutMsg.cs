@@ -74,11 +74,11 @@ namespace Gnss.Messages
                     case "1094":
                         return (169 + Constants.MaxGal * (18 + 49 * Constants.GalSig)) * 8;
                     case "1104":
-                        return (169 + Constants.MaxQzss * (18 + 49 * Constants.QzssSig)) * 8;
-                    case "1114":
-                        return (169 + Constants.MaxBeidou * (18 + 49 * Constants.BeidouSig)) * 8;
-                    case "1124":
                         return (169 + Constants.MaxSbas * (18 + 49 * Constants.SbasSig)) * 8;
+                    case "1114":
+                        return (169 + Constants.MaxQzss * (18 + 49 * Constants.QzssSig)) * 8;
+                    case "1124":
+                        return (169 + Constants.MaxBeidou * (18 + 49 * Constants.BeidouSig)) * 8;
                     default:
                         return 0;
                 }
