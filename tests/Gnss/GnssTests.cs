@@ -46,6 +46,14 @@ namespace Tests.Gnss
 					var info = rc.StaticInfo;
 					Assert.Equal(("SI7K2M4Q9X", "TRIUMPH2", "TR2_G3T", "4.2.07", "00A731942", 3),
 						(info.ID, info.Model, info.BoardVer, info.FWVersion, info.Serial, info.Hw));
+					// A Triumph 1M, opened twice, asks for its current memory once; other models never do.
+					using (var oneM = new StandIn(Receiver, "--model TRIUMPH_1M"))
+						for (var i = 0; i < 2; i++)
+						{
+							var (_, m) = await Open(oneM);
+							using (m) Assert.Single(m.SpecificModel.ParamInfoDataPacket, c => c.Comment == "curMem");
+						}
+					Assert.DoesNotContain(rc.SpecificModel.ParamInfoDataPacket, c => c.Comment == "curMem");
 				}
 			}
 		}

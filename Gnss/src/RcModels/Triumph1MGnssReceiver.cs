@@ -11,9 +11,6 @@ namespace Gnss.RcModels
 
         public Triumph1MGnssReceiver(RcModelProperties properties) : base(properties)
         {
-            // Adds CurmemParam to the static ParamInfoElements, which every model reading that
-            // collection sees, and does so on each construction.
-            GreisParamUtilities.ParamInfoElements.Add(GreisParamUtilities.CurmemParam);
         }
         #region Properties
 
@@ -29,6 +26,13 @@ namespace Gnss.RcModels
             // ToArray gives each caller its own array, but the command objects in it are shared.
             get { return GreisParamUtilities.ExtStaticInfoPacket.ToArray(); }
         }
+
+        /// <summary>
+        /// The info parameters with CurmemParam added for this model alone, so the shared
+        /// ParamInfoElements that every model reads stays as it is.
+        /// </summary>
+        public override GreisCommand[] ParamInfoDataPacket =>
+            GreisParamUtilities.ParamInfoElementsWithCount.Concat(new[] { GreisParamUtilities.CurmemParam }).ToArray();
 
         public override bool HasCompass
         {
