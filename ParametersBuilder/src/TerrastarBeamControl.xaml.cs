@@ -127,6 +127,10 @@ namespace ParametersBuilder
             {
                 Beams.Remove(st);
             }
+            // The parsed beams are new objects, so they are marked again from the settled
+            // current-beam value.
+            var cur = curBeam_Container.Content as ControlBase;
+            if (cur != null && cur.Value != null && !cur.IsChanged) UpdateCurrentBeam(cur.Value);
         }
 
         private void beam_dg_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
