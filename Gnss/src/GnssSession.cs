@@ -556,13 +556,13 @@ namespace Gnss
         public async Task StartPing()
         {
             StopPing();
-            _cancellationTokenSource = new CancellationTokenSource();
+            var cts = _cancellationTokenSource = new CancellationTokenSource();
             try
             {
                 await TaskUtilities.Run(async () =>
                 {
                     await Ping();
-                }, TimeSpan.FromSeconds(3d), _cancellationTokenSource.Token);
+                }, TimeSpan.FromSeconds(3d), cts.Token);
             }
             catch (TaskCanceledException ex)
             {
@@ -574,7 +574,8 @@ namespace Gnss
             }
             finally
             {
-                if (_cancellationTokenSource != null)
+                // A later StartPing has already stopped this run and put its own source here.
+                if (_cancellationTokenSource == cts)
                 {
                     _cancellationTokenSource.Dispose();
                     _cancellationTokenSource = null;
