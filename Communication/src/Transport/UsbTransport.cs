@@ -645,12 +645,13 @@ namespace Communication.Transport
                 {
                     var overlapped = new NativeOverlapped();
                     UInt32 bytesWritten;
-                    // Errors and the byte count from WriteFile are not checked. Only exceptions
-                    // get logged.
-                    UsbNativeUtilities.WriteFile(_usbIoFileWrite.DangerousGetHandle(), bytes, (UInt32)bytes.Length, out bytesWritten,
-                        ref overlapped);
+                    // A failed or short write (an unplugged device) reaches the caller as an
+                    // IOException, as a TCP write error does. Other exceptions only get logged.
+                    if (!UsbNativeUtilities.WriteFile(_usbIoFileWrite.DangerousGetHandle(), bytes, (UInt32)bytes.Length, out bytesWritten,
+                        ref overlapped) || bytesWritten != bytes.Length)
+                        throw new IOException(string.Format(CultureInfo.InvariantCulture, "USB write failed: {0} of {1} bytes sent", bytesWritten, bytes.Length));
                 }
-                catch (Exception exception)
+                catch (Exception exception) when (!(exception is IOException))
                 {
                     Logger.TraceError(exception);
                 }
